@@ -1,0 +1,141 @@
+using Android.App;
+using Android.Graphics;
+using Android.OS;
+using Android.Text;
+using Android.Text.Style;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using System;
+using UrlImageViewHelper;
+
+namespace telverio
+{
+	/// <summary>
+	/// Cette classe permet de visualiser la fiche d'un sponsor
+	/// </summary>
+	public class FragmentFicheSponsor : SBFragment
+	{
+		/// <summary>
+		/// Set through SetSponsor; OnCreate reads it, so SetSponsor has to be called before the
+		/// fragment is created.
+		/// </summary>
+		private Sponsor _currentSponsor;
+        private ViewGroup _container;
+
+		public FragmentFicheSponsor()
+		{
+		}
+
+		public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			base.OnCreateView(inflater, container, savedInstanceState);
+
+			View thisView = inflater.Inflate(Resource.Layout.FicheSponsor, container, false);
+            // Views are looked up through the parent container, not the inflated view, so the
+            // fiche views have to be attached to it before they are searched.
+            _container = container;
+            UITools.ChangeFont(Activity, thisView, MainActivity.HelveticaFont);
+
+			return thisView;
+		}
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // Bitmaps are recycled across the whole container, which covers views beyond this
+            // fragment's own.
+            UITools.RecyclesBitmaps(_container);
+        }
+
+		public void SetSponsor(Sponsor s)
+		{
+			this._currentSponsor = s;
+
+		}
+
+		/**
+		 * Mise a jour de la fiche
+		 * */
+		public override void  OnCreate(Android.OS.Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+
+			// OnCreate runs before OnCreateView, so _container is still null here on first
+			// creation and the lookups in these methods depend on an earlier instance having set
+			// it.
+			this.SetTitle(this._currentSponsor);
+			this.SetDescription(this._currentSponsor);
+
+            UITools.ChangeFont(Activity, View, MainActivity.HelveticaFont);
+		}
+
+		private void SetThumbnail(Sponsor s)
+		{
+
+			if (s == null)
+				return;
+            
+
+            var ivThumb = _container.FindViewById<ImageView>(Resource.Id.aficheSponsorThumbnail);
+
+			// With no miniature, an empty URL is passed so the default icon is shown.
+			if (s.illustration_image_miniature == null)
+			{
+				ivThumb.SetUrlDrawable("", MainActivity.default_icon);
+			}
+			else
+			{
+                ivThumb.SetUrlDrawable(s.illustration_image_miniature.uri, MainActivity.default_icon);
+			}
+
+			ivThumb.SetScaleType(ImageView.ScaleType.FitXy);
+			// Size is in raw pixels, not density-independent units.
+			ivThumb.LayoutParameters.Width = 75;
+			ivThumb.LayoutParameters.Height = 75;
+		}
+
+		private void SetTitle(Sponsor s)
+		{
+
+			if (s == null)
+			{
+				Console.WriteLine("################ Sponsor is Null #################");
+				return;
+			}
+
+            var title = _container.FindViewById<TextView>(Resource.Id.aficheSponsorTitle);
+
+
+			if (title != null)
+			{
+				title.Text = s.name;
+
+				String color_title = Customisation.Config("ItemFicheTitleColor");
+				// An empty or missing colour entry keeps the layout's colour; a value that
+				// ParseColor cannot read throws.
+				if (color_title != null && color_title.Length > 0)
+				{
+					title.SetTextColor(Color.ParseColor(color_title));
+				}
+
+			}
+		}
+
+		/// <summary>
+		/// Unlike SetTitle, a null sponsor is not checked here.
+		/// </summary>
+		private void SetDescription(Sponsor s)
+		{
+
+            var test3 = _container.FindViewById<TextView>(Resource.Id.aficheSponsorDescription);
+
+			if (test3 != null)
+			{
+				test3.Text = s.description;
+				
+			}
+		}
+
+	}
+}

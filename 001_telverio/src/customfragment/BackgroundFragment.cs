@@ -1,0 +1,50 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace customfragment
+{
+    /// <summary>
+    /// Fragment that only shows the background layout; its bitmaps are released when it is
+    /// destroyed.
+    /// </summary>
+    public class BackgroundFragment : telverio.SBFragment
+    {
+        public BackgroundFragment()
+            : base()
+        {
+        }
+
+        private ViewGroup _container = null;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            base.OnCreateView(inflater, container, savedInstanceState);
+
+            RelativeLayout view = (RelativeLayout)inflater.Inflate(Resource.Layout.Background, container, false);
+            // Keeps the parent container rather than this fragment's own view, so the recycling in
+            // OnDestroy covers the whole container.
+            _container = container;
+            telverio.UITools.ChangeFont(Activity, view, telverio.MainActivity.HelveticaFont);
+
+            return view;
+        }
+
+
+        public override void OnDetach()
+        {
+            base.OnDetach();
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // Runs after base.OnDestroy; the container may still hold views belonging to other
+            // fragments.
+            telverio.UITools.RecyclesBitmaps(_container);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Java.Interop;
+
+
+namespace Java.Interop {
+
+	internal class __TypeRegistrations {
+
+		public static void RegisterPackages ()
+		{
+			// Empty arrays register no packages.
+			TypeManager.RegisterPackages (new string[0], new Converter<string, Type>[0]);
+		}
+
+		static Type Lookup (string[] mappings, string javaType)
+		{
+			string h = TypeManager.LookupTypeMapping (mappings, javaType);
+			// An unmapped Java type yields null without calling Type.GetType.
+			if (h == null) return null;
+			return Type.GetType (h);
+		}
+	}
+}
