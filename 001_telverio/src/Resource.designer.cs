@@ -580,6 +580,8 @@ namespace telverio
             public const int powered_by_google_dark = 2130837622;
             public const int powered_by_google_light = 2130837623;
             public const int splash = 2130837624;
+            public const int edit_text_rouge_edition = 2130837625;
+            public const int person = 2130837626;
 
             static Drawable()
             {
@@ -969,6 +971,8 @@ namespace telverio
             public const int wrap_content = 2131492888;
             public const int zoomInButton = 2131493202;
             public const int zoomOutButton = 2131493203;
+            public const int labelDescriptionNote = 2131493240;
+            public const int eltLabelItemNotePlanet = 2131493241;
 
             static Id()
             {
@@ -1088,6 +1092,8 @@ namespace telverio
             public const int support_simple_spinner_dropdown_item = 2130903127;
             public const int TabCustom = 2130903128;
             public const int UpdateAvailable = 2130903129;
+            public const int item_note_rating = 2130903130;
+            public const int item_poi_luncher_header = 2130903131;
 
             static Layout()
             {
@@ -1363,6 +1369,8 @@ namespace telverio
             public const int store_picture_message = 2131165185;
             public const int store_picture_title = 2131165184;
             public const int wallet_buy_button_place_holder = 2131165218;
+            public const int ic_wallpaper = 2131165432;
+            public const int ic_default_background = 2131165433;
 
             static String()
             {
@@ -1975,6 +1983,10 @@ namespace telverio
             public const int widgetImageButtonParam_imgurl_off = 2;
             public const int widgetImageButtonParam_imgurl_on = 1;
             public const int widgetImageButtonParam_two_state = 4;
+            public const int widgetIconParam_url = 1;
+            public const int widgetImageButtonParam_url_off = 5;
+            public const int widgetImageButtonParam_url_on = 6;
+            public const int widgetImageButtonParam_twostate = 7;
 
             static Styleable()
             {

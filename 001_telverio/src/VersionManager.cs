@@ -918,6 +918,7 @@ namespace telverio
 					lieudepart = b.lieudepart,
 					balisage = b.balisage,
 					environnements = b.environnements,
+					pois = b.pois,
 
 					note_moy = b.note_moy
 				});

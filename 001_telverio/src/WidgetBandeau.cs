@@ -4,8 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.App;
-using Android.Support.V4.View;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

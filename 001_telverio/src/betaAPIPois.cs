@@ -5,7 +5,6 @@ using System.Linq;
 using System.Globalization;
 using SQLite;
 using Newtonsoft.Json;
-using TelveRio_Shared;
 
 namespace telverio
 {

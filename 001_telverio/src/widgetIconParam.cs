@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Json;
 using System.IO;
 
 using Android.App;
@@ -10,18 +9,12 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Net;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Webkit;
-using Android.Gms.Common;
 
-using Android.Support.V4.App;
-using Android.Support.V4.View;
-using Android.Support.V4.Content;
-using Android.Support.V4.Graphics.Drawable;
 
 using Java.Lang;
 using Java.Util;

@@ -21,4 +21,28 @@ namespace Android.Runtime
 		public bool DoNotGenerateAcw { get; set; }
 		public int ApiSince { get; set; }
 	}
+
+	// One argument of a JNI call: a Java primitive, or a JNI reference (IntPtr) to a Java object.
+	public struct JValue
+	{
+		internal readonly object Value;
+
+		public JValue (IntPtr l) { Value = l; }
+		public JValue (bool z) { Value = z; }
+		public JValue (int i) { Value = i; }
+		public JValue (long j) { Value = j; }
+		public JValue (double d) { Value = d; }
+	}
+
+	public static class JNINativeWrapper
+	{
+		// Mono.Android wraps the delegate so that a managed exception reaches Java as a Java exception.
+		// Here Java is the stand-in in JNIEnv, which calls the delegate directly, so it is returned as it is.
+		public static Delegate CreateDelegate (Delegate dlg)
+		{
+			if (dlg == null)
+				throw new ArgumentNullException ("dlg");
+			return dlg;
+		}
+	}
 }

@@ -8,7 +8,7 @@ namespace Com.Galrelio.Android.Library.Util {
 		/// Z in the signature maps the Java boolean result to bool.
 		/// </summary>
 		[Register ("isConnected", "(Landroid/content/Context;)Z", "GetIsConnected_Landroid_content_Context_Handler:Com.Galrelio.Android.Library.Util.ISASConnectivityUtilInvoker, GalreLio")]
-		bool IsConnected (Android.Content.Context p0);
+		bool IsConnected (global::Android.Content.Context p0);
 
 	}
 }
