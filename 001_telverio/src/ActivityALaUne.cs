@@ -11,7 +11,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using Telverio.Entities;
 using Java.Lang;
 
 namespace telverio
@@ -21,7 +20,7 @@ namespace telverio
 	/// configuration changes recreate the activity, which resets the fields below.
 	/// </summary>
 	[Activity(ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Keyboard | Android.Content.PM.ConfigChanges.KeyboardHidden)]
-	class ActivityALaUne : AutoRefreshActivity, AdapterView.IOnItemSelectedListener,
+	class ActivityALaUne : AutoRefreshActivity, OnItemSelectedListener,
 	IInfosListener, FragmentIllustration.OnIllustrationSelectedListener, FagmentComment.OnCommentSelectedListener, FragmentCommentList.OnCommentListSelectedListener,
 	Com.Galrelio.Android.Library.UI.SASAdView.IAdResponseHandler
 	{
@@ -630,7 +629,7 @@ namespace telverio
 			});
 		}
 
-		public void OpenCommentFragment(Telverio.Entities.BDDObject obj)
+		public void OpenCommentFragment(BDDObject obj)
 		{
 			System.Console.WriteLine("OpenCommentFragment A Laune !"+_currenMode);
 			if (obj == null)
@@ -643,7 +642,7 @@ namespace telverio
 				AttachCommentFragment(obj);
 			}
 		}
-		public void OpenCommentListFragment(Telverio.Entities.BDDObject obj)
+		public void OpenCommentListFragment(BDDObject obj)
 		{
 			if (obj == null)
 				return;

@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Norritra.Unif32;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Android.Widget;

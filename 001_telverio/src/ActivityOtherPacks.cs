@@ -4,7 +4,6 @@ using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Norritra.Unif32;
 using System.Collections.Generic;
 using Android.Gms.Analytics;
 

@@ -6,18 +6,13 @@ using Android.OS;
 using Android.Content;
 using Android.Util;
 
-using Android.Gms.Common;
-using Android.Gms.Common.Apis;
 
 using System.Collections.Generic;
 using Android.Gms.Maps;
 using Android.Locations;
-using Android.Gms.Location;
 using Android.Runtime;
 using Android.Widget;
 using Android.Views;
-using Android.Views.Animations;
-using Android.Net.Wifi;
 
 using Android.Gms.Analytics;
 

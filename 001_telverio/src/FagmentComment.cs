@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using Android.Views;
-using TelveRio_Shared;
 using Android.Graphics.Drawables;
 using System.Threading.Tasks;
 using Android.App;

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
-using TelveRio_Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using Android.Views;
-using TelveRio_Shared;
 using Android.Graphics.Drawables;
 using Android.App;
 using Android.Content;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using System;
 using UrlImageViewHelper;
-using Environment = Android.OS.Environment;
 using Uri = Android.Net.Uri;
 
 namespace telverio

@@ -12,7 +12,6 @@ using Android.Gms.Analytics;
 using Android.Graphics;
 using Android.Locations;
 using Android.Util;
-using Android.Gms.Common;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Java.Interop;
@@ -21,7 +20,6 @@ using Android.Views.InputMethods;
 using System.Diagnostics;
 using Android.Content.PM;
 using Newtonsoft.Json;
-using SmartAdServer;
 using System.Xml.Linq;
 
 using System.IO;

@@ -10,7 +10,6 @@ using Android.Gms.Analytics;
 using Android.Graphics;
 using Android.Locations;
 using Android.Util;
-using Android.Gms.Common;
 
 namespace telverio
 {

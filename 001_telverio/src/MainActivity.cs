@@ -1,8 +1,6 @@
 using Android.App;
 using Android.Widget;
 using Android.OS;
-using Android.Support.Design.Widget;
-using Android.Support.V4.View;
 using System;
 using System.Text;
 using System.IO;

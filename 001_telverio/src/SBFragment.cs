@@ -55,6 +55,7 @@ namespace telverio
         {
             base.OnAttach(activity);
             _activity = activity;
+            UIManager.Instance.RegisterBaseUpdateListener(this);
         }
         public override void OnDetach()
         {

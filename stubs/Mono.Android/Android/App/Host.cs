@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace Android.App
 {
-	public static class Host
+	public static partial class Host
 	{
 		/// <summary>The package name of the running app.</summary>
 		public static string PackageName = "solsalin.sebalader";

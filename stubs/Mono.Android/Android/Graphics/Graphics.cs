@@ -169,6 +169,8 @@ namespace Android.Graphics
 		}
 	}
 
+	public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3 }
+
 	public class Typeface : Java.Lang.Object
 	{
 		public string Name { get; private set; }

@@ -68,4 +68,8 @@ namespace Android.OS
 	public class Bundle : Java.Lang.Object
 	{
 	}
+
+	public interface IBinder
+	{
+	}
 }

@@ -50,7 +50,9 @@ namespace Android.Views
 				throw new InvalidOperationException("Binary XML: error inflating class " + element.Name.LocalName);
 			View view = (View)Activator.CreateInstance(type, context, set);
 			string value;
-			if (attrs.TryGetValue("id", out value) && value.Contains("/"))
+			if (attrs.TryGetValue("id", out value) && value.StartsWith("@android:id/"))
+				view.Id = AndroidId(value.Substring(12));
+			else if (attrs.TryGetValue("id", out value) && value.Contains("/"))
 				view.Id = Android.App.Host.ResourceId("id", value.Substring(value.IndexOf('/') + 1));
 			if (attrs.TryGetValue("visibility", out value))
 				view.Visibility = value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
@@ -63,6 +65,13 @@ namespace Android.Views
 					group.AddView(Build(child));
 			}
 			return view;
+		}
+
+		/// <summary>Android's own id (android.R.id) of that name, 0 when there is none.</summary>
+		private static int AndroidId(string name)
+		{
+			var field = typeof(Android.Resource.Id).GetFields().FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+			return field == null ? 0 : (int)field.GetValue(null);
 		}
 
 		private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();

@@ -49,6 +49,44 @@ namespace Android.Views
 
 		public event EventHandler Click;
 
+		public bool Selected { get; set; }
+
+		public bool Enabled { get; set; } = true;
+
+		public bool Focusable { get; set; }
+
+		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+
+		public void SetPadding(int left, int top, int right, int bottom) {}
+
+		public bool RequestFocus()
+		{
+			return true;
+		}
+
+		public void RefreshDrawableState() {}
+
+		public void Invalidate() {}
+
+		public void PostInvalidate() {}
+
+		/// <summary>Posts the action to the UI thread.</summary>
+		public bool Post(Action action)
+		{
+			new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
+			return true;
+		}
+
+		public void SetOnClickListener(IOnClickListener listener)
+		{
+			Click += (sender, e) => listener.OnClick(this);
+		}
+
+		public interface IOnClickListener
+		{
+			void OnClick(View v);
+		}
+
 		public void SetBackgroundResource(int resid)
 		{
 			BackgroundResource = resid;
@@ -80,6 +118,18 @@ namespace Android.Views
 		public T FindViewById<T>(int id) where T : View
 		{
 			return FindViewTraversal(id) as T;
+		}
+
+		/// <summary>Stand-in hook: extra lines the device prints for this view (a map's markers ...), or null.</summary>
+		public virtual string DescribeForScreen()
+		{
+			return null;
+		}
+
+		/// <summary>Stand-in hook: the device's "tap ID N" (a row, a tab, a marker); false when the view has no item N.</summary>
+		public virtual bool PerformItemTap(int index)
+		{
+			return false;
 		}
 
 		internal virtual View FindViewTraversal(int id)

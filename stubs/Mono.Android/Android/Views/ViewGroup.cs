@@ -5,7 +5,7 @@ using Android.Util;
 
 namespace Android.Views
 {
-	public class ViewGroup : View
+	public partial class ViewGroup : View
 	{
 		private readonly List<View> children = new List<View>();
 
@@ -56,6 +56,33 @@ namespace Android.Views
 					return found;
 			}
 			return null;
+		}
+	}
+
+	public partial class ViewGroup
+	{
+		public class LayoutParams : Java.Lang.Object
+		{
+			public const int MatchParent = -1;
+			public const int FillParent = -1;
+			public const int WrapContent = -2;
+
+			public LayoutParams(int width, int height)
+			{
+				Width = width;
+				Height = height;
+			}
+
+			public int Width { get; set; }
+
+			public int Height { get; set; }
+		}
+
+		public class MarginLayoutParams : LayoutParams
+		{
+			public MarginLayoutParams(int width, int height) : base(width, height) {}
+
+			public void SetMargins(int left, int top, int right, int bottom) {}
 		}
 	}
 

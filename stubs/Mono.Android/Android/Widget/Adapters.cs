@@ -40,6 +40,16 @@ namespace Android.Widget
 		}
 	}
 
+	public abstract class BaseAdapter<T> : BaseAdapter
+	{
+		public abstract T this[int position] { get; }
+
+		public override Java.Lang.Object GetItem(int position)
+		{
+			return Java.Lang.Object.FromValue(this[position]);
+		}
+	}
+
 	/// <summary>Rows of text: each row is the layout given, a TextView showing the item.</summary>
 	public class ArrayAdapter<T> : BaseAdapter
 	{
@@ -83,12 +93,80 @@ namespace Android.Widget
 		}
 	}
 
-	public class ListView : ViewGroup
+	/// <summary>A view whose rows come from its adapter; a tap on row N fires its item click.</summary>
+	public class AdapterView : ViewGroup
+	{
+		public AdapterView(Context context) : base(context) {}
+
+		public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) {}
+
+		public BaseAdapter Adapter { get; set; }
+
+		public int SelectedItemPosition { get; private set; }
+
+		public event EventHandler<ItemClickEventArgs> ItemClick;
+
+		public interface IOnItemSelectedListener
+		{
+			void OnItemSelected(AdapterView parent, View view, int position, long id);
+			void OnNothingSelected(AdapterView parent);
+		}
+
+		public class ItemClickEventArgs : EventArgs
+		{
+			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; }
+			public View View { get; }
+			public int Position { get; }
+			public long Id { get; }
+		}
+
+		public virtual void SetSelection(int position)
+		{
+			SelectedItemPosition = position;
+		}
+
+		public override bool PerformItemTap(int index)
+		{
+			if (Adapter == null || index < 0 || index >= Adapter.Count || !Adapter.IsEnabled(index))
+				return false;
+			View row = Adapter.GetView(index, null, this);
+			SelectedItemPosition = index;
+			if (ItemClick != null)
+				ItemClick(this, new ItemClickEventArgs(this, row, index, Adapter.GetItemId(index)));
+			return true;
+		}
+	}
+
+	public class ListView : AdapterView
 	{
 		public ListView(Context context) : base(context) {}
 
 		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) {}
 
-		public BaseAdapter Adapter { get; set; }
+		public Android.Graphics.Color CacheColorHint { get; set; }
+	}
+
+	public class GridView : AdapterView
+	{
+		public GridView(Context context) : base(context) {}
+
+		public GridView(Context context, IAttributeSet attrs) : base(context, attrs) {}
+	}
+
+	public class Gallery : AdapterView
+	{
+		public Gallery(Context context) : base(context) {}
+
+		public Gallery(Context context, IAttributeSet attrs) : base(context, attrs) {}
+
+		public void SetSpacing(int spacing) {}
 	}
 }

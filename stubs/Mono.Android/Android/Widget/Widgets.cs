@@ -25,6 +25,23 @@ namespace Android.Widget
 		public virtual string Text { get; set; }
 
 		public Typeface Typeface { get; set; }
+
+		public Android.Text.ISpanned TextFormatted {
+			get { return null; }
+			set { Text = value == null ? null : value.ToString(); }
+		}
+
+		public Color TextColor { get; private set; }
+
+		public void SetTextColor(Color color)
+		{
+			TextColor = color;
+		}
+
+		public void SetTypeface(Typeface tf, TypefaceStyle style)
+		{
+			Typeface = tf;
+		}
 	}
 
 	public class ImageView : View
@@ -46,6 +63,21 @@ namespace Android.Widget
 		{
 			Drawable = bm == null ? null : new BitmapDrawable(bm);
 		}
+
+		/// <summary>A drawable resource: the app ships no picture files, so it is a blank bitmap.</summary>
+		public void SetImageResource(int resId)
+		{
+			SetImageBitmap(BitmapFactory.DecodeResource(Resources, resId));
+		}
+
+		public ScaleType ImageScaleType { get; private set; }
+
+		public void SetScaleType(ScaleType scaleType)
+		{
+			ImageScaleType = scaleType;
+		}
+
+		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXy, Matrix }
 	}
 
 	public class ImageButton : ImageView

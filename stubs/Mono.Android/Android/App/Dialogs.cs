@@ -1,0 +1,283 @@
+// Stand-in for Android's dialogs: a shown dialog is recorded as open (Host.OpenWindows) with its
+// title, message, view and buttons, so the screen shows it and its buttons can be pressed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Views;
+
+namespace Android.App
+{
+	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+
+	public class Dialog : Java.Lang.Object, IDialogInterface
+	{
+		public Dialog(Context context)
+		{
+			Context = context;
+		}
+
+		public Context Context { get; }
+
+		public View ContentView { get; private set; }
+
+		public bool IsShowing { get; private set; }
+
+		public string Title { get; private set; }
+
+		public bool Cancelable { get; set; } = true;
+
+		public event EventHandler DismissEvent;
+
+		public void SetTitle(string title)
+		{
+			Title = title;
+		}
+
+		public void SetContentView(View view)
+		{
+			ContentView = view;
+		}
+
+		public void SetCancelable(bool flag)
+		{
+			Cancelable = flag;
+		}
+
+		public View FindViewById(int id)
+		{
+			return ContentView != null ? ContentView.FindViewById(id) : null;
+		}
+
+		public virtual void Show()
+		{
+			if (IsShowing)
+				return;
+			IsShowing = true;
+			Host.OpenWindows.Add(this);
+		}
+
+		public virtual void Dismiss()
+		{
+			if (!IsShowing)
+				return;
+			IsShowing = false;
+			Host.OpenWindows.Remove(this);
+			if (DismissEvent != null)
+				DismissEvent(this, EventArgs.Empty);
+		}
+
+		public void Cancel()
+		{
+			if (Cancelable)
+				Dismiss();
+		}
+
+		/// <summary>Stand-in: the dialog's message and buttons as the screen shows them.</summary>
+		public virtual string Message {
+			get { return null; }
+		}
+
+		/// <summary>Stand-in: the dialog's buttons, by their label.</summary>
+		public virtual IList<string> ButtonLabels {
+			get { return new string[0]; }
+		}
+
+		/// <summary>Stand-in: presses a button (positive, negative, neutral or its label); false when there is none.</summary>
+		public virtual bool PressButton(string button)
+		{
+			return false;
+		}
+	}
+
+	public class AlertDialog : Dialog
+	{
+		internal string message;
+		internal readonly Dictionary<DialogButtonType, Tuple<string, EventHandler<DialogClickEventArgs>>> buttons = new Dictionary<DialogButtonType, Tuple<string, EventHandler<DialogClickEventArgs>>>();
+
+		protected AlertDialog(Context context) : base(context) {}
+
+		public void SetMessage(string text)
+		{
+			message = text;
+		}
+
+		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
+		{
+			buttons[(DialogButtonType)whichButton] = Tuple.Create(text, handler);
+		}
+
+		public void SetButton(string text, EventHandler<DialogClickEventArgs> handler)
+		{
+			buttons[DialogButtonType.Positive] = Tuple.Create(text, handler);
+		}
+
+		public override string Message {
+			get { return message; }
+		}
+
+		public override IList<string> ButtonLabels {
+			get { return buttons.OrderBy(b => -(int)b.Key).Select(b => b.Value.Item1).ToList(); }
+		}
+
+		public override bool PressButton(string button)
+		{
+			foreach (var b in buttons)
+			{
+				if (string.Equals(b.Key.ToString(), button, StringComparison.OrdinalIgnoreCase) || b.Value.Item1 == button)
+				{
+					Dismiss();
+					if (b.Value.Item2 != null)
+						b.Value.Item2(this, new DialogClickEventArgs((int)b.Key));
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public class Builder : Java.Lang.Object
+		{
+			private readonly AlertDialog dialog;
+
+			public Builder(Context context)
+			{
+				dialog = new AlertDialog(context);
+			}
+
+			public Builder SetTitle(string title)
+			{
+				dialog.SetTitle(title);
+				return this;
+			}
+
+			public Builder SetTitle(int resId)
+			{
+				return SetTitle(dialog.Context.GetString(resId));
+			}
+
+			public Builder SetMessage(string message)
+			{
+				dialog.message = message;
+				return this;
+			}
+
+			public Builder SetMessage(int resId)
+			{
+				return SetMessage(dialog.Context.GetString(resId));
+			}
+
+			public Builder SetIcon(int iconId)
+			{
+				return this;
+			}
+
+			public Builder SetIconAttribute(int attrId)
+			{
+				return this;
+			}
+
+			public Builder SetView(View view)
+			{
+				dialog.SetContentView(view);
+				return this;
+			}
+
+			public Builder SetCancelable(bool cancelable)
+			{
+				dialog.Cancelable = cancelable;
+				return this;
+			}
+
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
+			{
+				dialog.buttons[DialogButtonType.Positive] = Tuple.Create(text, handler);
+				return this;
+			}
+
+			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler)
+			{
+				return SetPositiveButton(dialog.Context.GetString(textId), handler);
+			}
+
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
+			{
+				dialog.buttons[DialogButtonType.Negative] = Tuple.Create(text, handler);
+				return this;
+			}
+
+			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler)
+			{
+				return SetNegativeButton(dialog.Context.GetString(textId), handler);
+			}
+
+			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
+			{
+				dialog.buttons[DialogButtonType.Neutral] = Tuple.Create(text, handler);
+				return this;
+			}
+
+			public AlertDialog Create()
+			{
+				return dialog;
+			}
+
+			public AlertDialog Show()
+			{
+				dialog.Show();
+				return dialog;
+			}
+		}
+	}
+
+	public class ProgressDialog : AlertDialog
+	{
+		public ProgressDialog(Context context) : base(context) {}
+
+		public bool Indeterminate { get; set; }
+
+		public static ProgressDialog Show(Context context, string title, string message)
+		{
+			var dialog = new ProgressDialog(context);
+			dialog.SetTitle(title);
+			dialog.SetMessage(message);
+			dialog.Show();
+			return dialog;
+		}
+
+		public void SetProgressStyle(ProgressDialogStyle style) {}
+	}
+
+	public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
+}
+
+namespace Android.Content
+{
+	public interface IDialogInterface
+	{
+		void Dismiss();
+		void Cancel();
+	}
+
+	public class DialogClickEventArgs : EventArgs
+	{
+		public DialogClickEventArgs(int which)
+		{
+			Which = which;
+		}
+
+		public int Which { get; }
+	}
+
+	public class DialogMultiChoiceClickEventArgs : EventArgs
+	{
+		public DialogMultiChoiceClickEventArgs(int which, bool isChecked)
+		{
+			Which = which;
+			IsChecked = isChecked;
+		}
+
+		public int Which { get; }
+
+		public bool IsChecked { get; }
+	}
+}
