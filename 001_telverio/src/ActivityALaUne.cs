@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content.PM;
 using Android.Gms.Analytics;
-using Android.Gms.Analytics.HitBuilders;
+using static Android.Gms.Analytics.HitBuilders;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;

@@ -1,6 +1,7 @@
 using System.Net;
 using Android.Content;
 using Android.Widget;
+using Com.Galrelio.Android.Library;
 using Com.Galrelio.Android.Library.UI;
 
 namespace telverio

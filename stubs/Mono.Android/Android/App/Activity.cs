@@ -38,7 +38,7 @@ namespace Android.App
 		public bool HasWindowFocus {
 			get {
 				Activity top = Host.TopActivity;
-				return Host.OpenWindows.Count == 0 && (top == this || (Parent != null && top == Parent));
+				return Host.VisibleWindows.Count == 0 && (top == this || (Parent != null && top == Parent));
 			}
 		}
 

@@ -274,7 +274,7 @@ namespace Android.App
 		}
 	}
 
-	public enum FragmentTransit { None = 0, FragmentOpen = 4097, FragmentClose = 8194, FragmentFade = 4099 }
+	public enum FragmentTransit { None = 0, FragmentTransitionMask = 4095, FragmentOpen = 4097, FragmentClose = 8194, FragmentFade = 4099 }
 
 	public class FragmentTransaction : Java.Lang.Object
 	{

@@ -30,6 +30,17 @@ namespace Android.App
 			get { return Activities.LastOrDefault(); }
 		}
 
+		/// <summary>The open dialogs and popups of the top activity (and of its tabs), the top last.</summary>
+		public static List<object> VisibleWindows {
+			get {
+				Activity top = TopActivity;
+				return OpenWindows.Where(w => {
+					Activity owner = (w is Dialog ? ((Dialog)w).Context : ((Android.Widget.PopupWindow)w).ContentView.Context) as Activity;
+					return owner != null && top != null && (owner == top || owner.Parent == top);
+				}).ToList();
+			}
+		}
+
 		/// <summary>Starts the launcher activity: the app's start.</summary>
 		public static Activity Launch(Type activityType)
 		{
@@ -109,7 +120,7 @@ namespace Android.App
 		/// <summary>The back key: the open dialog takes it first, then the top activity.</summary>
 		public static void Back()
 		{
-			object window = OpenWindows.LastOrDefault();
+			object window = VisibleWindows.LastOrDefault();
 			if (window != null)
 			{
 				if (window is Dialog)

@@ -134,6 +134,8 @@ namespace Android.Graphics
 	public class Paint : Java.Lang.Object
 	{
 		public float TextSize { get; set; }
+
+		public float StrokeWidth { get; set; }
 	}
 
 	public class Canvas : Java.Lang.Object
@@ -153,6 +155,21 @@ namespace Android.Graphics
 			G = (byte)g;
 			B = (byte)b;
 			A = (byte)a;
+		}
+
+		public static readonly Color Red = new Color(255, 0, 0, 255);
+		public static readonly Color White = new Color(255, 255, 255, 255);
+		public static readonly Color Black = new Color(0, 0, 0, 255);
+		public static readonly Color Transparent = new Color(0, 0, 0, 0);
+
+		public int ToArgb()
+		{
+			return (A << 24) | (R << 16) | (G << 8) | B;
+		}
+
+		public static implicit operator int(Color color)
+		{
+			return color.ToArgb();
 		}
 
 		public static Color ParseColor(string colorString)

@@ -10,9 +10,15 @@ namespace Android.OS
 		private static readonly Looper main = new Looper();
 		private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 		private Thread thread;
+		private int unfinished;
 
 		public static Looper MainLooper {
 			get { return main; }
+		}
+
+		/// <summary>Stand-in: how much posted work has not finished running.</summary>
+		public int PendingCount {
+			get { return Volatile.Read(ref unfinished); }
 		}
 
 		/// <summary>Whether the calling thread is the one running this looper.</summary>
@@ -22,13 +28,31 @@ namespace Android.OS
 
 		internal void Post(Action action)
 		{
-			queue.Add(action);
+			try
+			{
+				Interlocked.Increment(ref unfinished);
+				queue.Add(() => {
+					try
+					{
+						action();
+					}
+					finally
+					{
+						Interlocked.Decrement(ref unfinished);
+					}
+				});
+			}
+			catch (InvalidOperationException)
+			{
+				// The looper has quit: the work is dropped, as Android drops it.
+			}
 		}
 
 		/// <summary>Runs the posted work on the calling thread, which becomes the UI thread, until Quit.</summary>
 		public static void Loop()
 		{
 			main.thread = Thread.CurrentThread;
+			SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext());
 			foreach (Action action in main.queue.GetConsumingEnumerable())
 			{
 				action();
@@ -49,6 +73,34 @@ namespace Android.OS
 		public void Quit()
 		{
 			queue.CompleteAdding();
+		}
+	}
+
+	/// <summary>Async continuations of the UI thread come back to it through its looper.</summary>
+	internal class LooperSynchronizationContext : SynchronizationContext
+	{
+		public override void Post(SendOrPostCallback d, object state)
+		{
+			Looper.MainLooper.Post(() => d(state));
+		}
+
+		public override void Send(SendOrPostCallback d, object state)
+		{
+			if (Looper.MainLooper.IsCurrentThread)
+			{
+				d(state);
+				return;
+			}
+			using (var done = new ManualResetEventSlim())
+			{
+				Looper.MainLooper.Post(() => { try { d(state); } finally { done.Set(); } });
+				done.Wait();
+			}
+		}
+
+		public override SynchronizationContext CreateCopy()
+		{
+			return this;
 		}
 	}
 

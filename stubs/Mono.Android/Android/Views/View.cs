@@ -51,6 +51,8 @@ namespace Android.Views
 
 		public bool Selected { get; set; }
 
+		public ViewOverlay Overlay { get; } = new ViewOverlay();
+
 		public bool Enabled { get; set; } = true;
 
 		public bool Focusable { get; set; }

@@ -38,6 +38,12 @@ namespace Android.Views
 				child.Parent = null;
 		}
 
+		public virtual void RemoveViews(int start, int count)
+		{
+			for (int i = 0; i < count; i++)
+				RemoveView(children[start]);
+		}
+
 		public virtual void RemoveAllViews()
 		{
 			foreach (View child in children)

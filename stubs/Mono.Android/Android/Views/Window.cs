@@ -16,6 +16,12 @@ namespace Android.Views
 
 	public enum Keycode { Back = 4, Menu = 82 }
 
+	/// <summary>Drawables drawn over a view.</summary>
+	public class ViewOverlay : Java.Lang.Object
+	{
+		public void Clear() {}
+	}
+
 	public class KeyEvent : Java.Lang.Object
 	{
 	}

@@ -102,6 +102,8 @@ namespace Android.Widget
 
 		public BaseAdapter Adapter { get; set; }
 
+		public Android.Graphics.Color CacheColorHint { get; set; }
+
 		public int SelectedItemPosition { get; private set; }
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
@@ -150,8 +152,6 @@ namespace Android.Widget
 		public ListView(Context context) : base(context) {}
 
 		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) {}
-
-		public Android.Graphics.Color CacheColorHint { get; set; }
 	}
 
 	public class GridView : AdapterView

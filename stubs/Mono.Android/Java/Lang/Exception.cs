@@ -20,3 +20,11 @@ namespace Java.Lang
 		public void Dispose () { }
 	}
 }
+
+namespace Java.Lang
+{
+	public class IllegalStateException : Exception
+	{
+		public IllegalStateException(string message) : base(message) {}
+	}
+}

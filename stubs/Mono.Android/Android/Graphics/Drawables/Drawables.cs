@@ -15,8 +15,19 @@ namespace Android.Graphics.Drawables
 		}
 	}
 
+	/// <summary>A drawable that shows one of several drawables by the view's state.</summary>
+	public class StateListDrawable : Drawable
+	{
+		public void AddState(int[] stateSet, Drawable drawable) {}
+	}
+
 	public class BitmapDrawable : Drawable
 	{
+		public BitmapDrawable(string filepath)
+		{
+			Bitmap = BitmapFactory.DecodeFile(filepath);
+		}
+
 		public Bitmap Bitmap { get; }
 
 		public BitmapDrawable(Bitmap bitmap)
