@@ -18,6 +18,7 @@ namespace telverio
 	{
 		public int id { get; set; }
 		public string title { get; set; }
+		public int? sponsor_id { get; set; }
 		public List<int> balades = new List<int>();
 		public List<int> poi = new List<int>();
 	}

@@ -823,6 +823,7 @@ namespace telverio
 				newPack.packs.Add(new Pack(){
 					id = p.id,
 					title = p.title,
+					sponsor_id = p.sponsor_id,
 					balades =  p.balades,
 					poi = p.poi
 				});
