@@ -16,8 +16,7 @@ namespace telverio
 	public class FragmentFicheSponsor : SBFragment
 	{
 		/// <summary>
-		/// Set through SetSponsor; OnCreate reads it, so SetSponsor has to be called before the
-		/// fragment is created.
+		/// Set through SetSponsor, before the fragment's view is created.
 		/// </summary>
 		private Sponsor _currentSponsor;
         private ViewGroup _container;
@@ -60,13 +59,18 @@ namespace telverio
 		{
 			base.OnCreate(savedInstanceState);
 
-			// OnCreate runs before OnCreateView, so _container is still null here on first
-			// creation and the lookups in these methods depend on an earlier instance having set
-			// it.
+            UITools.ChangeFont(Activity, View, MainActivity.HelveticaFont);
+		}
+
+		/// <summary>
+		/// The fiche is filled once its view is in the container, where the lookups search.
+		/// </summary>
+		public override void OnViewCreated(View view, Bundle savedInstanceState)
+		{
+			base.OnViewCreated(view, savedInstanceState);
 			this.SetTitle(this._currentSponsor);
 			this.SetDescription(this._currentSponsor);
-
-            UITools.ChangeFont(Activity, View, MainActivity.HelveticaFont);
+			this.SetThumbnail(this._currentSponsor);
 		}
 
 		private void SetThumbnail(Sponsor s)
