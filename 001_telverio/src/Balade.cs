@@ -61,8 +61,22 @@ namespace telverio
 		public List<string> activities = new List<string>();
 		[XmlIgnoreAttribute]
 		public List<string> illustrations = new List<string>();
+		private List<int> _pois;
+		/// <summary>
+		/// The ids of the walk's POIs; a walk read from the database takes them from Balade_Has_POI.
+		/// </summary>
 		[XmlIgnoreAttribute]
-		public List<int> pois = new List<int>();
+		[Ignore]
+		public List<int> pois {
+			get {
+				if (_pois == null)
+				{
+					_pois = DatabaseManager.Instance.GetPoisOfBalade(this);
+				}
+				return _pois;
+			}
+			set { _pois = value; }
+		}
 		[XmlIgnoreAttribute]
 		public List<int> environnements = new List<int>();
 

@@ -1167,7 +1167,7 @@ namespace telverio
 
 		public List<POI> GetPOIsByIds(List<int> ids)
 		{
-			return _poisFromAllApplications.FindAll(s => ids.Contains(s.id));
+			return poisFromAllApplications.FindAll(s => ids.Contains(s.id));
 		}
 
 		public List<Pack> GetPacksOfApplication(Application app)
@@ -1365,7 +1365,7 @@ namespace telverio
 
 		public void RemoveBaladeFromFavourites(Balade b)
 		{
-			if (_myFavouriteBalades.Contains(b))
+			if (myFavouriteBalades.Contains(b))
 			{
 				_myFavouriteBalades.Remove(b);
 			}
@@ -1393,7 +1393,7 @@ namespace telverio
 
 		public void RemovePOIFromFavourites(POI p)
 		{
-			if (_myFavouritePOIs.Contains(p))
+			if (myFavouritePOIs.Contains(p))
 			{
 				_myFavouritePOIs.Remove(p);
 			}

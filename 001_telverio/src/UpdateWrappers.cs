@@ -67,6 +67,7 @@ namespace telverio
 		public string caracteristiques_parcours_dureemax { get; set; }
 		public string caracteristiques_parcours_denivelle { get; set; }
 		public string caracteristiques_parcours_niveau { get; set; }
+		public string caracteristiques_parcours_niveau_unique { get; set; }
 		public string lieudepart { get; set; }
 		public string balisage { get; set; }
 		public float note_moy { get; set; }

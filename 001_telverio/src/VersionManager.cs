@@ -915,6 +915,7 @@ namespace telverio
 					caracteristiques_parcours_dureemax = b.caracteristiques_parcours_dureemax,
 					caracteristiques_parcours_denivelle = b.caracteristiques_parcours_denivelle,
 					caracteristiques_parcours_niveau = b.caracteristiques_parcours_niveau,
+					caracteristiques_parcours_niveau_unique = b.caracteristiques_parcours_niveau_unique,
 
 					lieudepart = b.lieudepart,
 					balisage = b.balisage,

@@ -193,9 +193,14 @@ namespace Device
 				if (!view.PerformItemTap(int.Parse(args[1])))
 					Console.WriteLine("no item " + args[1] + " in " + args[0]);
 			}
-			else if (!view.PerformClick())
+			else
 			{
-				Console.WriteLine(args[0] + " does nothing on a tap");
+				// As on Android, a view that takes no click leaves it to its parents.
+				View target = view;
+				while (target != null && !target.PerformClick())
+					target = target.Parent;
+				if (target == null)
+					Console.WriteLine(args[0] + " does nothing on a tap");
 			}
 		}
 

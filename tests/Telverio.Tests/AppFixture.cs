@@ -68,6 +68,41 @@ namespace Telverio.Tests
 			return infos.Last;
 		}
 
+		string installed;
+
+		/// <summary>
+		/// A device data folder where the app has already started once, its database installed
+		/// and updated today: a device started on it shows the main screen after the splash.
+		/// </summary>
+		public string InstalledData()
+		{
+			if (installed == null)
+			{
+				installed = Path.Combine(Path.GetTempPath(), "telverio-installed-" + Guid.NewGuid().ToString("N"));
+				using (var device = new DeviceSession(Server.ProxyUrl, installed))
+				{
+					device.Send("wait 8");
+					Assert.Equal(0, device.Quit());
+				}
+			}
+			string copy = Path.Combine(Path.GetTempPath(), "telverio-device-" + Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(installed, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(copy, Path.GetRelativePath(installed, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			return copy;
+		}
+
+		/// <summary>The device on a copy of the installed data folder, on its main screen.</summary>
+		public DeviceSession StartOnMainScreen(string package = null)
+		{
+			var device = new DeviceSession(Server.ProxyUrl, InstalledData(), package);
+			device.Send("wait 6");
+			return device;
+		}
+
 		public void Dispose()
 		{
 			Server.Dispose();

@@ -52,6 +52,31 @@ namespace Telverio.Tests
 			return output.ToString();
 		}
 
+		/// <summary>The row of the list, grid or gallery (by its id) that shows the text.</summary>
+		public static int Row(string screen, string list, string text)
+		{
+			int row = -1;
+			bool inList = false;
+			foreach (string line in screen.Split('\n'))
+			{
+				string trimmed = line.Trim();
+				if (trimmed.StartsWith(list + " "))
+					inList = true;
+				else if (inList && trimmed.StartsWith("[") && trimmed.EndsWith("]"))
+					row = int.Parse(trimmed.Trim('[', ']'));
+				else if (inList && row >= 0 && trimmed.Contains("\"" + text + "\""))
+					return row;
+			}
+			throw new Xunit.Sdk.XunitException("no row \"" + text + "\" in " + list + ":\n" + screen);
+		}
+
+		/// <summary>Taps the row of the list that shows the text, and lets the page it opens come.</summary>
+		public string TapRow(string list, string text)
+		{
+			Send("tap " + list + " " + Row(Send("screen"), list, text));
+			return Send("wait 1");
+		}
+
 		/// <summary>Quits the app and returns the device's exit code.</summary>
 		public int Quit()
 		{
@@ -59,6 +84,16 @@ namespace Telverio.Tests
 			process.StandardInput.Close();
 			Assert.True(process.WaitForExit(30000), "the device did not stop");
 			return process.ExitCode;
+		}
+
+		/// <summary>Gives a command that ends the app: what the device printed until it stopped, and its exit code.</summary>
+		public string SendUntilExit(string command, out int exitCode)
+		{
+			process.StandardInput.WriteLine(command);
+			Task<string> output = process.StandardOutput.ReadToEndAsync();
+			Assert.True(output.Wait(TimeSpan.FromSeconds(30)) && process.WaitForExit(30000), "the device did not stop");
+			exitCode = process.ExitCode;
+			return output.Result;
 		}
 
 		public void Dispose()
