@@ -141,8 +141,7 @@ namespace telverio
 		/// <summary>
 		/// This starts from the other applications' packs. With none, it returns before setting the
 		/// mode, and the container stays empty. With exactly one pack, that pack's contents are
-		/// added to the back stack. The list fragment still replaces them right after, with no
-		/// items set.
+		/// shown instead of the list.
 		/// </summary>
 		void AttachPackListFragment (Bundle savedInstanceState){
 			SetContentView (Resource.Layout.activity_other_pack);
@@ -156,6 +155,7 @@ namespace telverio
 				// This test is only reached when there is at least one pack, so packs[0] exists.
 				if (packs.Length <= 1) {
 					AttachSearchListItemFragment (packs [0]);
+					return;
 				} else {
 					searchFragment.SetPacks(packs);
 				}

@@ -368,7 +368,7 @@ namespace telverio
 				FragmentSearchItem label = new FragmentSearchItem ();
 				// Both the walk ids and the POI ids of the pack are handed over, so a pack list
 				// mixes walks and POIs.
-				label.SetItems (p.baladeID.ToArray (), p.poi.ToArray ());
+				label.SetItems (p.baladeID.ToArray (), p.poisObj.ConvertAll (poi => poi.id).ToArray ());
 
 				var ft = FragmentManager.BeginTransaction ();
 				ft.Replace (Resource.Id.contentDetail, label);

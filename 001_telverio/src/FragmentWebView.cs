@@ -17,7 +17,7 @@ namespace telverio
 	/// Shows the information web page and a text that is updated from outside through
 	/// InfosListener.
 	/// </summary>
-	public class FragmentWebView : SBFragment, ISearchListener, InfosListener
+	public class FragmentWebView : SBFragment, ISearchListener, InfosListener, SearchView.IOnQueryTextListener
 	{
 		ViewGroup _container;
 		public FragmentWebView()

@@ -35,7 +35,7 @@ namespace Telverio.Tests
 			Assert.Equal(new[] { 1, 2 }, db.allApplications.Select(a => a.id).OrderBy(i => i));
 			Assert.Equal(1, Main.MainApplication.id);
 			Assert.Equal(new[] { 10, 11 }, Main.MainApplicationPacks.Select(p => p.id));
-			Assert.Equal(new[] { 20 }, Main.OtherApplicationsPacks.Select(p => p.id));
+			Assert.Equal(new[] { 20, 21 }, Main.OtherApplicationsPacks.Select(p => p.id));
 			Assert.Equal(10, Main.MainApplication.Default_Pack.id);
 			Assert.Equal(new[] { 101, 102 }, db.GetBaladesOfPack(10).Select(b => b.id));
 			Balade walk = db.GetBaladeById(101);

@@ -22,7 +22,13 @@ namespace Android.Widget
 
 		public TextView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) {}
 
-		public virtual string Text { get; set; }
+		string text = string.Empty;
+
+		/// <summary>Never null, as on Android: an empty view gives "".</summary>
+		public virtual string Text {
+			get { return text; }
+			set { text = value ?? string.Empty; }
+		}
 
 		public Typeface Typeface { get; set; }
 

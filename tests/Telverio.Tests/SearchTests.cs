@@ -1,0 +1,106 @@
+using Xunit;
+
+namespace Telverio.Tests
+{
+	/// <summary>Recherche, Ailleurs and Mes balades: packs, their lists, search, filters, sort and map.</summary>
+	[Collection("app")]
+	public class SearchTests
+	{
+		readonly AppFixture app;
+
+		public SearchTests(AppFixture app)
+		{
+			this.app = app;
+		}
+
+		static string Rows(string screen)
+		{
+			var rows = new System.Text.StringBuilder();
+			foreach (string line in screen.Split('\n'))
+			{
+				if (line.Contains("item_betweencarou_text") || line.Contains("item_betweencarou_footer") || line.Contains("- TextView"))
+					rows.Append(line.Substring(line.IndexOf('"')) + " ");
+			}
+			return rows.ToString().Trim();
+		}
+
+		[Fact]
+		public void APackOpensItsWalksAndPoisWhichTheTextSearchFilters()
+		{
+			using (var device = app.StartOnMainScreen())
+			{
+				device.Send("tap tabs 1");
+				device.TapRow("listsponsors", "Amiens au fil de l'eau");
+				Assert.Equal("\"Balades\" \"Hortillonnages\" \"Saint-Leu\" \"Points d'intérêt\" \"Cathédrale Notre-Dame d'Amiens\" \"Office de tourisme d'Amiens\"", Rows(device.Send("screen")));
+
+				device.TapRow("itemsListView", "Office de tourisme d'Amiens");
+				Assert.Contains("FichePOITitle TextView \"Office de tourisme d'Amiens\"", device.Send("screen"));
+				device.Send("back");
+				Assert.Contains("txtTitle TextView \"Amiens au fil de l'eau\"", device.Send("screen"));
+
+				device.TapRow("listsponsors", "Amiens au fil de l'eau");
+				device.Send("submit search_bar_edittext SAINT");
+				Assert.Equal("\"Balades\" \"Saint-Leu\" \"Points d'intérêt\"", Rows(device.Send("screen")));
+				device.Send("submit search_bar_edittext 80000");
+				Assert.Contains("\"Hortillonnages\" \"Saint-Leu\"", Rows(device.Send("screen")));
+				device.Send("submit search_bar_edittext");
+				Assert.Contains("\"Saint-Leu\" \"Points d'intérêt\" \"Cathédrale", Rows(device.Send("screen")));
+				Assert.Equal(0, device.Quit());
+			}
+		}
+
+		[Fact]
+		public void TheFiltersSortAndMapOfAPackList()
+		{
+			using (var device = app.StartOnMainScreen())
+			{
+				device.Send("tap tabs 1");
+				device.TapRow("listsponsors", "Amiens au fil de l'eau");
+				device.Send("tap image_advanced_search");
+				device.Send("tap image_filter");
+				string panel = device.Send("screen");
+				Assert.Contains("CheckBox \"Pédestre\"", panel);
+				Assert.Contains("CheckBox \"Barque\"", panel);
+				device.Send("tap adv_duration_1");
+				device.Send("tap adv_bar_visibility");
+				Assert.StartsWith("\"Balades\" \"Saint-Leu\" \"Points d'intérêt\"", Rows(device.Send("screen")));
+				device.Send("tap adv_bar_end");
+
+				device.Send("tap image_sort");
+				device.Send("tap duree_button");
+				Assert.StartsWith("\"Balades\" \"Saint-Leu\" \"Hortillonnages\"", Rows(device.Send("screen")));
+				device.Send("tap name_button");
+				Assert.StartsWith("\"Balades\" \"Hortillonnages\" \"Saint-Leu\"", Rows(device.Send("screen")));
+				device.Send("tap image_sort");
+
+				device.Send("tap image_map_button");
+				string map = device.Send("screen");
+				Assert.Contains("\"Cathédrale Notre-Dame d'Amiens\" 49.89460,2.30220", map);
+				Assert.Contains("\"Les hortillonnages\" 49.89850,2.30400", map);
+				device.Send("tap image_map_button");
+				Assert.Contains("itemsListView ListView", device.Send("screen"));
+				Assert.Equal(0, device.Quit());
+			}
+		}
+
+		[Fact]
+		public void AilleursListsThePacksOfTheOtherApplicationAndMesBaladesStartsEmpty()
+		{
+			using (var device = app.StartOnMainScreen())
+			{
+				device.Send("tap tabs 3");
+				device.Send("wait 1");
+				Assert.Equal("\"Balades\" \"Points d'intérêt\"", Rows(device.Send("screen")));
+
+				device.Send("tap tabs 2");
+				string packs = device.Send("screen");
+				Assert.Contains("txtTitle TextView \"Balades lorraines\"", packs);
+				Assert.Contains("txtTitle TextView \"Patrimoine de Nancy\"", packs);
+				Assert.DoesNotContain("Amiens au fil de l'eau", packs);
+				device.TapRow("listsponsors", "Balades lorraines");
+				Assert.Equal("\"Balades\" \"Stanislas\" \"Points d'intérêt\" \"Place Stanislas\"", Rows(device.Send("screen")));
+				Assert.Equal(0, device.Quit());
+			}
+		}
+	}
+}
