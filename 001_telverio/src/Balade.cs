@@ -191,7 +191,8 @@ namespace telverio
 
 		private List<Coord> _coordGpx = null;
 		/// <summary>
-		/// The track points of the walk's GPX file in the GPX folder; null while the file is missing.
+		/// The track points of the walk's GPX file in the GPX folder; null while the file is missing
+		/// (its download is queued then).
 		/// </summary>
 		[XmlIgnoreAttribute]
 		public List<Coord> coordGpx {
@@ -213,6 +214,8 @@ namespace telverio
 						}
 						_coordGpx = coords;
 					}
+					else
+						DownloadManager.AddGPXUrlToDownload(georeferencement_nom_du_fichier_gpx);
 				}
 				return _coordGpx;
 			}

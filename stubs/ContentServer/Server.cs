@@ -4,7 +4,8 @@
 // The app reaches it through its HTTP proxy (http_proxy=http://127.0.0.1:PORT): requests arrive with full
 // URLs and are dispatched on path and query, whatever the host. Only loopback clients are answered.
 // Every answer is computed from the JSON files of the data folder (applications, packs, walks, pois,
-// sponsors, comments, notes), read at each request; setNote, setComment and setCommentNote write back.
+// sponsors, comments, notes, chronos), read at each request; setNote, setComment, setCommentNote and
+// setChrono (a walk's time posted by the walk timer: id, login, password, time in seconds) write back.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -270,6 +271,19 @@ namespace ContentServer
 					c["note_moy"] = Number(note);
 					Save("comments", comments);
 					return NoteJson(Id(c));
+				}
+				case "setChrono":
+				{
+					RequirePost(method);
+					int id = IntParam(q, "id");
+					Find("walks", id);
+					int time = IntParam(q, "time");
+					var chronos = Load("chronos");
+					var chrono = new JObject {
+						["id"] = id, ["login"] = q["login"] ?? "", ["password"] = q["password"] ?? "", ["time"] = time, ["date"] = Now() };
+					chronos.Add(chrono);
+					Save("chronos", chronos);
+					return chrono.ToString(Formatting.None);
 				}
 				default:
 					throw new Failure(400, "unknown request json=" + action);

@@ -37,6 +37,9 @@ namespace Device
 			case "gps":
 				Host.LocationManager.Deliver(double.Parse(args[0], CultureInfo.InvariantCulture), double.Parse(args[1], CultureInfo.InvariantCulture));
 				break;
+			case "network":
+				Host.NetworkUp = args.Length > 0 && args[0] == "on";
+				break;
 			case "quit":
 				break;
 			default:
@@ -113,6 +116,8 @@ namespace Device
 				line.Append(" [checked]");
 			if (view.Selected)
 				line.Append(" [selected]");
+			if (!view.Enabled)
+				line.Append(" [disabled]");
 			Android.Webkit.WebView web = view as Android.Webkit.WebView;
 			if (web != null)
 				line.Append(" url " + web.Url);
@@ -188,9 +193,17 @@ namespace Device
 				Console.WriteLine("no visible view " + args[0]);
 				return;
 			}
+			if (!view.Enabled)
+			{
+				Console.WriteLine(args[0] + " is disabled");
+				return;
+			}
 			if (args.Length > 1)
 			{
-				if (!view.PerformItemTap(int.Parse(args[1])))
+				int n = int.Parse(args[1]);
+				// A plain group (a grid of boxes) takes the tap on its child N.
+				ViewGroup group = view as ViewGroup;
+				if (!view.PerformItemTap(n) && !TapItemInside(view, n) && !(group != null && !(view is AdapterView) && group.GetChildAt(n) != null && group.GetChildAt(n).PerformClick()))
 					Console.WriteLine("no item " + args[1] + " in " + args[0]);
 			}
 			else
@@ -202,6 +215,19 @@ namespace Device
 				if (target == null)
 					Console.WriteLine(args[0] + " does nothing on a tap");
 			}
+		}
+
+		/// <summary>Item N of the first visible view inside that has one (a map in its frame).</summary>
+		private static bool TapItemInside(View view, int index)
+		{
+			ViewGroup group = view as ViewGroup;
+			for (int i = 0; group != null && i < group.ChildCount; i++)
+			{
+				View child = group.GetChildAt(i);
+				if (child.Visibility == ViewStates.Visible && (child.PerformItemTap(index) || TapItemInside(child, index)))
+					return true;
+			}
+			return false;
 		}
 
 		private static void Type(bool submit, string[] args)

@@ -61,9 +61,12 @@ namespace Telverio.Tests
 				string panel = device.Send("screen");
 				Assert.Contains("CheckBox \"Pédestre\"", panel);
 				Assert.Contains("CheckBox \"Barque\"", panel);
+				Assert.Contains("CheckBox \"Culture et services\"", panel);
 				device.Send("tap adv_duration_1");
+				device.Send("tap grid_adv_bar_poi_type 0");
+				device.Send("tap grid_adv_bar_poi_type 1");
 				device.Send("tap adv_bar_visibility");
-				Assert.StartsWith("\"Balades\" \"Saint-Leu\" \"Points d'intérêt\"", Rows(device.Send("screen")));
+				Assert.Equal("\"Balades\" \"Saint-Leu\" \"Points d'intérêt\" \"Cathédrale Notre-Dame d'Amiens\"", Rows(device.Send("screen")));
 				device.Send("tap adv_bar_end");
 
 				device.Send("tap image_sort");

@@ -1,4 +1,15 @@
-// Stand-in for Android's connectivity manager: the device's network is up.
+// Stand-in for Android's connectivity manager: the device's network is up until the device's
+// console turns it off ("network off"); then there is no active network. Only the report changes:
+// HTTP still goes through.
+namespace Android.App
+{
+	public static partial class Host
+	{
+		/// <summary>The device's network as the connectivity manager reports it ("network on|off").</summary>
+		public static bool NetworkUp = true;
+	}
+}
+
 namespace Android.Net
 {
 	public class NetworkInfo : Java.Lang.Object
@@ -11,7 +22,7 @@ namespace Android.Net
 	public class ConnectivityManager : Java.Lang.Object
 	{
 		public NetworkInfo ActiveNetworkInfo {
-			get { return new NetworkInfo(); }
+			get { return Android.App.Host.NetworkUp ? new NetworkInfo() : null; }
 		}
 	}
 }

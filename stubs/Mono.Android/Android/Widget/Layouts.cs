@@ -93,10 +93,12 @@ namespace Android.Widget
 			Checked = !Checked;
 		}
 
+		/// <summary>A click toggles the button, so it always takes the click.</summary>
 		public override bool PerformClick()
 		{
 			Toggle();
-			return base.PerformClick();
+			base.PerformClick();
+			return true;
 		}
 
 		public class CheckedChangeEventArgs : EventArgs
