@@ -9,8 +9,6 @@ namespace Android
 			public const int TabHost = 16908306;
 			public const int Tabs = 16908307;
 			public const int TabContent = 16908305;
-			public const int List = 16908298;
-			public const int Empty = 16908292;
 		}
 
 		public class Attribute

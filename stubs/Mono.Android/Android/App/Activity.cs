@@ -128,11 +128,6 @@ namespace Android.App
 				Finish();
 		}
 
-		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e)
-		{
-			return false;
-		}
-
 		public void StartActivity(Type type)
 		{
 			StartActivity(new Intent(this, type));
@@ -227,6 +222,5 @@ namespace Android.App
 		public string Theme { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
-		public Android.Views.SoftInput WindowSoftInputMode { get; set; }
 	}
 }

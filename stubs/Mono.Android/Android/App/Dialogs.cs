@@ -150,24 +150,9 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetTitle(int resId)
-			{
-				return SetTitle(dialog.Context.GetString(resId));
-			}
-
 			public Builder SetMessage(string message)
 			{
 				dialog.message = message;
-				return this;
-			}
-
-			public Builder SetMessage(int resId)
-			{
-				return SetMessage(dialog.Context.GetString(resId));
-			}
-
-			public Builder SetIcon(int iconId)
-			{
 				return this;
 			}
 
@@ -194,25 +179,9 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler)
-			{
-				return SetPositiveButton(dialog.Context.GetString(textId), handler);
-			}
-
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
 			{
 				dialog.buttons[DialogButtonType.Negative] = Tuple.Create(text, handler);
-				return this;
-			}
-
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler)
-			{
-				return SetNegativeButton(dialog.Context.GetString(textId), handler);
-			}
-
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-			{
-				dialog.buttons[DialogButtonType.Neutral] = Tuple.Create(text, handler);
 				return this;
 			}
 
@@ -221,11 +190,6 @@ namespace Android.App
 				return dialog;
 			}
 
-			public AlertDialog Show()
-			{
-				dialog.Show();
-				return dialog;
-			}
 		}
 	}
 
@@ -235,19 +199,7 @@ namespace Android.App
 
 		public bool Indeterminate { get; set; }
 
-		public static ProgressDialog Show(Context context, string title, string message)
-		{
-			var dialog = new ProgressDialog(context);
-			dialog.SetTitle(title);
-			dialog.SetMessage(message);
-			dialog.Show();
-			return dialog;
-		}
-
-		public void SetProgressStyle(ProgressDialogStyle style) {}
 	}
-
-	public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
 }
 
 namespace Android.Content

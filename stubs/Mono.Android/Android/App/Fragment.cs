@@ -28,10 +28,6 @@ namespace Android.App
 			get { return Activity != null; }
 		}
 
-		public bool IsVisible {
-			get { return View != null && View.Parent != null; }
-		}
-
 		public string Tag {
 			get { return tag; }
 		}
@@ -43,8 +39,6 @@ namespace Android.App
 		public Android.Content.Res.Resources Resources {
 			get { return Activity.Resources; }
 		}
-
-		public bool RetainInstance { get; set; }
 
 		public string GetString(int resId)
 		{
@@ -182,24 +176,9 @@ namespace Android.App
 			return new FragmentTransaction(this);
 		}
 
-		public Fragment FindFragmentById(int id)
-		{
-			return added.LastOrDefault(f => f.containerId == id);
-		}
-
-		public Fragment FindFragmentByTag(string tag)
-		{
-			return added.LastOrDefault(f => f.tag == tag);
-		}
-
 		public bool ExecutePendingTransactions()
 		{
 			return Execute();
-		}
-
-		public void PopBackStack()
-		{
-			new Handler(Looper.MainLooper).Post(() => PopBackStackImmediate());
 		}
 
 		public bool PopBackStackImmediate()
@@ -309,11 +288,6 @@ namespace Android.App
 			return this;
 		}
 
-		public FragmentTransaction Add(Fragment fragment, string tag)
-		{
-			return Add(0, fragment, tag);
-		}
-
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment)
 		{
 			return Replace(containerViewId, fragment, null);
@@ -348,11 +322,6 @@ namespace Android.App
 			return this;
 		}
 
-		public FragmentTransaction SetTransition(int transit)
-		{
-			return this;
-		}
-
 		public FragmentTransaction AddToBackStack(string name)
 		{
 			addToBackStack = true;
@@ -363,11 +332,6 @@ namespace Android.App
 		{
 			manager.Enqueue(this);
 			return 0;
-		}
-
-		public int CommitAllowingStateLoss()
-		{
-			return Commit();
 		}
 
 		internal void Run()

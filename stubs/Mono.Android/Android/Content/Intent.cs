@@ -88,22 +88,10 @@ namespace Android.Content
 			return this;
 		}
 
-		public Intent PutExtra(string name, int value)
-		{
-			extras[name] = value;
-			return this;
-		}
-
 		public Intent PutExtra(string name, Intent value)
 		{
 			extras[name] = value;
 			return this;
-		}
-
-		public string GetStringExtra(string name)
-		{
-			object v;
-			return extras.TryGetValue(name, out v) ? v as string : null;
 		}
 
 		public static Intent CreateChooser(Intent target, string title)

@@ -159,7 +159,6 @@ namespace Android.Graphics
 
 		public static readonly Color Red = new Color(255, 0, 0, 255);
 		public static readonly Color White = new Color(255, 255, 255, 255);
-		public static readonly Color Black = new Color(0, 0, 0, 255);
 		public static readonly Color Transparent = new Color(0, 0, 0, 0);
 
 		public int ToArgb()

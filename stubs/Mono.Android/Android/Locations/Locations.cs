@@ -33,8 +33,6 @@ namespace Android.Locations
 
 		public double Longitude { get; set; }
 
-		public long Time { get; set; }
-
 		/// <summary>The distance in metres to another location (great circle).</summary>
 		public float DistanceTo(Location dest)
 		{
@@ -80,11 +78,6 @@ namespace Android.Locations
 			return true;
 		}
 
-		public Location GetLastKnownLocation(string provider)
-		{
-			return LastKnownLocation;
-		}
-
 		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
 		{
 			if (!listeners.Contains(listener))
@@ -99,7 +92,7 @@ namespace Android.Locations
 		/// <summary>Stand-in: a fix of the device, handed to the listeners on the UI thread.</summary>
 		public void Deliver(double latitude, double longitude)
 		{
-			var location = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Time = Java.Lang.JavaSystem.CurrentTimeMillis() };
+			var location = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude };
 			new Handler(Looper.MainLooper).Post(() => {
 				LastKnownLocation = location;
 				foreach (ILocationListener listener in listeners.ToList())

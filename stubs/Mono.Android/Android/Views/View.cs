@@ -55,8 +55,6 @@ namespace Android.Views
 
 		public bool Enabled { get; set; } = true;
 
-		public bool Focusable { get; set; }
-
 		public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 		public void SetPadding(int left, int top, int right, int bottom) {}
@@ -77,16 +75,6 @@ namespace Android.Views
 		{
 			new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
 			return true;
-		}
-
-		public void SetOnClickListener(IOnClickListener listener)
-		{
-			Click += (sender, e) => listener.OnClick(this);
-		}
-
-		public interface IOnClickListener
-		{
-			void OnClick(View v);
 		}
 
 		public void SetBackgroundResource(int resid)

@@ -84,12 +84,6 @@ namespace Android.Views
 			public int Height { get; set; }
 		}
 
-		public class MarginLayoutParams : LayoutParams
-		{
-			public MarginLayoutParams(int width, int height) : base(width, height) {}
-
-			public void SetMargins(int left, int top, int right, int bottom) {}
-		}
 	}
 
 	public class Display : Java.Lang.Object

@@ -22,27 +22,14 @@ namespace Android.Widget
 		public new class LayoutParams : ViewGroup.LayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) {}
-
-			public void AddRule(LayoutRules verb) {}
-
-			public void AddRule(LayoutRules verb, int anchor) {}
 		}
 	}
-
-	public enum LayoutRules { CenterInParent = 13, AlignParentBottom = 12, AlignParentTop = 10, CenterHorizontal = 14 }
 
 	public class ScrollView : FrameLayout
 	{
 		public ScrollView(Context context) : base(context) {}
 
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) {}
-
-		public void ScrollTo(int x, int y) {}
-
-		public bool FullScroll(FocusSearchDirection direction)
-		{
-			return true;
-		}
 	}
 
 	public class GridLayout : ViewGroup
@@ -50,10 +37,6 @@ namespace Android.Widget
 		public GridLayout(Context context) : base(context) {}
 
 		public GridLayout(Context context, IAttributeSet attrs) : base(context, attrs) {}
-
-		public int ColumnCount { get; set; }
-
-		public int RowCount { get; set; }
 	}
 
 	public class Button : TextView
@@ -124,13 +107,6 @@ namespace Android.Widget
 		public ToggleButton(Context context) : base(context) {}
 
 		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) {}
-	}
-
-	public class Switch : CompoundButton
-	{
-		public Switch(Context context) : base(context) {}
-
-		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) {}
 	}
 
 	/// <summary>A radio button: a click checks it and unchecks the other buttons of its group.</summary>
@@ -208,10 +184,6 @@ namespace Android.Widget
 			get { return query; }
 		}
 
-		public string QueryHint { get; set; }
-
-		public bool Iconified { get; set; }
-
 		public void SetOnQueryTextListener(IOnQueryTextListener listener)
 		{
 			this.listener = listener;
@@ -227,13 +199,6 @@ namespace Android.Widget
 					listener.OnQueryTextSubmit(query);
 			}
 		}
-
-		public void SetIconifiedByDefault(bool iconified)
-		{
-			Iconified = iconified;
-		}
-
-		public void ClearFocus() {}
 	}
 
 	public class Toast : Java.Lang.Object
@@ -248,11 +213,6 @@ namespace Android.Widget
 		public static Toast MakeText(Context context, string text, ToastLength duration)
 		{
 			return new Toast(text);
-		}
-
-		public static Toast MakeText(Context context, int resId, ToastLength duration)
-		{
-			return new Toast(context.GetString(resId));
 		}
 
 		public void Show()

@@ -43,11 +43,6 @@ namespace Android.Widget
 		{
 			TextColor = color;
 		}
-
-		public void SetTypeface(Typeface tf, TypefaceStyle style)
-		{
-			Typeface = tf;
-		}
 	}
 
 	public class ImageView : View
