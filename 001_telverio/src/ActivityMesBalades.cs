@@ -61,8 +61,10 @@ namespace telverio
 
 		/// <summary>
 		/// Each page in this activity is added to the back stack, and the list itself counts as one
-		/// entry. At two entries or fewer, Back rebuilds the favourites list rather than popping,
-		/// so the user never falls back to an empty container.
+		/// entry: attaching it clears the back stack first, and a resume replaces the top entry
+		/// instead of adding one. At two entries or fewer, Back rebuilds the favourites list from
+		/// the database rather than popping, so the user never falls back to an empty container
+		/// or to a list that still shows a removed favourite.
 		/// </summary>
 		public override void OnBackPressed ()
 		{
@@ -98,6 +100,7 @@ namespace telverio
 			// update Layout because of font
 			SetContentView (Resource.Layout.activity_mes_balades);
 			UIManager.Instance.SetCurrentUIEnvironnement (this);
+			FragmentManager.PopBackStackImmediate ();
 			switch (currenMode) {
 			case MODE.BALADE:
 				AttachFicheBaladeFragment (_selectedBalade);
@@ -169,6 +172,7 @@ namespace telverio
 				int[] balades = DatabaseManager.Instance.GetMyFavouriteBaladesID ().ToArray ();
 				int[] pois = DatabaseManager.Instance.GetMyFavouritePOIsID ().ToArray ();
 				searchFragment.SetItems (balades, pois);
+				FragmentManager.PopBackStack (null, PopBackStackFlags.Inclusive);
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
 				transaction.Replace (Resource.Id.fragContainerMesBalades, searchFragment);
 				transaction.AddToBackStack (null);

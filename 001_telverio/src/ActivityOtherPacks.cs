@@ -154,6 +154,7 @@ namespace telverio
 				if( packs.Length == 0) return;
 				// This test is only reached when there is at least one pack, so packs[0] exists.
 				if (packs.Length <= 1) {
+					_selectedPack = packs [0];
 					AttachSearchListItemFragment (packs [0]);
 					return;
 				} else {

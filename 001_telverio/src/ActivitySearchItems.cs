@@ -316,7 +316,7 @@ namespace telverio
 
 		/// <summary>
 		/// With no packs an alert is shown and nothing is attached; with exactly one pack that
-		/// pack's list is attached directly, and then the empty pack list still replaces it below.
+		/// pack's list is attached directly and selected, instead of the pack list.
 		/// </summary>
 		private void AttachPackListFragment(Bundle savedInstanceState){
 			SetContentView (Resource.Layout.Search);
@@ -337,7 +337,9 @@ namespace telverio
 				}else if (items.Length > 1){
 					label.SetPacks (items);
 				} else {
+					_selectedPack = items [0];
 					AttachSearchListItemFragment (items [0]);
+					return;
 				}
 
 

@@ -14,16 +14,14 @@ namespace telverio
 		public virtual double longitude { get; set; }
 
 		/// <summary>
-		/// The distance in metres from the last location fix (the sort key "distance"); 0 before
-		/// the first fix.
+		/// The distance in metres from the current position, which every location fix sets (the
+		/// sort key "distance").
 		/// </summary>
 		[Ignore]
 		public double distance2 {
 			get {
-				if (MainActivity.LastLocation == null)
-					return 0;
 				float[] results = new float[1];
-				Android.Locations.Location.DistanceBetween(MainActivity.LastLocation.Latitude, MainActivity.LastLocation.Longitude, latitude, longitude, results);
+				Android.Locations.Location.DistanceBetween(MainActivity.mainActivity.latitude(), MainActivity.mainActivity.longitude(), latitude, longitude, results);
 				return results[0];
 			}
 		}

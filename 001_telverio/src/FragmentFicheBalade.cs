@@ -201,11 +201,6 @@ namespace telverio
 					LoadVideoAd();
 				}
 
-				// The note widget gets a click handler here and another in SetNote. Each resume
-				// adds both again.
-				widgetIconNote noteView = _container.FindViewById<widgetIconNote>(Resource.Id.widgetIconNote);
-				noteView.Click += delegate { OpenNotePopup(); };
-
 			}
 		}
 
@@ -382,7 +377,7 @@ namespace telverio
 				bCreation = true;
 			}
 
-			if (_OSMMapView != null && !offlineMap)
+			if (_OSMMapView != null)
 			{
 				// The offline archive name is derived from the walk id. For id 42 it is "42.zip"
 				// in the TILES folder. UpdateOfflineButton, switchOffline and TestOffline build
@@ -416,8 +411,6 @@ namespace telverio
 
 					mapProvider.SetUseDataConnection(true);
 					_OSMMapView.SetTileSource(modeSrc);
-					// offlineMap stays true for the life of this fragment. After the first offline
-					// load, the tile source is no longer chosen on later calls.
 					offlineMap = true;
 
 				}

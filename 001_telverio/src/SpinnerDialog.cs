@@ -17,7 +17,6 @@ namespace telverio
 			this.activity = activity;
 			dialog = new ProgressDialog(activity);
 			dialog.Indeterminate = true;
-			dialog.SetCancelable(false);
 		}
 
 		public bool IsShowing {

@@ -41,16 +41,23 @@ namespace telverio
 	/// </summary>
 	public class ChronoWebService
 	{
-		public void PostChronoTime(string login, string password, System.TimeSpan time, Balade balade)
+		public async void PostChronoTime(string login, string password, System.TimeSpan time, Balade balade)
 		{
-			using (var client = new WebClient())
+			try
 			{
-				client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-				string data = "id=" + balade.id +
-					"&login=" + System.Web.HttpUtility.UrlEncode(login) +
-					"&password=" + System.Web.HttpUtility.UrlEncode(password) +
-					"&time=" + (int)time.TotalSeconds;
-				client.UploadString("http://content.example/try/api?json=setChrono", data);
+				using (var client = new WebClient())
+				{
+					client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+					string data = "id=" + balade.id +
+						"&login=" + System.Web.HttpUtility.UrlEncode(login) +
+						"&password=" + System.Web.HttpUtility.UrlEncode(password) +
+						"&time=" + (int)time.TotalSeconds;
+					await System.Threading.Tasks.Task.Run(() => client.UploadString("http://content.example/try/api?json=setChrono", data));
+				}
+			}
+			catch (WebException e)
+			{
+				System.Console.WriteLine("PostChronoTime Error: " + e.Message);
 			}
 		}
 	}

@@ -5,7 +5,7 @@
 // URLs and are dispatched on path and query, whatever the host. Only loopback clients are answered.
 // Every answer is computed from the JSON files of the data folder (applications, packs, walks, pois,
 // sponsors, comments, notes, chronos), read at each request; setNote, setComment, setCommentNote and
-// setChrono (a walk's time posted by the walk timer: id, login, password, time in seconds) write back.
+// setChrono (a walk's time posted by the walk timer: its id, login and seconds; no password is kept) write back.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -280,7 +280,7 @@ namespace ContentServer
 					int time = IntParam(q, "time");
 					var chronos = Load("chronos");
 					var chrono = new JObject {
-						["id"] = id, ["login"] = q["login"] ?? "", ["password"] = q["password"] ?? "", ["time"] = time, ["date"] = Now() };
+						["id"] = id, ["login"] = q["login"] ?? "", ["time"] = time, ["date"] = Now() };
 					chronos.Add(chrono);
 					Save("chronos", chronos);
 					return chrono.ToString(Formatting.None);

@@ -147,7 +147,7 @@ namespace Device
 
 		// Touch
 
-		/// <summary>The visible view with that id name: in the open dialog or popup first, then in the activity.</summary>
+		/// <summary>The visible view with that id name: in the open dialog only, as a dialog takes the touches; else in the open popup first, then in the activity.</summary>
 		private static View Find(string idName)
 		{
 			var roots = new List<View>();
@@ -156,7 +156,7 @@ namespace Device
 				roots.Add(((Dialog)window).ContentView);
 			else if (window is PopupWindow)
 				roots.Add(((PopupWindow)window).ContentView);
-			if (Host.TopActivity != null)
+			if (Host.TopActivity != null && !(window is Dialog))
 				roots.Add(Host.TopActivity.FindViewById(Android.Resource.Id.Content));
 			foreach (View root in roots)
 			{

@@ -34,6 +34,9 @@ namespace Telverio.Tests
 			using (var device = new DeviceSession(proxy.Url, NewData()))
 			{
 				device.Send("wait 6");
+				// The unfinished update leaves the carrousel's spinner open, and it takes the touches until back closes it.
+				Assert.Contains("message \"Chargement\"", device.Send("screen"));
+				device.Send("back");
 				device.Send("tap image_infos");
 				device.Send("wait 1");
 				string infos = device.Send("screen");

@@ -95,6 +95,10 @@ namespace Telverio.Tests
 					device.Send("wait 1");
 				device.Send("back");
 				device.Send("wait 1");
+				// Ailleurs, with this package's one other pack, opens on that pack's list.
+				device.Send("tap tabs 2");
+				Assert.Contains("item_betweencarou_text TextView \"Hortillonnages\"", device.Send("screen"));
+				device.Send("tap tabs 0");
 				device.TapRow("gallery", "Stanislas");
 				device.Send("tap fragment_page_fiche_mode_carte_imagebutton");
 				device.Send("tap fragment_mappage_balade_start_imageButton");
@@ -115,9 +119,27 @@ namespace Telverio.Tests
 				device.Send("text login lea");
 				device.Send("text password secret");
 				device.Send("dialog Ok");
+				device.Send("wait 1");
 				string chronos = File.ReadAllText(Path.Combine(app.Server.DataDir, "chronos.json"));
 				Assert.Contains("\"login\": \"lea\"", chronos);
 				Assert.Contains("\"time\": 2", chronos);
+
+				// Refused by the service (the walk is gone from its data), the share leaves the app running.
+				string walks = Path.Combine(app.Server.DataDir, "walks.json"), saved = File.ReadAllText(walks);
+				File.WriteAllText(walks, "[]");
+				try
+				{
+					device.Send("tap fragment_resume_tapback_image");
+					device.Send("tap shareButton");
+					device.Send("text login lea");
+					device.Send("dialog Ok");
+					device.Send("wait 1");
+				}
+				finally
+				{
+					File.WriteAllText(walks, saved);
+				}
+				Assert.Contains("fragment_resume_chrono TextView \"00:00:02\"", device.Send("screen"));
 
 				device.Send("tap fragment_resume_tapback_image");
 				device.Send("tap resetButton");
@@ -146,6 +168,12 @@ namespace Telverio.Tests
 				device.Send("tap fragment_page_fiche_mode_carte_imagebutton");
 				Assert.Contains("tiles 101 (zoom 0-16), offline archive ", device.Send("screen"));
 				Assert.Contains("TILES/101.zip (16 tiles)", device.Send("screen"));
+				// Opened again (3D, then 2D), the map takes the archive, the track and the items again.
+				device.Send("tap fragment_mappage_map_3dImageButton");
+				device.Send("tap fragment_mappage_map_2dImageButton");
+				string map = device.Send("screen");
+				Assert.Contains("TILES/101.zip (16 tiles)", map);
+				Assert.Contains("path 13 points", map);
 
 				// Off, the archive is deleted: the map is online again.
 				device.Send("back");

@@ -74,6 +74,9 @@ namespace Telverio.Tests
 				Assert.StartsWith("\"Balades\" \"Saint-Leu\" \"Hortillonnages\"", Rows(device.Send("screen")));
 				device.Send("tap name_button");
 				Assert.StartsWith("\"Balades\" \"Hortillonnages\" \"Saint-Leu\"", Rows(device.Send("screen")));
+				device.Send("gps 49.91 2.295");
+				device.Send("tap dist_button");
+				Assert.EndsWith("\"Office de tourisme d'Amiens\" \"Cathédrale Notre-Dame d'Amiens\"", Rows(device.Send("screen")));
 				device.Send("tap image_sort");
 
 				device.Send("tap image_map_button");

@@ -192,6 +192,14 @@ namespace Android.App
 			return true;
 		}
 
+		/// <summary>With no name and Inclusive, as the app calls it: pops the whole back stack.</summary>
+		public void PopBackStack(string name, PopBackStackFlags flags)
+		{
+			while (PopBackStackImmediate())
+			{
+			}
+		}
+
 		internal void Enqueue(FragmentTransaction transaction)
 		{
 			pending.Add(transaction);
@@ -252,6 +260,9 @@ namespace Android.App
 				fragment.PerformDestroy();
 		}
 	}
+
+	[Flags]
+	public enum PopBackStackFlags { Inclusive = 1 }
 
 	public enum FragmentTransit { None = 0, FragmentTransitionMask = 4095, FragmentOpen = 4097, FragmentClose = 8194, FragmentFade = 4099 }
 
