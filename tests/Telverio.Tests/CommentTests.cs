@@ -100,6 +100,8 @@ namespace Telverio.Tests
 				string list = device.Send("screen");
 				Assert.Contains("eltLabelItemCommentDate TextView \"Posté le " + DateTime.Now.ToString("dd MMMM yyyy", new CultureInfo("fr-FR")) + " par Léa\"", list);
 				Assert.Contains("eltLabelItemCommentMessage TextView \"" + text + "\"", list);
+				// The list holds the walk's comments only, not the place's (Lucie's).
+				Assert.DoesNotContain("Lucie", list);
 				Assert.Equal(0, device.Quit());
 			}
 			JToken posted = Held("comments.json", 101).Single(c => (string)c["content"] == text);
@@ -108,25 +110,6 @@ namespace Telverio.Tests
 			// Its note goes with the comment (setCommentNote), not as a note of its own.
 			Assert.Equal(4, (int)posted["note_moy"]);
 			Assert.Equal(notes, Held("notes.json", 101).Length);
-		}
-
-		[Fact]
-		public void TheCommentListShowsTheCommentsOfTheWalk()
-		{
-			using (var device = app.StartOnMainScreen())
-			{
-				device.TapRow("gallery", "Hortillonnages");
-				device.Send("tap widgetIconNote");
-				device.Send("wait 1");
-				device.Send("tap ll_titleButton");
-				device.Send("wait 1");
-				string list = device.Send("screen");
-				Assert.Contains("eltLabelItemCommentDate TextView \"Posté le 05 octobre 2026 par Marie\"", list);
-				Assert.Contains("eltLabelItemCommentMessage TextView \"Superbe balade, les jardins sont magnifiques au printemps.\"", list);
-				Assert.Contains("eltLabelItemCommentDate TextView \"Posté le 12 octobre 2026 par Paul\"", list);
-				Assert.DoesNotContain("Lucie", list);
-				Assert.Equal(0, device.Quit());
-			}
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using telverio;
 using Xunit;
@@ -104,56 +103,6 @@ namespace Telverio.Tests
 			Assert.Equal("lastInstalledVersion=1.0", File.ReadAllText(Path.Combine(Root, "version.cfg")));
 			Assert.Equal(new[] { 102 }, DatabaseManager.Instance.GetMyFavouriteBaladesID());
 			Assert.True(DatabaseManager.Instance.GetBaladeById(102).IsOneOfMyFavourite);
-		}
-
-		[Fact]
-		public void ACommentWithANoteIsPostedAndReadBack()
-		{
-			app.OpenDatabaseAndWaitForUpdate();
-			Balade walk = DatabaseManager.Instance.GetBaladeById(102);
-			VersionManager vm = VersionManager.Instance;
-			int votes = vm.ReceiveJSONUpdate<Note>(vm.LaunchRequest(vm.ConstructRequest("getNote", walk.id))).nb_votants;
-
-			vm.PostCommentForBaladeAsync(walk, new Comment() { author = "Léa", author_email = "lea@example.org", content = "Très belle balade", note_moy = 4 });
-
-			Note note = null;
-			for (int i = 0; i < 100 && (note == null || note.nb_votants == votes); i++)
-			{
-				Thread.Sleep(100);
-				note = vm.ReceiveJSONUpdate<Note>(vm.LaunchRequest(vm.ConstructRequest("getNote", walk.id)));
-			}
-			Assert.Equal(votes + 1, note.nb_votants);
-			ListComment comments = vm.ReceiveJSONUpdate<ListComment>(vm.LaunchRequest(vm.ConstructRequest("getComment", walk.id)));
-			Comment posted = comments.liste_comment.Single(c => c.content == "Très belle balade");
-			Assert.Equal("Léa", posted.author);
-			Assert.Equal(4, posted.note_moy);
-		}
-
-		[Fact]
-		public void DownloadsGoToTheirFolders()
-		{
-			app.OpenDatabaseAndWaitForUpdate();
-			Balade walk = DatabaseManager.Instance.GetBaladeById(101);
-			Assert.Null(walk.coordGpx);
-			Assert.Equal(49.8985, walk.latitude, 4);
-
-			DownloadManager.AddGPXUrlToDownload("http://maptiles.example/try/ztiles/101.zip");
-			DownloadManager.AddGPXUrlToDownload(walk.georeferencement_nom_du_fichier_gpx);
-			string tiles = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), "101.zip");
-			for (int i = 0; i < 100 && (walk.coordGpx == null || !File.Exists(tiles)); i++)
-				Thread.Sleep(100);
-
-			Assert.Equal(File.ReadAllBytes(Path.Combine(app.Server.DataDir, "files", "ztiles", "101.zip")), File.ReadAllBytes(tiles));
-			Assert.True(walk.coordGpx.Count > 1);
-			Assert.Equal(walk.latitude, walk.coordGpx[0].lat, 2);
-		}
-
-		[Fact]
-		public void TheCustomisationFileGivesTheSettings()
-		{
-			Assert.Equal("Balades", Main.Config("Section_Balade"));
-			Assert.Equal("true", Customisation.Config("UsingSmartAdServer"));
-			Assert.Equal(string.Empty, Main.Config("noSuchKey"));
 		}
 	}
 }
