@@ -11,7 +11,7 @@ namespace telverio
 	/// </summary>
 	public static class Main
 	{
-		public enum ObjectStatus { Online, Test }
+		public enum ObjectStatus { Online }
 
 		public const string DATABASE_PATH = "tours.db";
 

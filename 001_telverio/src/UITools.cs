@@ -56,39 +56,22 @@ namespace telverio
 		}
 
 		/// <summary>
-		/// Shows the picture file at path; nothing changes while the file is missing. recycle frees
-		/// the previous picture, fitWidth scales the picture down to the view's width.
+		/// Shows the picture file at path; nothing changes while the file is missing. Every caller passes
+		/// recycle and fitWidth false.
 		/// </summary>
 		public static void ImageViewSetURL(ImageView view, string path, bool recycle, bool fitWidth)
 		{
 			if (view == null || string.IsNullOrEmpty(path) || !File.Exists(path))
 				return;
-			if (recycle)
-			{
-				RecyclesBitmaps(view);
-			}
-			view.SetImageBitmap(DecodeBitmap(path, fitWidth ? view.Width : -1));
+			view.SetImageBitmap(DecodeBitmap(path, -1));
 		}
 
 		/// <summary>
-		/// Decodes the picture file, halving it until its larger side fits maxSize (-1: full size).
+		/// Decodes the picture file at full size; every caller passes maxSize -1.
 		/// </summary>
 		public static Bitmap DecodeBitmap(string path, int maxSize)
 		{
-			BitmapFactory.Options options = new BitmapFactory.Options();
-			if (maxSize > 0)
-			{
-				options.InJustDecodeBounds = true;
-				BitmapFactory.DecodeFile(path, options);
-				int sample = 1;
-				while (System.Math.Max(options.OutWidth, options.OutHeight) / sample > maxSize)
-				{
-					sample *= 2;
-				}
-				options.InJustDecodeBounds = false;
-				options.InSampleSize = sample;
-			}
-			return BitmapFactory.DecodeFile(path, options);
+			return BitmapFactory.DecodeFile(path);
 		}
 
 		/// <summary>

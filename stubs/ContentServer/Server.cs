@@ -213,10 +213,6 @@ namespace ContentServer
 				}
 				case "getSponsor":
 					return Clean(Find("sponsors", IntParam(q, "id"))).ToString(Formatting.None);
-				case "getBalade":
-					return Rated(Find("walks", IntParam(q, "id")), Load("notes"), Load("comments")).ToString(Formatting.None);
-				case "getPoi":
-					return PoiOut(Find("pois", IntParam(q, "id")), Load("walks"), Load("notes"), Load("comments")).ToString(Formatting.None);
 				case "getNote":
 				{
 					int id = ItemParam(q);

@@ -151,10 +151,7 @@ namespace Android.Gms.Maps
 
 	public sealed class GoogleMap : Java.Lang.Object
 	{
-		public const int MapTypeNone = 0;
 		public const int MapTypeNormal = 1;
-		public const int MapTypeSatellite = 2;
-		public const int MapTypeTerrain = 3;
 		public const int MapTypeHybrid = 4;
 
 		public interface IOnInfoWindowClickListener : IJavaObject
@@ -164,7 +161,6 @@ namespace Android.Gms.Maps
 
 		public class MyLocationButtonClickEventArgs : EventArgs
 		{
-			public bool Handled { get; set; }
 		}
 
 		public class MyLocationChangeEventArgs : EventArgs

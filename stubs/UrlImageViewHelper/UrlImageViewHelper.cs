@@ -1,18 +1,15 @@
 // Stand-in for the UrlImageViewHelper library (namespace UrlImageViewHelper): sets an ImageView's
 // picture from a URL. The picture is fetched over HTTP (HttpClient, which honours the http_proxy
-// setting) into a cache folder under the device's data folder and decoded from there; the default
+// setting), kept in a cache folder under the device's data folder and set on the view; the default
 // image shows while it loads, when the URL is empty and when the fetch or the decoding fails.
 // A view that was given another URL in the meantime keeps the later one.
 // The app calls it as UrlImageViewHelper.ExtensionMethods.SetUrlDrawable(view, url, id) and as
 // view.SetUrlDrawable(url, id) from files that import Android.Widget but not UrlImageViewHelper, so
 // the extension form is declared once, in Android.Widget (no ambiguity where both are imported).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
@@ -25,9 +22,8 @@ namespace UrlImageViewHelper
 	{
 		private static readonly HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
 
-		// The URL each view waits for, and the fetches under way (both touched on the UI thread only).
+		// The URL each view waits for (touched on the UI thread only).
 		private static readonly ConditionalWeakTable<ImageView, string> pending = new ConditionalWeakTable<ImageView, string>();
-		private static readonly Dictionary<string, Task<bool>> downloads = new Dictionary<string, Task<bool>>();
 
 		public static void SetUrlDrawable(ImageView imageView, string url, int defaultResource)
 		{
@@ -54,52 +50,37 @@ namespace UrlImageViewHelper
 
 			imageView.SetImageResource(defaultResource);
 			pending.AddOrUpdate(imageView, url);
-			Task<bool> download;
-			if (!downloads.TryGetValue(url, out download))
-			{
-				download = Download(url, file);
-				downloads[url] = download;
-			}
-			download.ContinueWith(t => new Handler(Looper.MainLooper).Post(() => {
-				downloads.Remove(url);
+			Download(url, file).ContinueWith(t => new Handler(Looper.MainLooper).Post(() => {
 				string wanted;
 				if (!pending.TryGetValue(imageView, out wanted) || wanted != url)
 					return;
 				pending.Remove(imageView);
-				Bitmap bitmap = t.Result ? BitmapFactory.DecodeFile(file) : null;
+				Bitmap bitmap = t.Result != null ? BitmapFactory.DecodeByteArray(t.Result, 0, t.Result.Length, null) : null;
 				if (bitmap != null)
 					imageView.SetImageBitmap(bitmap);
 			}), TaskScheduler.Default);
 		}
 
-		/// <summary>The cache file of a URL: cache/UrlImageViewHelper/SHA-1 of the URL.</summary>
+		/// <summary>The cache file of a URL: cache/UrlImageViewHelper/the URL escaped as a file name.</summary>
 		private static string CacheFile(string url)
 		{
 			string folder = System.IO.Path.Combine(Host.DataDir, "data", Host.PackageName, "cache", "UrlImageViewHelper");
 			Directory.CreateDirectory(folder);
-			string name = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url))).ToLowerInvariant() + ".urlimage";
-			return System.IO.Path.Combine(folder, name);
+			return System.IO.Path.Combine(folder, Uri.EscapeDataString(url));
 		}
 
-		private static async Task<bool> Download(string url, string file)
+		/// <summary>The picture's bytes, also written to the cache file; null when the fetch fails.</summary>
+		private static async Task<byte[]> Download(string url, string file)
 		{
-			string part = file + "." + Guid.NewGuid().ToString("N") + ".part";
 			try
 			{
-				using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
-				{
-					if (!response.IsSuccessStatusCode)
-						return false;
-					using (FileStream output = File.Create(part))
-						await response.Content.CopyToAsync(output).ConfigureAwait(false);
-				}
-				File.Move(part, file, true);
-				return true;
+				byte[] data = await client.GetByteArrayAsync(url).ConfigureAwait(false);
+				File.WriteAllBytes(file, data);
+				return data;
 			}
 			catch (Exception)
 			{
-				try { File.Delete(part); } catch (Exception) {}
-				return false;
+				return null;
 			}
 		}
 	}

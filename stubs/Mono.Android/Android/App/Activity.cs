@@ -70,11 +70,6 @@ namespace Android.App
 			get { return new Display(); }
 		}
 
-		/// <summary>The root of the activity's views (android.R.id.content).</summary>
-		internal View ContentRoot {
-			get { return content; }
-		}
-
 		public bool RequestWindowFeature(WindowFeatures featureId)
 		{
 			return true;

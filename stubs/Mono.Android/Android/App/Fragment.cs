@@ -24,10 +24,6 @@ namespace Android.App
 
 		public Bundle Arguments { get; set; }
 
-		public bool IsAdded {
-			get { return Activity != null; }
-		}
-
 		public string Tag {
 			get { return tag; }
 		}
@@ -174,11 +170,6 @@ namespace Android.App
 		public FragmentTransaction BeginTransaction()
 		{
 			return new FragmentTransaction(this);
-		}
-
-		public bool ExecutePendingTransactions()
-		{
-			return Execute();
 		}
 
 		public bool PopBackStackImmediate()

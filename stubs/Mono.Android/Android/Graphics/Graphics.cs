@@ -46,20 +46,11 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 			public bool InMutable;
-			public bool InJustDecodeBounds;
-			public int InSampleSize;
-			public int OutWidth;
-			public int OutHeight;
-		}
-
-		public static Bitmap DecodeFile(string pathName, Options opts)
-		{
-			return File.Exists(pathName) ? DecodeByteArray(File.ReadAllBytes(pathName), 0, (int)new FileInfo(pathName).Length, opts) : null;
 		}
 
 		public static Bitmap DecodeFile(string pathName)
 		{
-			return DecodeFile(pathName, null);
+			return File.Exists(pathName) ? DecodeByteArray(File.ReadAllBytes(pathName), 0, (int)new FileInfo(pathName).Length, null) : null;
 		}
 
 		/// <summary>A drawable resource: the app ships no picture files, so it is a blank bitmap.</summary>
@@ -75,15 +66,7 @@ namespace Android.Graphics
 			int w, h;
 			if (!ReadSize(bytes, out w, out h))
 				return null;
-			int sample = opts != null && opts.InSampleSize > 1 ? opts.InSampleSize : 1;
-			if (opts != null)
-			{
-				opts.OutWidth = w / sample;
-				opts.OutHeight = h / sample;
-				if (opts.InJustDecodeBounds)
-					return null;
-			}
-			return new Bitmap(bytes, w / sample, h / sample);
+			return new Bitmap(bytes, w, h);
 		}
 
 		private static bool ReadSize(byte[] b, out int width, out int height)

@@ -33,14 +33,6 @@ namespace Android.Locations
 
 		public double Longitude { get; set; }
 
-		/// <summary>The distance in metres to another location (great circle).</summary>
-		public float DistanceTo(Location dest)
-		{
-			float[] results = new float[1];
-			DistanceBetween(Latitude, Longitude, dest.Latitude, dest.Longitude, results);
-			return results[0];
-		}
-
 		public static void DistanceBetween(double startLatitude, double startLongitude, double endLatitude, double endLongitude, float[] results)
 		{
 			const double R = 6371008.8;
@@ -62,7 +54,6 @@ namespace Android.Locations
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
-		public const string NetworkProvider = "network";
 
 		private readonly List<ILocationListener> listeners = new List<ILocationListener>();
 

@@ -19,7 +19,6 @@ namespace Android.Runtime
 		public string Signature { get; set; }
 		public string Connector { get; set; }
 		public bool DoNotGenerateAcw { get; set; }
-		public int ApiSince { get; set; }
 	}
 
 	// One argument of a JNI call: a Java primitive, or a JNI reference (IntPtr) to a Java object.

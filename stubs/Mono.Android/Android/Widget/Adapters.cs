@@ -108,12 +108,6 @@ namespace Android.Widget
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 
-		public interface IOnItemSelectedListener
-		{
-			void OnItemSelected(AdapterView parent, View view, int position, long id);
-			void OnNothingSelected(AdapterView parent);
-		}
-
 		public class ItemClickEventArgs : EventArgs
 		{
 			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
