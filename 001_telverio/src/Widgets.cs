@@ -31,7 +31,7 @@ namespace telverio
 	{
 		public static bool HasNetwork(Context context)
 		{
-			var manager = (Android.Net.ConnectivityManager)((Android.App.Activity)context).GetSystemService(Context.ConnectivityService);
+			var manager = (Android.Net.ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
 			return manager.ActiveNetworkInfo != null && manager.ActiveNetworkInfo.IsConnected;
 		}
 	}

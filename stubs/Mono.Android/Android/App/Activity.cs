@@ -146,11 +146,6 @@ namespace Android.App
 			Host.Finish(this);
 		}
 
-		public object GetSystemService(string name)
-		{
-			return Host.SystemService(this, name);
-		}
-
 		/// <summary>Runs the action now on the UI thread, else posts it to the UI thread.</summary>
 		public void RunOnUiThread(Action action)
 		{

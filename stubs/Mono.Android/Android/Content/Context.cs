@@ -29,6 +29,11 @@ namespace Android.Content
 			get { return new Java.IO.File(Android.App.Host.FilesDir); }
 		}
 
+		public object GetSystemService(string name)
+		{
+			return Android.App.Host.SystemService(this, name);
+		}
+
 		public string GetString(int resId)
 		{
 			return Resources.GetString(resId);
