@@ -1,5 +1,5 @@
-// Stand-in for Android's application, alarm and pending-intent services: an alarm is recorded and
-// reported, not run.
+// Stand-in for Android's android.app.AlarmManager and android.app.PendingIntent (with the
+// AlarmType and PendingIntentFlags values): an alarm is reported (printed), not run.
 using Android.Content;
 
 namespace Android.App
