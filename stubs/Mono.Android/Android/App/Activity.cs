@@ -70,11 +70,6 @@ namespace Android.App
 			get { return new Display(); }
 		}
 
-		/// <summary>The root of the activity's views (android.R.id.content).</summary>
-		internal View ContentRoot {
-			get { return content; }
-		}
-
 		public bool RequestWindowFeature(WindowFeatures featureId)
 		{
 			return true;
@@ -149,11 +144,6 @@ namespace Android.App
 				return;
 			}
 			Host.Finish(this);
-		}
-
-		public object GetSystemService(string name)
-		{
-			return Host.SystemService(this, name);
 		}
 
 		/// <summary>Runs the action now on the UI thread, else posts it to the UI thread.</summary>
