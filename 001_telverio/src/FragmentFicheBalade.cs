@@ -69,7 +69,6 @@ namespace telverio
 		private SASBannerView bannerView;
 		private MySASInterstitialView interstitialView;
 		private MySASInterstitialView videoView;
-		bool offlineMap = false;
 
 		// Custom Overlay pour géo locatiser le pointeur de l'utilisateur :
 		CustomMyLocationOverlay mMyLocationOverLay;
@@ -411,7 +410,6 @@ namespace telverio
 
 					mapProvider.SetUseDataConnection(true);
 					_OSMMapView.SetTileSource(modeSrc);
-					offlineMap = true;
 
 				}
 				else

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using System.IO;
 using System.Xml.Serialization;
 using Android.Graphics;
-using Android.Views.InputMethods;
 using Android.Util;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;

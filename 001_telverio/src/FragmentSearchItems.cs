@@ -15,7 +15,6 @@ using Android.Util;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Java.Interop;
-using Android.Views.InputMethods;
 
 using System.Diagnostics;
 using Android.Content.PM;

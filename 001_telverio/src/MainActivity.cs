@@ -21,7 +21,6 @@ using Com.Galrelio.Android.Library.Model;
 using Com.Galrelio.Android.Library;
 using Android.Content.PM;
 using System.Linq;
-using Android.Views.InputMethods;
 
 namespace telverio
 {

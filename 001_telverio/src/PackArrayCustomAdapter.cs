@@ -4,7 +4,6 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
-using Android.Views.InputMethods;
 using Android.Widget;
 using System;
 using System.Runtime;

@@ -106,8 +106,6 @@ namespace Android.App
 
 		protected virtual void OnStart() {}
 
-		protected virtual void OnRestart() {}
-
 		protected virtual void OnResume() {}
 
 		protected virtual void OnPause() {}
@@ -167,11 +165,6 @@ namespace Android.App
 		{
 			OnStart();
 			FragmentManager.Dispatch(f => f.PerformStart());
-		}
-
-		internal virtual void PerformRestart()
-		{
-			OnRestart();
 		}
 
 		internal virtual void PerformResume()

@@ -10,7 +10,7 @@ namespace Android.App
 {
 	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
-	public class Dialog : Java.Lang.Object, IDialogInterface
+	public class Dialog : Java.Lang.Object
 	{
 		public Dialog(Context context)
 		{
@@ -25,10 +25,6 @@ namespace Android.App
 
 		public string Title { get; private set; }
 
-		public bool Cancelable { get; set; } = true;
-
-		public event EventHandler DismissEvent;
-
 		public void SetTitle(string title)
 		{
 			Title = title;
@@ -37,11 +33,6 @@ namespace Android.App
 		public void SetContentView(View view)
 		{
 			ContentView = view;
-		}
-
-		public void SetCancelable(bool flag)
-		{
-			Cancelable = flag;
 		}
 
 		public View FindViewById(int id)
@@ -63,14 +54,11 @@ namespace Android.App
 				return;
 			IsShowing = false;
 			Host.OpenWindows.Remove(this);
-			if (DismissEvent != null)
-				DismissEvent(this, EventArgs.Empty);
 		}
 
 		public void Cancel()
 		{
-			if (Cancelable)
-				Dismiss();
+			Dismiss();
 		}
 
 		/// <summary>Stand-in: the dialog's message and buttons as the screen shows them.</summary>
@@ -128,7 +116,7 @@ namespace Android.App
 				{
 					Dismiss();
 					if (b.Value.Item2 != null)
-						b.Value.Item2(this, new DialogClickEventArgs((int)b.Key));
+						b.Value.Item2(this, new DialogClickEventArgs());
 					return true;
 				}
 			}
@@ -167,12 +155,6 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetCancelable(bool cancelable)
-			{
-				dialog.Cancelable = cancelable;
-				return this;
-			}
-
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
 			{
 				dialog.buttons[DialogButtonType.Positive] = Tuple.Create(text, handler);
@@ -204,32 +186,12 @@ namespace Android.App
 
 namespace Android.Content
 {
-	public interface IDialogInterface
-	{
-		void Dismiss();
-		void Cancel();
-	}
-
 	public class DialogClickEventArgs : EventArgs
 	{
-		public DialogClickEventArgs(int which)
-		{
-			Which = which;
-		}
-
-		public int Which { get; }
 	}
 
 	public class DialogMultiChoiceClickEventArgs : EventArgs
 	{
-		public DialogMultiChoiceClickEventArgs(int which, bool isChecked)
-		{
-			Which = which;
-			IsChecked = isChecked;
-		}
-
 		public int Which { get; }
-
-		public bool IsChecked { get; }
 	}
 }

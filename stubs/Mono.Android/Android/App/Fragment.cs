@@ -52,8 +52,6 @@ namespace Android.App
 
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState) {}
 
-		public virtual void OnActivityCreated(Bundle savedInstanceState) {}
-
 		public virtual void OnStart() {}
 
 		public virtual void OnResume() {}
@@ -93,7 +91,6 @@ namespace Android.App
 				container.AddView(View);
 			if (View != null)
 				OnViewCreated(View, null);
-			OnActivityCreated(null);
 		}
 
 		internal void PerformStart()

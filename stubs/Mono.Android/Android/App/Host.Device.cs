@@ -108,7 +108,6 @@ namespace Android.App
 				Activities.Remove(activity);
 				if (wasTop && TopActivity != null)
 				{
-					TopActivity.PerformRestart();
 					TopActivity.PerformStart();
 					TopActivity.PerformResume();
 				}
@@ -164,8 +163,6 @@ namespace Android.App
 				return locationManager ?? (locationManager = new Android.Locations.LocationManager());
 			case Context.AlarmService:
 				return alarmManager ?? (alarmManager = new AlarmManager());
-			case Context.InputMethodService:
-				return new Android.Views.InputMethods.InputMethodManager();
 			case Context.ConnectivityService:
 				return new Android.Net.ConnectivityManager();
 			default:

@@ -123,18 +123,18 @@ namespace Android.Content
 		public ActivityNotFoundException(string message) : base(message) {}
 	}
 
-	/// <summary>Stand-in for Android's android.view.ContextThemeWrapper (Android.Views in Xamarin).</summary>
+	/// <summary>The names of the system services that the app asks its Context for.</summary>
 	public abstract partial class Context
 	{
 		public const string LocationService = "location";
 		public const string AlarmService = "alarm";
-		public const string InputMethodService = "input_method";
 		public const string ConnectivityService = "connectivity";
 	}
 }
 
 namespace Android.Views
 {
+	/// <summary>Stand-in for Android's android.view.ContextThemeWrapper (Android.Views in Xamarin).</summary>
 	public abstract class ContextThemeWrapper : Android.Content.Context
 	{
 	}

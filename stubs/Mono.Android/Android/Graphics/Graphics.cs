@@ -22,11 +22,8 @@ namespace Android.Graphics
 
 		public int Height { get; private set; }
 
-		public bool IsRecycled { get; private set; }
-
 		public void Recycle()
 		{
-			IsRecycled = true;
 		}
 
 		public bool Compress(CompressFormat format, int quality, Stream stream)

@@ -57,8 +57,6 @@ namespace Android.Locations
 
 		private readonly List<ILocationListener> listeners = new List<ILocationListener>();
 
-		public Location LastKnownLocation { get; private set; }
-
 		public string GetBestProvider(Criteria criteria, bool enabledOnly)
 		{
 			return GpsProvider;
@@ -85,7 +83,6 @@ namespace Android.Locations
 		{
 			var location = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude };
 			new Handler(Looper.MainLooper).Post(() => {
-				LastKnownLocation = location;
 				foreach (ILocationListener listener in listeners.ToList())
 					listener.OnLocationChanged(location);
 			});

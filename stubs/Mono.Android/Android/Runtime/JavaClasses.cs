@@ -25,21 +25,21 @@ namespace Android.Runtime
 
 		public JavaField AddStaticField (string name, string signature, object value)
 		{
-			var field = new JavaField (this, name, signature, true) { StaticValue = value };
+			var field = new JavaField (name, signature, true) { StaticValue = value };
 			Fields.Add (field);
 			return field;
 		}
 
 		public JavaField AddField (string name, string signature)
 		{
-			var field = new JavaField (this, name, signature, false);
+			var field = new JavaField (name, signature, false);
 			Fields.Add (field);
 			return field;
 		}
 
 		public void AddMethod (string name, string signature, Func<JavaInstance, object[], object> body)
 		{
-			Methods.Add (new JavaMethod (this, name, signature, body));
+			Methods.Add (new JavaMethod (name, signature, body));
 		}
 
 		// Fields and methods are looked up in the class and then its superclasses, as JNI does.
@@ -64,16 +64,14 @@ namespace Android.Runtime
 
 	internal sealed class JavaField
 	{
-		public readonly JavaClass Owner;
 		public readonly string Name;
 		public readonly string Signature;
 		public readonly bool IsStatic;
 		public IntPtr Id;
 		public volatile object StaticValue;
 
-		public JavaField (JavaClass owner, string name, string signature, bool isStatic)
+		public JavaField (string name, string signature, bool isStatic)
 		{
-			Owner = owner;
 			Name = name;
 			Signature = signature;
 			IsStatic = isStatic;
@@ -82,15 +80,13 @@ namespace Android.Runtime
 
 	internal sealed class JavaMethod
 	{
-		public readonly JavaClass Owner;
 		public readonly string Name;
 		public readonly string Signature;
 		public readonly Func<JavaInstance, object[], object> Body;
 		public IntPtr Id;
 
-		public JavaMethod (JavaClass owner, string name, string signature, Func<JavaInstance, object[], object> body)
+		public JavaMethod (string name, string signature, Func<JavaInstance, object[], object> body)
 		{
-			Owner = owner;
 			Name = name;
 			Signature = signature;
 			Body = body;

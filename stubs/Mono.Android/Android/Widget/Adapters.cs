@@ -9,8 +9,6 @@ namespace Android.Widget
 {
 	public abstract class BaseAdapter : Java.Lang.Object
 	{
-		public event EventHandler DataSetChanged;
-
 		public abstract int Count { get; }
 
 		public abstract Java.Lang.Object GetItem(int position);
@@ -35,8 +33,6 @@ namespace Android.Widget
 
 		public void NotifyDataSetChanged()
 		{
-			if (DataSetChanged != null)
-				DataSetChanged(this, EventArgs.Empty);
 		}
 	}
 
@@ -104,8 +100,6 @@ namespace Android.Widget
 
 		public Android.Graphics.Color CacheColorHint { get; set; }
 
-		public int SelectedItemPosition { get; private set; }
-
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 
 		public class ItemClickEventArgs : EventArgs
@@ -126,7 +120,6 @@ namespace Android.Widget
 
 		public virtual void SetSelection(int position)
 		{
-			SelectedItemPosition = position;
 		}
 
 		public override bool PerformItemTap(int index)
@@ -134,7 +127,6 @@ namespace Android.Widget
 			if (Adapter == null || index < 0 || index >= Adapter.Count || !Adapter.IsEnabled(index))
 				return false;
 			View row = Adapter.GetView(index, null, this);
-			SelectedItemPosition = index;
 			if (ItemClick != null)
 				ItemClick(this, new ItemClickEventArgs(this, row, index, Adapter.GetItemId(index)));
 			return true;

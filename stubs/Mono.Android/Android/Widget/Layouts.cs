@@ -58,16 +58,12 @@ namespace Android.Widget
 			isChecked = attrs != null && attrs.GetAttributeValue(null, "checked") == "true";
 		}
 
-		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
 		public virtual bool Checked {
 			get { return isChecked; }
 			set {
 				if (isChecked == value)
 					return;
 				isChecked = value;
-				if (CheckedChange != null)
-					CheckedChange(this, new CheckedChangeEventArgs(value));
 			}
 		}
 
@@ -82,16 +78,6 @@ namespace Android.Widget
 			Toggle();
 			base.PerformClick();
 			return true;
-		}
-
-		public class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(bool isChecked)
-			{
-				IsChecked = isChecked;
-			}
-
-			public bool IsChecked { get; }
 		}
 	}
 

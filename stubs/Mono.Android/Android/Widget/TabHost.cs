@@ -101,7 +101,7 @@ namespace Android.Widget
 				for (int i = 0; i < TabWidget.ChildCount; i++)
 					TabWidget.GetChildAt(i).Selected = i == current;
 				if (TabChanged != null)
-					TabChanged(this, new TabChangeEventArgs(spec.Tag));
+					TabChanged(this, new TabChangeEventArgs());
 			}
 		}
 
@@ -111,12 +111,6 @@ namespace Android.Widget
 
 		public class TabChangeEventArgs : EventArgs
 		{
-			public TabChangeEventArgs(string tabId)
-			{
-				TabId = tabId;
-			}
-
-			public string TabId { get; }
 		}
 
 		public class TabSpec : Java.Lang.Object

@@ -37,11 +37,8 @@ namespace Android.Widget
 			set { Text = value == null ? null : value.ToString(); }
 		}
 
-		public Color TextColor { get; private set; }
-
 		public void SetTextColor(Color color)
 		{
-			TextColor = color;
 		}
 	}
 
@@ -71,11 +68,8 @@ namespace Android.Widget
 			SetImageBitmap(BitmapFactory.DecodeResource(Resources, resId));
 		}
 
-		public ScaleType ImageScaleType { get; private set; }
-
 		public void SetScaleType(ScaleType scaleType)
 		{
-			ImageScaleType = scaleType;
 		}
 
 		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXy, Matrix }
