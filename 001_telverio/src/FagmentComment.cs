@@ -238,8 +238,8 @@ namespace telverio
             int width = (int)(metrics.WidthPixels / 3f * 2);
             _container.FindViewById(Resource.Id.ll_titleButton).LayoutParameters.Width = width;
 
-            // Rows from l05 to l41; the row at index i shows how many comments have rating i,
-            // starting from 0.
+            // Rows from l05 to l41; the row at index i shows how many comments have rating i + 1,
+            // under the label desc[i].
             list_note = new List<LinearLayout>() { 
                 _container.FindViewById<LinearLayout>(Resource.Id.l05),
                 _container.FindViewById<LinearLayout>(Resource.Id.l14),
@@ -352,9 +352,9 @@ namespace telverio
 
                     if (list != null && list.Count > 0)
                     {
-                        // The rating is cast to int, so 2.7 counts as 2; ratings outside 0..4 fall
+                        // The rating is cast to int, so 2.7 counts as 2; ratings outside 1..5 fall
                         // in no row.
-                        IEnumerable<Comment> res = list.Where(item => item != null && (int)item.note_moy == i);
+                        IEnumerable<Comment> res = list.Where(item => item != null && (int)item.note_moy == i + 1);
                         c = res.ToList().Count;
                         
                         // A share of all comments, including any null entries; for example 3 of 12

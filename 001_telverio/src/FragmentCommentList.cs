@@ -70,9 +70,6 @@ namespace telverio
         public override void OnDetach()
         {
             base.OnDetach();
-            // Pops the back stack whenever this fragment detaches, which takes off whatever entry
-            // sits on top.
-            FragmentManager.PopBackStackImmediate();
         }
 
         public interface OnCommentListSelectedListener

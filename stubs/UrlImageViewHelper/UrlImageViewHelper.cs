@@ -10,6 +10,8 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
@@ -61,12 +63,12 @@ namespace UrlImageViewHelper
 			}), TaskScheduler.Default);
 		}
 
-		/// <summary>The cache file of a URL: cache/UrlImageViewHelper/the URL escaped as a file name.</summary>
+		/// <summary>The cache file of a URL: cache/UrlImageViewHelper/SHA-1 of the URL.</summary>
 		private static string CacheFile(string url)
 		{
 			string folder = System.IO.Path.Combine(Host.DataDir, "data", Host.PackageName, "cache", "UrlImageViewHelper");
 			Directory.CreateDirectory(folder);
-			return System.IO.Path.Combine(folder, Uri.EscapeDataString(url));
+			return System.IO.Path.Combine(folder, Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url))).ToLowerInvariant());
 		}
 
 		/// <summary>The picture's bytes, also written to the cache file; null when the fetch fails.</summary>

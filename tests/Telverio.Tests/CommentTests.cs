@@ -44,7 +44,7 @@ namespace Telverio.Tests
 				Assert.Contains("title TextView \"Cathédrale\"", form);
 				Assert.Contains("ctxt_title TextView \"Votre avis sur ce lieu\"", form);
 				Assert.Contains("ctxt_titleNote TextView \"Notez ce lieu\"", form);
-				Assert.Equal(new[] { "Sans intérêt (0 commentaire)", "Moyen (0 commentaire)", "Bien (0 commentaire)", "Très bien (0 commentaire)", "Excellent (1 commentaire)" }, Breakdown(form));
+				Assert.Equal(new[] { "Sans intérêt (0 commentaire)", "Moyen (0 commentaire)", "Bien (0 commentaire)", "Très bien (1 commentaire)", "Excellent (0 commentaire)" }, Breakdown(form));
 
 				device.Send("tap com_star3");
 				form = device.Send("screen");
@@ -78,7 +78,11 @@ namespace Telverio.Tests
 
 				device.Send("tap widgetIconNote");
 				device.Send("wait 1");
-				Assert.Contains("ctxt_title TextView \"Votre avis sur cette balade\"", device.Send("screen"));
+				string form = device.Send("screen");
+				Assert.Contains("ctxt_title TextView \"Votre avis sur cette balade\"", form);
+				// Each note is counted under the label that its stars show: Paul's 3, Marie's 5.
+				Assert.Contains("Bien (1 commentaire)", Breakdown(form));
+				Assert.Contains("Excellent (1 commentaire)", Breakdown(form));
 				device.Send("tap com_star4");
 
 				// A walk needs the author and the e-mail, for a note alone too.
@@ -102,6 +106,14 @@ namespace Telverio.Tests
 				Assert.Contains("eltLabelItemCommentMessage TextView \"" + text + "\"", list);
 				// The list holds the walk's comments only, not the place's (Lucie's).
 				Assert.DoesNotContain("Lucie", list);
+
+				// Back from the list shows the form alone, back again the walk page.
+				device.Send("back");
+				form = device.Send("screen");
+				Assert.Contains("com_btnSend Button", form);
+				Assert.DoesNotContain("fragment_balade_title", form);
+				device.Send("back");
+				Assert.Contains("fragment_balade_title TextView \"Hortillonnages\"", device.Send("screen"));
 				Assert.Equal(0, device.Quit());
 			}
 			JToken posted = Held("comments.json", 101).Single(c => (string)c["content"] == text);
