@@ -120,8 +120,4 @@ namespace Android.OS
 	public class Bundle : Java.Lang.Object
 	{
 	}
-
-	public interface IBinder
-	{
-	}
 }

@@ -134,22 +134,6 @@ namespace Android.Widget
 		public EditText(Context context, IAttributeSet attrs) : base(context, attrs) {}
 	}
 
-	public class ProgressBar : View
-	{
-		public ProgressBar(Context context) : base(context) {}
-
-		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) {}
-	}
-
-	public class RatingBar : View
-	{
-		public RatingBar(Context context) : base(context) {}
-
-		public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs) {}
-
-		public float Rating { get; set; }
-	}
-
 	/// <summary>A search field: its query, submitted or not, goes to its query listener.</summary>
 	public class SearchView : LinearLayout
 	{
