@@ -96,8 +96,8 @@ namespace telverio
 		}
 
 		/// <summary>
-		/// Back from one of the first two stack entries does not pop. It rebuilds the carousel and
-		/// pushes a new entry instead of leaving the activity.
+		/// Back from one of the first two stack entries does not pop. It rebuilds the carousel as
+		/// the only entry instead of leaving the activity.
 		/// </summary>
 		public override void OnBackPressed()
 		{
@@ -146,6 +146,7 @@ namespace telverio
 			base.OnResume();			
 
 			SetContentView(Resource.Layout.ALaUne);
+			AttachBannerAd();
 
 			UIManager.Instance.SetCurrentUIEnvironnement(this);
 			MainActivity.mainActivity.ChangeBarMode(MainActivity.BAR_MODE.NORMAL);
@@ -157,10 +158,18 @@ namespace telverio
 			if (pack == null)
 				return;
 
-            // A started walk forces CHRONO mode. CHRONO reopens the walk page just like BALADE.
-            if (FragmentFicheBalade.isBaladeStarted == true)
+            // A walk started from this screen forces CHRONO mode. CHRONO reopens the walk page just
+            // like BALADE.
+            if (FragmentFicheBalade.isBaladeStarted == true && _selectedBalad != null)
             {
                 _currenMode = MODE.CHRONO;
+            }
+            else
+            {
+                // The page shown before the pause is attached again below: its entry is taken off
+                // first, so a resume does not add a second copy of it. A timed walk's page is not
+                // taken off, as that would destroy it and stop its timer.
+                FragmentManager.PopBackStackImmediate();
             }
 
 			// Each branch except POIS relies on the matching _selected* field set by an earlier
@@ -226,6 +235,18 @@ namespace telverio
 		}
 
 		Com.Galrelio.Android.Library.SASBannerView bannerView;
+
+		/// <summary>
+		/// SetContentView replaces the whole view tree, so the banner loaded in OnCreate is moved
+		/// into the linearbanner of the new layout.
+		/// </summary>
+		void AttachBannerAd()
+		{
+			if (bannerView == null)
+				return;
+			(bannerView.Parent as ViewGroup)?.RemoveView(bannerView);
+			FindViewById<LinearLayout>(Resource.Id.linearbanner).AddView(bannerView);
+		}
 		MySASInterstitialView interstitialView;
 		private void LoadInterstitialAd()
 		{
@@ -295,6 +316,7 @@ namespace telverio
 		private void AttachSearchListItemFragment(Bundle savedInstanceState)
 		{
 			SetContentView(Resource.Layout.ALaUne);
+			AttachBannerAd();
 			RequestedOrientation = ScreenOrientation.Portrait;
 
 			// Only attaches when the layout has a content_frame. If it does not, the mode stays
@@ -319,6 +341,8 @@ namespace telverio
 				else if (_selectedSponsor != null)
 					fragment.ScrollToLastSelected(_selectedSponsor);
 
+				// The carousel is the only entry of the back stack: the pages above it are cleared.
+				FragmentManager.PopBackStack(null, PopBackStackFlags.Inclusive);
 				// Add the fragment to the content frame
 				FragmentTransaction ft = this.FragmentManager.BeginTransaction();
 				ft.Replace(Resource.Id.content_frame, fragment);
@@ -363,7 +387,7 @@ namespace telverio
 
 			ft.SetTransition(FragmentTransit.FragmentFade);
 			ft.SetTransition(FragmentTransit.FragmentOpen);
-			ft.Commit();
+			ft.CommitAllowingStateLoss();
 			
 			_currenMode = MODE.BALADE;
         }
@@ -405,7 +429,7 @@ namespace telverio
 
 			ft.SetTransition(FragmentTransit.FragmentFade);
 			ft.SetTransition(FragmentTransit.FragmentOpen);
-			ft.Commit();
+			ft.CommitAllowingStateLoss();
 			
 			_currenMode = MODE.POI;
 		}
@@ -428,7 +452,7 @@ namespace telverio
 
 			ft.SetTransition(FragmentTransit.FragmentFade);
 			ft.SetTransition(FragmentTransit.FragmentOpen);
-			ft.Commit();
+			ft.CommitAllowingStateLoss();
 			
 			_currenMode = MODE.SPONSOR;
 		}
@@ -585,7 +609,7 @@ namespace telverio
 
 					ft.SetTransition(FragmentTransit.FragmentFade);
 					ft.SetTransition(FragmentTransit.FragmentOpen);
-					ft.Commit();
+					ft.CommitAllowingStateLoss();
 				});
 			});
 		}
@@ -624,7 +648,7 @@ namespace telverio
 
 					ft.SetTransition(FragmentTransit.FragmentFade);
 					ft.SetTransition(FragmentTransit.FragmentOpen);
-					ft.Commit();
+					ft.CommitAllowingStateLoss();
 				});
 			});
 		}
@@ -678,7 +702,7 @@ namespace telverio
 
 					ft.SetTransition(FragmentTransit.FragmentFade);
 					ft.SetTransition(FragmentTransit.FragmentOpen);
-					ft.Commit();
+					ft.CommitAllowingStateLoss();
 				});
 			});
 		}
@@ -704,7 +728,7 @@ namespace telverio
 
 					ft.SetTransition(FragmentTransit.FragmentFade);
 					ft.SetTransition(FragmentTransit.FragmentOpen);
-					ft.Commit();
+					ft.CommitAllowingStateLoss();
 				});
 			});
 		}

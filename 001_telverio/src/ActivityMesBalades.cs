@@ -24,7 +24,7 @@ namespace telverio
 		/// Shared by both activities. OnResume reads the current mode to decide which page to
 		/// rebuild. MODE.PACK and MODE.SPONSOR have no case in this activity's OnResume.
 		/// </summary>
-		public enum MODE{PACK,BALADE,POI,LIST,SPONSOR,POIS};
+		public enum MODE{PACK,BALADE,POI,LIST,SPONSOR,POIS,BALADES};
 
 		/// <summary>
 		/// This field is set only when a transaction is built, not when a selection is made. A page
@@ -33,6 +33,7 @@ namespace telverio
 		MODE _currenMode;
 		Balade _selectedBalade;
 		POI _selectedPoi;
+		List<int> _balades;
 
 		public MODE currenMode { get {return _currenMode;}}
 		Balade SelectedBalade{ get{ return _selectedBalade;} }
@@ -62,9 +63,9 @@ namespace telverio
 		/// <summary>
 		/// Each page in this activity is added to the back stack, and the list itself counts as one
 		/// entry: attaching it clears the back stack first, and a resume replaces the top entry
-		/// instead of adding one. At two entries or fewer, Back rebuilds the favourites list from
-		/// the database rather than popping, so the user never falls back to an empty container
-		/// or to a list that still shows a removed favourite.
+		/// (a timed walk's page aside) instead of adding one. At two entries or fewer, Back
+		/// rebuilds the favourites list from the database rather than popping, so the user never
+		/// falls back to an empty container or to a list that still shows a removed favourite.
 		/// </summary>
 		public override void OnBackPressed ()
 		{
@@ -100,7 +101,11 @@ namespace telverio
 			// update Layout because of font
 			SetContentView (Resource.Layout.activity_mes_balades);
 			UIManager.Instance.SetCurrentUIEnvironnement (this);
-			FragmentManager.PopBackStackImmediate ();
+			// The page shown before the pause is attached again below: its entry is taken off
+			// first, so a resume does not add a second copy of it. A timed walk's page is not
+			// taken off, as that would destroy it and stop its timer.
+			if (!FragmentFicheBalade.isBaladeStarted)
+				FragmentManager.PopBackStackImmediate ();
 			switch (currenMode) {
 			case MODE.BALADE:
 				AttachFicheBaladeFragment (_selectedBalade);
@@ -113,6 +118,9 @@ namespace telverio
 				break;
 			case MODE.LIST:
 				AttachSearchListItemFragment (null);
+				break;
+			case MODE.BALADES:
+				OpenListOfBalades (_balades);
 				break;
 			}
 			// A full collection runs after every resume, after the new page has been queued.
@@ -155,7 +163,7 @@ namespace telverio
 				// The second SetTransition overrides the first, so only the mask value takes
 				// effect.
 				transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-				transaction.Commit ();
+				transaction.CommitAllowingStateLoss ();
 				_currenMode = MODE.POI;
 			}
 		}
@@ -202,7 +210,7 @@ namespace telverio
 			transaction.AddToBackStack (null);
 			transaction.SetTransition (FragmentTransit.FragmentOpen);
 			transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-			transaction.Commit ();
+			transaction.CommitAllowingStateLoss ();
 			_currenMode=MODE.BALADE;
 		}
 
@@ -223,7 +231,7 @@ namespace telverio
 					transaction.AddToBackStack( null );
 					transaction.SetTransition(FragmentTransit.FragmentOpen);
 					transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-					transaction.Commit();
+					transaction.CommitAllowingStateLoss();
 					_currenMode=MODE.SPONSOR;
 				}) );
 			} );
@@ -244,7 +252,7 @@ namespace telverio
 						transaction.AddToBackStack( null );
 						transaction.SetTransition(FragmentTransit.FragmentOpen);
 						transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-						transaction.Commit();
+						transaction.CommitAllowingStateLoss();
 						_currenMode=MODE.POIS;
 					}
 				}) );
@@ -252,8 +260,8 @@ namespace telverio
 		}
 
 		/// <summary>
-		/// Unlike the list of places, this does not change the mode. A resume after it rebuilds
-		/// whatever page came before.
+		/// Like the list of places, this sets its mode, and keeps the list, so that a resume shows
+		/// it again.
 		/// </summary>
 		public void OpenListOfBalades (List<int> balades)
 		{
@@ -269,7 +277,9 @@ namespace telverio
 						transaction.AddToBackStack( null );
 						transaction.SetTransition(FragmentTransit.FragmentOpen);
 						transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-						transaction.Commit();
+						transaction.CommitAllowingStateLoss();
+						_balades = balades;
+						_currenMode=MODE.BALADES;
 					}
 				}) );
 			} );
@@ -353,7 +363,7 @@ namespace telverio
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-					transaction.Commit ();
+					transaction.CommitAllowingStateLoss ();
 				}));
 			});
 		}
@@ -396,7 +406,7 @@ namespace telverio
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-					transaction.Commit ();
+					transaction.CommitAllowingStateLoss ();
 				}));
 			});
 		}
@@ -413,7 +423,7 @@ namespace telverio
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-					transaction.Commit ();
+					transaction.CommitAllowingStateLoss ();
 				}));
 			});
 		}

@@ -24,13 +24,14 @@ namespace telverio
 		/// </summary>
 		Pack _selectedPack;
 		Sponsor _selectedSponsor;
+		List<int> _balades;
 
 		Balade SelectedBalade{ get{ return _selectedBalade;} }
 		POI SelectedPOI{get{ return _selectedPOI;} }
 		Pack selectedPack{ get{ return _selectedPack;} }
 		Sponsor selectedSponsor{ get{ return _selectedSponsor;} }
 
-		public enum MODE{PACK,BALADE,POI,LIST,SPONSOR,POIS};
+		public enum MODE{PACK,BALADE,POI,LIST,SPONSOR,POIS,BALADES};
 
 		MODE _currenMode;
 
@@ -87,6 +88,11 @@ namespace telverio
 			SetContentView (Resource.Layout.activity_other_pack);
 			UIManager.Instance.SetCurrentUIEnvironnement (this);
 			MainActivity.mainActivity.infoListener = null;
+			// The page shown before the pause is attached again below: its entry is taken off
+			// first, so a resume does not add a second copy of it. A timed walk's page is not
+			// taken off, as that would destroy it and stop its timer.
+			if (!FragmentFicheBalade.isBaladeStarted)
+				FragmentManager.PopBackStackImmediate ();
 			switch (currenMode) {
 			case MODE.PACK:
 				// The overload is chosen by argument type. _selectedPack is a Pack, so this calls
@@ -107,6 +113,9 @@ namespace telverio
 				break;
 			case MODE.SPONSOR:
 				AttachFicheSponsorFragment (_selectedSponsor);
+				break;
+			case MODE.BALADES:
+				OpenListOfBalades (_balades);
 				break;
 			}
 			GC.Collect (GC.MaxGeneration);
@@ -131,7 +140,7 @@ namespace telverio
 						transaction.AddToBackStack( null );
 						transaction.SetTransition(FragmentTransit.FragmentOpen);
 						transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-						transaction.Commit();
+						transaction.CommitAllowingStateLoss();
 					}
 					_currenMode = MODE.PACK;
 				}) );
@@ -197,7 +206,7 @@ namespace telverio
 				transaction.AddToBackStack( null );
 				transaction.SetTransition(FragmentTransit.FragmentOpen);
 				transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-				transaction.Commit();
+				transaction.CommitAllowingStateLoss();
 			}
 			_currenMode=MODE.PACK;
 		}
@@ -225,7 +234,7 @@ namespace telverio
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-					transaction.Commit ();
+					transaction.CommitAllowingStateLoss ();
 					_currenMode=MODE.BALADE;
 				}) );
 			} );
@@ -244,7 +253,7 @@ namespace telverio
 					transaction.AddToBackStack( null );
 					transaction.SetTransition(FragmentTransit.FragmentOpen);
 					transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-					transaction.Commit();
+					transaction.CommitAllowingStateLoss();
 					_currenMode=MODE.SPONSOR;
 				}) );
 			} );
@@ -280,7 +289,7 @@ namespace telverio
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
-					transaction.Commit ();
+					transaction.CommitAllowingStateLoss ();
 					_currenMode = MODE.POI;
 				}) );
 			} );
@@ -302,7 +311,7 @@ namespace telverio
 						transaction.AddToBackStack( null );
 						transaction.SetTransition(FragmentTransit.FragmentOpen);
 						transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-						transaction.Commit();
+						transaction.CommitAllowingStateLoss();
 					}
 					_currenMode = MODE.POIS;
 				}) );
@@ -322,8 +331,11 @@ namespace telverio
 						transaction.AddToBackStack( null );
 						transaction.SetTransition(FragmentTransit.FragmentOpen);
 						transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
-						transaction.Commit();
+						transaction.CommitAllowingStateLoss();
 					}
+					// The list is kept so that a resume shows it again.
+					_balades = balades;
+					_currenMode = MODE.BALADES;
 				}) );
 			} );
 		}

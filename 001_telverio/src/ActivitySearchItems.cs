@@ -34,6 +34,7 @@ namespace telverio
 		private POI _selectedPOI;
 		private Pack _selectedPack;
 		private Sponsor _selectedSponsor;
+		private List<int> _balades;
 
 		private Balade SelectedBalade{
 			get{ 
@@ -75,7 +76,8 @@ namespace telverio
 			BALADE,
 			POI,
 			LIST,
-			POIS
+			POIS,
+			BALADES
 		}
 
 		/// <summary>
@@ -152,6 +154,12 @@ namespace telverio
 			// IMPORTANT : MET LE CONTEXT 
 			UIManager.Instance.SetCurrentUIEnvironnement (this);
 
+			// The page shown before the pause is attached again below: its entry is taken off
+			// first, so a resume does not add a second copy of it. A timed walk's page is not
+			// taken off, as that would destroy it and stop its timer.
+			if (!FragmentFicheBalade.isBaladeStarted)
+				FragmentManager.PopBackStackImmediate ();
+
 			switch (currenMode) {
 			case MODE.PACK:
 				AttachSearchListItemFragment (_selectedPack);
@@ -173,6 +181,10 @@ namespace telverio
 
 			case MODE.LIST:
 				AttachPackListFragment (null);
+				break;
+
+			case MODE.BALADES:
+				OpenListOfBalades (_balades);
 				break;
 			}
 
@@ -310,7 +322,9 @@ namespace telverio
 				ft.SetTransition (FragmentTransit.FragmentFade);
 				ft.Commit ();
 
-				_currenMode = MODE.LIST;
+				// The list is kept so that a resume shows it again.
+				_balades = balades;
+				_currenMode = MODE.BALADES;
 			}
 		}
 

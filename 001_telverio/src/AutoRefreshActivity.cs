@@ -66,6 +66,7 @@ namespace telverio
 			base.OnDestroy ();
 
 			UIManager.Instance.UnregisterBaseUpdateListener (this);
+			HideSpinner ();
 		}
 
 		// Timer pour le rafraichissement de l'activité

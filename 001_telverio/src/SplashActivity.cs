@@ -42,6 +42,15 @@ namespace telverio
             );
         }
 
+        /// <summary>
+        /// A splash closed before its delay (back) cancels the pending start of MainActivity.
+        /// </summary>
+        protected override void OnDestroy ()
+        {
+            base.OnDestroy ();
+            rereshToken.Cancel ();
+        }
+
         protected void LaunchMain()
         {
 

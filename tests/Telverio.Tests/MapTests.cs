@@ -98,6 +98,18 @@ namespace Telverio.Tests
 				// Ailleurs, with this package's one other pack, opens on that pack's list.
 				device.Send("tap tabs 2");
 				Assert.Contains("item_betweencarou_text TextView \"Hortillonnages\"", device.Send("screen"));
+				// A walk timed from Ailleurs leaves À la une on its carrousel; reset, it lets another walk be timed.
+				device.TapRow("itemsListView", "Saint-Leu");
+				device.Send("tap fragment_page_fiche_mode_carte_imagebutton");
+				device.Send("tap fragment_mappage_balade_start_imageButton");
+				device.Send("dialog Démarrer");
+				device.Send("dialog positive");
+				device.Send("tap tabs 0");
+				Assert.Contains("carousel_shorttitre TextView \"Stanislas\"", device.Send("screen"));
+				device.Send("tap tabs 2");
+				device.Send("wait 1");
+				device.Send("tap fragment_resume_tapback_image");
+				device.Send("tap resetButton");
 				device.Send("tap tabs 0");
 				device.TapRow("gallery", "Stanislas");
 				device.Send("tap fragment_page_fiche_mode_carte_imagebutton");

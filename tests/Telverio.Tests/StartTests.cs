@@ -54,5 +54,17 @@ namespace Telverio.Tests
 			}
 			Assert.Equal(installed, File.GetLastWriteTimeUtc(database));
 		}
+
+		[Fact]
+		public void ASplashClosedBeforeItsDelayStartsNoMainScreen()
+		{
+			using (var device = new DeviceSession(app.Server.ProxyUrl, app.InstalledData()))
+			{
+				device.Send("back");
+				device.Send("wait 6");
+				Assert.Contains("== (no activity)", device.Send("screen"));
+				Assert.Equal(0, device.Quit());
+			}
+		}
 	}
 }

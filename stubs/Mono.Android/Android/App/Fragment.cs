@@ -333,6 +333,12 @@ namespace Android.App
 			return 0;
 		}
 
+		/// <summary>The host saves no activity state, so this commits as Commit does.</summary>
+		public int CommitAllowingStateLoss()
+		{
+			return Commit();
+		}
+
 		internal void Run()
 		{
 			foreach (Op op in ops)
