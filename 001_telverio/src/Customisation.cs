@@ -213,10 +213,11 @@ namespace telverio
         {
             string taBar = TapBarColorHexa();
             // The hex text becomes an int and FromArgb takes alpha from the top byte. "#FF112233"
-            // gives opaque 0x112233, while a six-digit value such as "#000000" gives alpha 0.
-            // Non-hex text throws FormatException, and more than eight digits throws
-            // OverflowException.
+            // gives opaque 0x112233, and a six-digit value such as "#000000" has no alpha digits,
+            // so it is made opaque. Non-hex text throws FormatException, and more than eight
+            // digits throws OverflowException.
             int myColor = int.Parse(taBar.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
+            if (taBar.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
             System.Drawing.Color tabBarColor = System.Drawing.Color.FromArgb(myColor);
             return tabBarColor;
         }
@@ -225,6 +226,7 @@ namespace telverio
         {
             string taBar = TapBarColorOverHexa();
             int myColor = int.Parse(taBar.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
+            if (taBar.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
             System.Drawing.Color tabBarColor = System.Drawing.Color.FromArgb(myColor);
             return tabBarColor;
         }

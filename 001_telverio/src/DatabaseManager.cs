@@ -1257,7 +1257,7 @@ namespace telverio
 				return _myFavouriteBalades;
 			}
 		}
-		public List<Balade> myFavouriteBaladesID
+		public List<int> myFavouriteBaladesID
 		{
 			get
 			{
@@ -1265,7 +1265,7 @@ namespace telverio
 				{
 					_myFavouriteBaladesID = GetMyFavouriteBaladesID();
 				}
-				return _myFavouriteBalades;
+				return _myFavouriteBaladesID;
 			}
 		}
 
@@ -1414,7 +1414,7 @@ namespace telverio
 			// This is a byte-for-byte copy of the main file in 2048-byte chunks. Read returns 0
 			// only at the end of the file.
 			using (BinaryReader r = new BinaryReader(new FileStream(completeDBPath, FileMode.Open, FileAccess.Read)))
-			using (BinaryWriter w = new BinaryWriter(new FileStream(CompleteUpdateVersionDBPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None)))
+			using (BinaryWriter w = new BinaryWriter(new FileStream(CompleteUpdateVersionDBPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None)))
 			{
 				byte[] buffer = new byte[2048];
 				int len = 0;
@@ -1435,10 +1435,13 @@ namespace telverio
 				return;
 			}
 
-			// The update file is written over the main file in place, and the update file is then
-			// deleted.
+			// The update connection is closed, so the next update makes a new copy. The update file
+			// is written over the main file in place, and the update file is then deleted.
+			_dbUpdate.Close();
+			_dbUpdate = null;
+			_isUpdateVersionInitialized = false;
 			using (BinaryReader r = new BinaryReader(new FileStream(CompleteUpdateVersionDBPath, FileMode.Open, FileAccess.Read)))
-			using (BinaryWriter w = new BinaryWriter(new FileStream(CompleteDBPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None)))
+			using (BinaryWriter w = new BinaryWriter(new FileStream(CompleteDBPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None)))
 			{
 				byte[] buffer = new byte[2048];
 				int len = 0;
@@ -1532,22 +1535,22 @@ namespace telverio
 			}
 
 			// insert new illustrations if needed
-			if (b.illustration_avant_achat_url == null || database.Find<Illustration>(b.illustration_avant_achat_url) == null)
+			if (b.illustration_avant_achat_url != null && database.Find<Illustration>(b.illustration_avant_achat_url) == null)
 			{
 				database.InsertOrReplace(new Illustration(b.illustration_avant_achat_url));
 			}
 
-			if (b.illustration_image_principale_url == null || database.Find<Illustration>(b.illustration_image_principale_url) == null)
+			if (b.illustration_image_principale_url != null && database.Find<Illustration>(b.illustration_image_principale_url) == null)
 			{
 				database.InsertOrReplace(new Illustration(b.illustration_image_principale_url));
 			}
 
-			if (b.illustration_image_miniature_url == null || database.Find<Illustration>(b.illustration_image_miniature_url) == null)
+			if (b.illustration_image_miniature_url != null && database.Find<Illustration>(b.illustration_image_miniature_url) == null)
 			{
 				database.InsertOrReplace(new Illustration(b.illustration_image_miniature_url));
 			}
 
-			if (b.illustration_carrousel_url == null || database.Find<Illustration>(b.illustration_carrousel_url) == null)
+			if (b.illustration_carrousel_url != null && database.Find<Illustration>(b.illustration_carrousel_url) == null)
 			{
 				database.InsertOrReplace(new Illustration(b.illustration_carrousel_url));
 			}
@@ -2237,7 +2240,7 @@ namespace telverio
 		}
 
 		public Application GetApplication(string AppName) {
-			return db.Get<Application>(AppName);
+			return db.Get<Application>(a => a.name == AppName);
 		}
 
 		public void RemovePackOnDatabase(Pack p) {

@@ -161,15 +161,15 @@ namespace telverio
 
         public bool AddUrl(String url)
         {
-            // A URL already queued is rejected with false.
-            if (pendingDownloads.Contains(url))
-            {
-                return false;
-            }
-
-            Console.WriteLine("Add url : " + url);
             lock (lockObj)
             {
+                // A URL already queued is rejected with false.
+                if (pendingDownloads.Contains(url))
+                {
+                    return false;
+                }
+
+                Console.WriteLine("Add url : " + url);
                 pendingDownloads.Add(url);
             }
             return true;
@@ -252,7 +252,7 @@ namespace telverio
                                     // 3000x2000 picture on a 1080 px wide screen becomes 1080x720.
                                     int newHeight = (int)(newWidth * h / w);
                                     using (var out1 = Bitmap.CreateScaledBitmap(bitmapImg, newWidth, newHeight, false))
-                                    using (FileStream out1Stream = new FileStream(filename.Insert(filename.LastIndexOf('.'), "_big"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                                    using (FileStream out1Stream = new FileStream(Path.Combine(path, Path.GetFileNameWithoutExtension(filename) + "_big" + Path.GetExtension(filename)), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
                                     {
                                         out1.Compress(Bitmap.CompressFormat.Jpeg, 85, out1Stream);
                                         out1.Recycle();
@@ -260,7 +260,7 @@ namespace telverio
                                 }
                                 else
                                 {
-                                    using (FileStream stream = new FileStream(filename.Insert(filename.LastIndexOf('.'), "_big"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                                    using (FileStream stream = new FileStream(Path.Combine(path, Path.GetFileNameWithoutExtension(filename) + "_big" + Path.GetExtension(filename)), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
                                     using (BinaryWriter writer = new BinaryWriter(stream))
                                     {
                                         writer.Write(img);

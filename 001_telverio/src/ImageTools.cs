@@ -11,9 +11,14 @@ namespace telverio
         public static void DownloadImage(string url, onImageCompleteDownload callback)
         {
             WebClient wc = new WebClient();
-            // If the download failed, e.Result throws, so no file is written and callback is not
-            // called.
+            // If the download failed, no file is written and callback is called with null.
             wc.DownloadDataCompleted += (s,e) => {
+                wc.Dispose();
+                if (e.Error != null)
+                {
+                    callback (null);
+                    return;
+                }
                 byte[] bytes = e.Result;
                 string folder = Environment.GetFolderPath(
                         Environment.SpecialFolder.Personal);

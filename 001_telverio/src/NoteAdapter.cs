@@ -77,6 +77,9 @@ namespace telverio
             string request = VersionManager.Instance.ConstructRequest ("getComment", id);
             string json = await Task.Run<string> (() => { return VersionManager.Instance.LaunchRequest (request); });
             ListComment loaded = VersionManager.Instance.ReceiveJSONUpdate<ListComment>(json);
+            // A failed request or an unparsable reply keeps the current list.
+            if (loaded == null || loaded.liste_comment == null)
+                return;
 
             list = loaded.liste_comment;
             NotifyDataSetChanged ();

@@ -202,6 +202,7 @@ namespace telverio
 		{
 			_isUpToDated = true;
 			bool hasError = false;
+			requestFailed = false;
 
 			try
 			{
@@ -307,7 +308,7 @@ namespace telverio
 
 				if (nbchangesFound > 0)
 				{
-					if(!hasError)
+					if(!hasError && !requestFailed)
 						UpdateDateConfigFile();
 					Main.EndOfUpdate();
 				}
@@ -423,7 +424,7 @@ namespace telverio
 			if (n != null)
 			{
 				float tempNote = -1;
-				if (float.TryParse(n.note_moy.Replace(".",","),out tempNote))
+				if (float.TryParse(n.note_moy.Replace(",","."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempNote))
 				{
 					b.note = (int)tempNote;
 				}
@@ -445,24 +446,30 @@ namespace telverio
 			request.ContentType="application/x-www-form-urlencoded";
 			string _data = "id=" + b.id + "&note=" + note;
 			byte[] data = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(_data);
-			using(System.IO.Stream stream = request.GetRequestStream())
+			try
 			{
-				stream.Write(data, 0, data.Length);
+				using(System.IO.Stream stream = request.GetRequestStream())
+				{
+					stream.Write(data, 0, data.Length);
+				}
+
+				data = null;
+
+				System.Console.WriteLine("PostNoteForBaladeAsync");
+				System.Console.WriteLine("Request: " + _request);
+				System.Console.WriteLine("Post: " + _data);
+				WebResponse response = await Task.Run(() => request.GetResponse());
+				System.Console.WriteLine("Getting response " + response);
+				Stream s = response.GetResponseStream();
+				var reader = new StreamReader(s);
+				string resString = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+				System.Console.WriteLine("Getting response stream " + resString);
+			}catch(System.Exception e)
+			{
+				System.Console.WriteLine("Exception : " + e);
 			}
-
-			data = null;
-
-			System.Console.WriteLine("PostNoteForBaladeAsync");
-			System.Console.WriteLine("Request: " + _request);
-			System.Console.WriteLine("Post: " + _data);
-			WebResponse response = await Task.Run(() => request.GetResponse());
-			System.Console.WriteLine("Getting response " + response);
-			Stream s = response.GetResponseStream();
-			var reader = new StreamReader(s);
-			string resString = reader.ReadToEnd();
-			reader.Close();
-			response.Close();
-			System.Console.WriteLine("Getting response stream " + resString);
 		}
 
 
@@ -478,38 +485,44 @@ namespace telverio
 					"&author_email=" + System.Web.HttpUtility.UrlEncode(c.author_email) +
 					"&content=" + System.Web.HttpUtility.UrlEncode(c.content);
 			byte[] data = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(_data);
-			using(System.IO.Stream stream = request.GetRequestStream())
+			try
 			{
-				stream.Write(data, 0, data.Length);
-			}
-
-			data = null;
-
-			System.Console.WriteLine("PostCommentForBaladeAsync");
-			System.Console.WriteLine("Request: " + _request);
-			System.Console.WriteLine("Post: " + _data);
-			WebResponse response = await Task.Run(() => request.GetResponse());
-			System.Console.WriteLine("Getting response " + response);
-			Stream s = response.GetResponseStream();
-			var reader = new StreamReader(s);
-			string resString = reader.ReadToEnd();
-			reader.Close();
-			response.Close();
-			System.Console.WriteLine("Getting response stream " + resString);
-			int _id;
-
-			if (int.TryParse(resString, out _id))
-			{
-				if((c.note_moy != 0) && _id != 0)
+				using(System.IO.Stream stream = request.GetRequestStream())
 				{
-					c.comment_id = _id;
-					PostCommentNoteAsync(c);	
+					stream.Write(data, 0, data.Length);
+				}
+
+				data = null;
+
+				System.Console.WriteLine("PostCommentForBaladeAsync");
+				System.Console.WriteLine("Request: " + _request);
+				System.Console.WriteLine("Post: " + _data);
+				WebResponse response = await Task.Run(() => request.GetResponse());
+				System.Console.WriteLine("Getting response " + response);
+				Stream s = response.GetResponseStream();
+				var reader = new StreamReader(s);
+				string resString = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+				System.Console.WriteLine("Getting response stream " + resString);
+				int _id;
+
+				if (int.TryParse(resString, out _id))
+				{
+					if((c.note_moy != 0) && _id != 0)
+					{
+						c.comment_id = _id;
+						PostCommentNoteAsync(c);	
+					}else{
+						AskForBaladeNoteAsync(b);
+					}
+
 				}else{
 					AskForBaladeNoteAsync(b);
 				}
-
-			}else{
-				AskForBaladeNoteAsync(b);
+			}catch(System.Exception e)
+			{
+				System.Console.WriteLine("Exception : " + e);
 			}
 
 		}
@@ -540,27 +553,34 @@ namespace telverio
 			catch(System.Exception error)
 			{
 				System.Console.WriteLine(error);
+				return;
 			}
 			data = null;
 
-			WebResponse response  = await Task.Run(() => request.GetResponse() as HttpWebResponse);
-
-			System.Console.WriteLine("Getting response " + response);
-			Stream s = response.GetResponseStream();
-			var reader = new StreamReader(s);
-			string resString = reader.ReadToEnd();
-			reader.Close();
-			response.Close();
-			System.Console.WriteLine("Getting response stream " + resString);
-			int _id;
-
-			if (int.TryParse(resString, out _id))
+			try
 			{
-				if((c.note_moy != 0) && _id != 0)
+				WebResponse response  = await Task.Run(() => request.GetResponse() as HttpWebResponse);
+
+				System.Console.WriteLine("Getting response " + response);
+				Stream s = response.GetResponseStream();
+				var reader = new StreamReader(s);
+				string resString = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+				System.Console.WriteLine("Getting response stream " + resString);
+				int _id;
+
+				if (int.TryParse(resString, out _id))
 				{
-					c.comment_id = _id;
-					PostCommentNoteAsync(c);	
+					if((c.note_moy != 0) && _id != 0)
+					{
+						c.comment_id = _id;
+						PostCommentNoteAsync(c);	
+					}
 				}
+			}catch(System.Exception e)
+			{
+				System.Console.WriteLine("Exception : " + e);
 			}
 
 		}
@@ -575,23 +595,29 @@ namespace telverio
 			request.ContentType="application/x-www-form-urlencoded";
 			string _data = "id=" + c.comment_id + "&note=" + c.note_moy;
 			byte[] data = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(_data);
-			using(System.IO.Stream stream = request.GetRequestStream())
+			try
 			{
-				stream.Write(data, 0, data.Length);
-			}
+				using(System.IO.Stream stream = request.GetRequestStream())
+				{
+					stream.Write(data, 0, data.Length);
+				}
 
-			data = null;
-			System.Console.WriteLine("PostCommentNoteAsync");
-			System.Console.WriteLine("Request: " + _request);
-			System.Console.WriteLine("Post: " + _data);
-			WebResponse response  = await Task.Run(() => request.GetResponse());
-			System.Console.WriteLine("Getting response " + response);
-			Stream s = response.GetResponseStream();
-			var reader = new StreamReader(s);
-			string resString = reader.ReadToEnd();
-			reader.Close();
-			response.Close();
-			System.Console.WriteLine("Getting response stream " + resString);
+				data = null;
+				System.Console.WriteLine("PostCommentNoteAsync");
+				System.Console.WriteLine("Request: " + _request);
+				System.Console.WriteLine("Post: " + _data);
+				WebResponse response  = await Task.Run(() => request.GetResponse());
+				System.Console.WriteLine("Getting response " + response);
+				Stream s = response.GetResponseStream();
+				var reader = new StreamReader(s);
+				string resString = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+				System.Console.WriteLine("Getting response stream " + resString);
+			}catch(System.Exception e)
+			{
+				System.Console.WriteLine("Exception : " + e);
+			}
 		}
 
 		public void AskForBaladeNote(Balade b)
@@ -611,7 +637,7 @@ namespace telverio
 			if (n != null)
 			{
 				float tempNote = -1;
-				if (float.TryParse(n.note_moy.Replace(".",","),out tempNote))
+				if (float.TryParse(n.note_moy.Replace(",","."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempNote))
 				{
 					b.note = (int)tempNote;
 				}
@@ -643,7 +669,7 @@ namespace telverio
 			if (n != null)
 			{
 				float tempNote = -1;
-				if (float.TryParse(n.note_moy.Replace(".",","),out tempNote))
+				if (float.TryParse(n.note_moy.Replace(",","."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempNote))
 				{
 					p.note = (int)tempNote;
 				}
@@ -667,23 +693,29 @@ namespace telverio
 			request.ContentType="application/x-www-form-urlencoded";
 			string _data = "id=" + p.id + "&note=" + note;
 			byte[] data = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(_data);
-			using(System.IO.Stream stream = request.GetRequestStream())
+			try
 			{
-				stream.Write(data, 0, data.Length);
-			}
+				using(System.IO.Stream stream = request.GetRequestStream())
+				{
+					stream.Write(data, 0, data.Length);
+				}
 
-			data = null;
-			System.Console.WriteLine("PostNoteForPOIAsync");
-			System.Console.WriteLine("Request: " + _request);
-			System.Console.WriteLine("Post: " + _data);
-			WebResponse response = await Task.Run(() => request.GetResponse());
-			System.Console.WriteLine("Getting response " + response);
-			Stream s = response.GetResponseStream();
-			var reader = new StreamReader(s);
-			string resString = reader.ReadToEnd();
-			reader.Close();
-			response.Close();
-			System.Console.WriteLine("Getting response stream " + resString);
+				data = null;
+				System.Console.WriteLine("PostNoteForPOIAsync");
+				System.Console.WriteLine("Request: " + _request);
+				System.Console.WriteLine("Post: " + _data);
+				WebResponse response = await Task.Run(() => request.GetResponse());
+				System.Console.WriteLine("Getting response " + response);
+				Stream s = response.GetResponseStream();
+				var reader = new StreamReader(s);
+				string resString = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+				System.Console.WriteLine("Getting response stream " + resString);
+			}catch(System.Exception e)
+			{
+				System.Console.WriteLine("Exception : " + e);
+			}
 		}
 		public void AskForPOINote(POI p)
 		{
@@ -702,7 +734,7 @@ namespace telverio
 			if (n != null)
 			{
 				float tempNote = -1;
-				if (float.TryParse(n.note_moy.Replace(".",","),out tempNote))
+				if (float.TryParse(n.note_moy.Replace(",","."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempNote))
 				{
 					p.note = (int)tempNote;
 				}
@@ -810,6 +842,7 @@ namespace telverio
 		}
 
 		int nbchangesFound=0;
+		bool requestFailed = false;
 		private void ReceiveUpdatePacks(string json)
 		{
 			System.Console.WriteLine("--------- UPDATE PACKS --------------");
@@ -1523,6 +1556,7 @@ namespace telverio
 
 				return result;
 			}catch{
+				requestFailed = true;
 				return string.Empty;
 			}
 		}

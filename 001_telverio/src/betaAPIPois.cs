@@ -837,7 +837,7 @@ namespace telverio
                 // the device locale. For example, "49.894,2.295" gives 49.894. An empty first part
                 // gives 0, and so does text that fails to parse, because TryParse sets the output
                 // to 0 on failure.
-                string[] georeferencementSplitted = georeferencement_sy_rendre.Split(',');
+                string[] georeferencementSplitted = (georeferencement_sy_rendre ?? string.Empty).Split(',');
                 double resLat = 0;
                 if (georeferencementSplitted.Length > 0 &&
                     !String.IsNullOrEmpty(georeferencementSplitted [0]))
@@ -861,7 +861,7 @@ namespace telverio
                 // Longitude is the second comma-separated part, parsed the same way. For
                 // "49.894,2.295" it gives 2.295. A string with no comma, or an empty second part,
                 // gives 0.
-                string[] georeferencementSplitted = georeferencement_sy_rendre.Split(',');
+                string[] georeferencementSplitted = (georeferencement_sy_rendre ?? string.Empty).Split(',');
                 double resLon = 0;
                 if (georeferencementSplitted.Length > 1 &&
                     !String.IsNullOrEmpty(georeferencementSplitted [1]))

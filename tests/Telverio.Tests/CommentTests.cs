@@ -123,5 +123,32 @@ namespace Telverio.Tests
 			Assert.Equal(4, (int)posted["note_moy"]);
 			Assert.Equal(notes, Held("notes.json", 101).Length);
 		}
+
+		[Fact]
+		public void PostingOrReadingNotesWithoutNetworkDoesNotCrash()
+		{
+			app.NewStart();
+			var walk = new telverio.Balade { id = 102 };
+			var place = new telverio.POI { id = 203 };
+			var comment = new telverio.Comment { author = "Léa", author_email = "lea@example.org", content = "Belle balade", note_moy = 4, comment_id = 1 };
+			var recorder = new EscapeRecorder();
+			app.Server.Stop();
+			try
+			{
+				recorder.Run(() => {
+					telverio.VersionManager.Instance.PostNoteForBaladeAsync(walk, 4);
+					telverio.VersionManager.Instance.PostNoteForPOIAsync(place, 4);
+					telverio.VersionManager.Instance.PostCommentForBaladeAsync(walk, comment);
+					telverio.VersionManager.Instance.PostCommentForPOIAsync(place, comment);
+					telverio.VersionManager.Instance.PostCommentNoteAsync(comment);
+					new telverio.NoteAdapter(app.Activity, 102, null);
+				});
+			}
+			finally
+			{
+				app.Server.Start(app.Server.Port);
+			}
+			Assert.Null(recorder.Escaped);
+		}
 	}
 }
