@@ -27,6 +27,10 @@ namespace telverio
         private List<Comment> list;
         private List<string> desc = new List<string>();
         /// <summary>
+        /// The page view whose stars and buttons have their click handlers.
+        /// </summary>
+        private View _clicksView;
+        /// <summary>
         /// The default rating texts are empty until OnResume fills them, so UpdateListNote indexes
         /// desc only after a resume.
         /// </summary>
@@ -112,8 +116,8 @@ namespace telverio
             MainActivity.mainActivity.ChangeBarMode(MainActivity.BAR_MODE.SEARCH_MODE);
             MainActivity.mainActivity.RegisterSearchCallback(this);
 
-            // Ordered from no rating through great; index i labels rating i, so this list needs at
-            // least five entries.
+            // Ordered from the lowest rating through great; index i labels rating i + 1, so this
+            // list needs five entries.
             desc = new List<string>() { GetString(Resource.String.comment_none), GetString(Resource.String.comment_bad), GetString(Resource.String.comment_good), GetString(Resource.String.comment_nice), GetString(Resource.String.comment_great)};
 
 
@@ -130,105 +134,110 @@ namespace telverio
             }
                 
 
-            //////////////////
-            /// notes
-            _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star1).Click += (object sender, EventArgs e) =>
-                {
-                    ComChooseNote(1);
-                };
-            _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star2).Click += (object sender, EventArgs e) =>
-                {
-                    ComChooseNote(2);
-                };
-            _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star3).Click += (object sender, EventArgs e) =>
-                {
-                    ComChooseNote(3);
-                };
-            _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star4).Click += (object sender, EventArgs e) =>
-                {
-                    ComChooseNote(4);
-                };
-            _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star5).Click += (object sender, EventArgs e) =>
-                {
-                    ComChooseNote(5);
-                };
-
-            //////////////////
-            // post
-            _container.FindViewById(Resource.Id.com_btnSend).Click += (object sender, EventArgs e) =>
-                {
-                    Comment c = new Comment();
-                    // Read through the activity, not the container, so these fields must be in the
-                    // activity's current view tree.
-                    c.author = Activity.FindViewById<EditText>(Resource.Id.edit_author).Text;
-                    c.author_email = Activity.FindViewById<EditText>(Resource.Id.edit_mail).Text;
-                    c.content = Activity.FindViewById<EditText>(Resource.Id.edit_comment).Text;
-                    c.note_moy = _currentNote;
-
-                    // When there is comment text, author and email are required for both walks and
-                    // places; a bare rating on a place does not need them.
-                    if (c.content.Length > 0)
-                        if (c.author.Length == 0 || c.author_email.Length == 0)
-                        {
-                            AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
-                            builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
-                            builder.SetTitle("Vous devez renseigner les champs auteur et email");
-                            builder.SetPositiveButton("Fermer", delegate(object s, DialogClickEventArgs dlg) { });
-                            Dialog dialog = builder.Create();
-                            dialog.Show();
-                            return;
-                        }
-
-                    if (_currentObject is Balade)
+            // Attached once per view: a later resume of the same page adds no second handler.
+            if (_clicksView != View)
+            {
+                _clicksView = View;
+                //////////////////
+                /// notes
+                _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star1).Click += (object sender, EventArgs e) =>
                     {
-                        // Walks always need author and email, even when only a rating is sent.
-                        if (c.author.Length == 0 || c.author_email.Length == 0)
-                        {
-                            AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
-                            builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
-                            builder.SetTitle("Vous devez renseigner les champs auteur et email");
-                            builder.SetPositiveButton("Fermer", delegate(object s, DialogClickEventArgs dlg) { });
-                            Dialog dialog = builder.Create();
-                            dialog.Show();
-                        }
-                        else
-                        {
-                            if (c.content.Length == 0)
+                        ComChooseNote(1);
+                    };
+                _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star2).Click += (object sender, EventArgs e) =>
+                    {
+                        ComChooseNote(2);
+                    };
+                _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star3).Click += (object sender, EventArgs e) =>
+                    {
+                        ComChooseNote(3);
+                    };
+                _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star4).Click += (object sender, EventArgs e) =>
+                    {
+                        ComChooseNote(4);
+                    };
+                _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.com_star5).Click += (object sender, EventArgs e) =>
+                    {
+                        ComChooseNote(5);
+                    };
+
+                //////////////////
+                // post
+                _container.FindViewById(Resource.Id.com_btnSend).Click += (object sender, EventArgs e) =>
+                    {
+                        Comment c = new Comment();
+                        // Read through the activity, not the container, so these fields must be in the
+                        // activity's current view tree.
+                        c.author = Activity.FindViewById<EditText>(Resource.Id.edit_author).Text;
+                        c.author_email = Activity.FindViewById<EditText>(Resource.Id.edit_mail).Text;
+                        c.content = Activity.FindViewById<EditText>(Resource.Id.edit_comment).Text;
+                        c.note_moy = _currentNote;
+
+                        // When there is comment text, author and email are required for both walks and
+                        // places; a bare rating on a place does not need them.
+                        if (c.content.Length > 0)
+                            if (c.author.Length == 0 || c.author_email.Length == 0)
                             {
-                                // With an empty comment only the rating is posted; _currentNote
-                                // stays 0 if no star was tapped.
-                                VersionManager.Instance.PostNoteForBaladeAsync(_currentObject as Balade, (int)c.note_moy);
+                                AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
+                                builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
+                                builder.SetTitle("Vous devez renseigner les champs auteur et email");
+                                builder.SetPositiveButton("Fermer", delegate(object s, DialogClickEventArgs dlg) { });
+                                Dialog dialog = builder.Create();
+                                dialog.Show();
+                                return;
+                            }
+
+                        if (_currentObject is Balade)
+                        {
+                            // Walks always need author and email, even when only a rating is sent.
+                            if (c.author.Length == 0 || c.author_email.Length == 0)
+                            {
+                                AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
+                                builder.SetIconAttribute(Android.Resource.Attribute.AlertDialogIcon);
+                                builder.SetTitle("Vous devez renseigner les champs auteur et email");
+                                builder.SetPositiveButton("Fermer", delegate(object s, DialogClickEventArgs dlg) { });
+                                Dialog dialog = builder.Create();
+                                dialog.Show();
                             }
                             else
                             {
-                                VersionManager.Instance.PostCommentForBaladeAsync(_currentObject as Balade, c);
+                                if (c.content.Length == 0)
+                                {
+                                    // With an empty comment only the rating is posted; _currentNote
+                                    // stays 0 if no star was tapped.
+                                    VersionManager.Instance.PostNoteForBaladeAsync(_currentObject as Balade, (int)c.note_moy);
+                                }
+                                else
+                                {
+                                    VersionManager.Instance.PostCommentForBaladeAsync(_currentObject as Balade, c);
                                 
+                                }
+                                // Opened right away; the post has not finished, so the list may not
+                                // show the new entry yet.
+                                OpenCommentList();
                             }
-                            // Opened right away; the post has not finished, so the list may not
-                            // show the new entry yet.
+                        }
+                        else if (_currentObject is POI)
+                        {
+                            if (c.content.Length == 0)
+                            {
+                                VersionManager.Instance.PostNoteForPOIAsync(_currentObject as POI, (int)c.note_moy);
+                            }
+                            else
+                            {
+                                VersionManager.Instance.PostCommentForPOIAsync(_currentObject as POI, c);
+                            }
                             OpenCommentList();
                         }
-                    }
-                    else if (_currentObject is POI)
-                    {
-                        if (c.content.Length == 0)
-                        {
-                            VersionManager.Instance.PostNoteForPOIAsync(_currentObject as POI, (int)c.note_moy);
-                        }
-                        else
-                        {
-                            VersionManager.Instance.PostCommentForPOIAsync(_currentObject as POI, c);
-                        }
-                        OpenCommentList();
-                    }
-                };
+                    };
 
-            //////////////////
-            // select title
-            _container.FindViewById(Resource.Id.ll_titleButton).Click += (object sender, EventArgs e) =>
-                {
-                    OpenCommentList();
-                };
+                //////////////////
+                // select title
+                _container.FindViewById(Resource.Id.ll_titleButton).Click += (object sender, EventArgs e) =>
+                    {
+                        OpenCommentList();
+                    };
+            }
 
             //////////////////
             /// note anim
@@ -246,6 +255,8 @@ namespace telverio
                 _container.FindViewById<LinearLayout>(Resource.Id.l23),
                 _container.FindViewById<LinearLayout>(Resource.Id.l32),
                 _container.FindViewById<LinearLayout>(Resource.Id.l41)};
+            // Comments fetched before this resume are drawn now.
+            UpdateListNote();
 
             if (_currentObject is Balade)
             {
@@ -329,15 +340,15 @@ namespace telverio
                 });
 
             ListComment lc = VersionManager.Instance.ReceiveJSONUpdate<ListComment>(str);
-            // An unparsable reply leaves lc null, and the next line then throws inside an async
-            // void, which nothing can catch.
-            list = lc.liste_comment;
+            // An unparsable reply or a failed request leaves lc null: the breakdown then counts
+            // no comment.
+            list = lc != null ? lc.liste_comment : null;
             UpdateListNote();
         }
 
         private void UpdateListNote()
         {
-            // Skipped when the page was detached or never resumed; the result is then discarded.
+            // Skipped when the page was detached or not yet resumed; OnResume draws the result then.
             if (list_note != null)
             {
                 float width = (float)_container.FindViewById(Resource.Id.ll_titleButton).LayoutParameters.Width;

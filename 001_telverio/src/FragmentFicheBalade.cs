@@ -62,6 +62,11 @@ namespace telverio
 		GoogleMap _currentMap = null;
 		MapTools.MarkerClickListener _markerClickListener = null;
 		ViewGroup _container;
+		/// <summary>
+		/// The page view whose buttons have their click handlers: OnResume sets it once they are
+		/// attached, so a later resume, or a set-up run again on the same view, attaches none again.
+		/// </summary>
+		View _clicksView;
 
 		protected CancellationTokenSource rereshToken;
 
@@ -200,6 +205,7 @@ namespace telverio
 					LoadVideoAd();
 				}
 
+				_clicksView = View;
 			}
 		}
 
@@ -259,6 +265,9 @@ namespace telverio
 			int siteId = Customisation.SASSiteId();
 			int pageId = Customisation.SASBannerId();
 			var keywordsArrayPath = Customisation.SASFichePageId();
+			// The banner of an earlier resume is taken off, so the page shows one banner.
+			if (bannerView != null)
+				linearLayoutAdBanner.RemoveView(bannerView);
 			bannerView = new SASBannerView(this.Activity);
 			bannerView.LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 			bannerView.Visibility = Android.Views.ViewStates.Invisible;
@@ -990,8 +999,6 @@ namespace telverio
 			// add the marker on the map
 			_map.AddMarker(marker);
 
-			SetUpPoisOnMap(_map);
-
 			var _map_container = _container.FindViewById<FrameLayout>(Resource.Id.frame_map2D);
 
 			// We center the balade on the map
@@ -1208,6 +1215,7 @@ namespace telverio
 						linktitle.Text = "Découvrez les offres de dernière minute : " + _currentBalade.informations_pratiques_internet;
 					}
 					groupButton.Visibility = ViewStates.Visible;
+					groupButton.Click -= onLastMinuteOffersButtonClicked;
 					groupButton.Click += onLastMinuteOffersButtonClicked;
 
 				}
@@ -1236,10 +1244,12 @@ namespace telverio
 					UITools.SetImage(groupButton, GetString(Resource.String.ressourceFavouriteImage));
 					// Only one of the two handlers may stay attached. The confirm callbacks remove
 					// the old one before SetUpFavouriteButton adds the other.
+					groupButton.Click -= RemoveFromFavourite;
 					groupButton.Click += RemoveFromFavourite;
 				} else  // else we can add it to favorites
 				{
 					UITools.SetImage(groupButton, GetString(Resource.String.ressourceNotFavouriteImage));
+					groupButton.Click -= AddToFavourite;
 					groupButton.Click += AddToFavourite;
 				}
 			}
@@ -1368,7 +1378,7 @@ namespace telverio
 			}
 
 			var imageButton = _container.FindViewById<ImageButton>(Resource.Id.fragment_page_fiche_poi_imagebutton);
-			if (imageButton != null)
+			if (imageButton != null && _clicksView != View)
 			{
 				imageButton.Click += (a, b) =>
 				{
@@ -1383,7 +1393,7 @@ namespace telverio
 				};
 			}
 
-			if (groupButton != null)
+			if (groupButton != null && _clicksView != View)
 			{
 				groupButton.Click += (a, b) =>
 				{
@@ -1413,7 +1423,7 @@ namespace telverio
 			}
 
 			var imageButton = _container.FindViewById<ImageButton>(Resource.Id.fragment_page_fiche_syrendre_imagebutton);
-			if (imageButton != null)
+			if (imageButton != null && _clicksView != View)
 			{
 				imageButton.Click += (a, b) =>
 				{
@@ -1421,7 +1431,7 @@ namespace telverio
 				};
 			}
 
-			if (groupButton != null)
+			if (groupButton != null && _clicksView != View)
 			{
 				groupButton.Click += (a, b) =>
 				{
@@ -1440,7 +1450,7 @@ namespace telverio
 			}
 
 			var imageButton = _container.FindViewById<ImageButton>(Resource.Id.fragment_page_fiche_mode_carte_imagebutton);
-			if (imageButton != null)
+			if (imageButton != null && _clicksView != View)
 			{
 				imageButton.Click += (a, b) =>
 				{
@@ -1448,7 +1458,7 @@ namespace telverio
 				};
 			}
 
-			if (groupButton != null)
+			if (groupButton != null && _clicksView != View)
 			{
 				groupButton.Click += (a, b) =>
 				{
@@ -1471,10 +1481,13 @@ namespace telverio
 
 				UpdateOfflineButton();
 
-				toggleButton.Click += (a, b) =>
+				if (_clicksView != View)
 				{
-					switchOffline();
-				};
+					toggleButton.Click += (a, b) =>
+					{
+						switchOffline();
+					};
+				}
 			}
 		}
 
@@ -1583,7 +1596,7 @@ namespace telverio
 		void SetUpMapButton()
 		{
 			var leftRadioButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_mappage_map_2dImageButton);
-			if (leftRadioButton != null)
+			if (leftRadioButton != null && _clicksView != View)
 			{
 				leftRadioButton.Click += (object sender, EventArgs e) =>
 				{
@@ -1592,7 +1605,7 @@ namespace telverio
 				};
 			}
 			var rightRadioButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_mappage_map_3dImageButton);
-			if (rightRadioButton != null)
+			if (rightRadioButton != null && _clicksView != View)
 			{
 				rightRadioButton.Click += (object sender, EventArgs e) =>
 				{
@@ -1602,7 +1615,7 @@ namespace telverio
 			}
 			var startRheckButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_mappage_balade_start_imageButton);
 
-			if (startRheckButton != null)
+			if (startRheckButton != null && _clicksView != View)
 			{
 				startRheckButton.Click += (object sender, EventArgs e) =>
 				{
@@ -1627,7 +1640,7 @@ namespace telverio
 			}
 
 			var resumeBackButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_resume_tapback_image);
-			if (resumeBackButton != null)
+			if (resumeBackButton != null && _clicksView != View)
 			{
 				resumeBackButton.Click += (object sender, EventArgs e) =>
 				{
@@ -1650,7 +1663,7 @@ namespace telverio
 			}
 
 			var resumeStopButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_resume_tapback_stop);
-			if (resumeStopButton != null)
+			if (resumeStopButton != null && _clicksView != View)
 			{
 				resumeStopButton.Click += (object sender, EventArgs e) =>
 				{
@@ -1933,10 +1946,13 @@ namespace telverio
 			gallery.Adapter = adapter;
 
 			/// We link the event on the illustration
-			gallery.ItemClick += (object sender, Android.Widget.AdapterView.ItemClickEventArgs args) =>
+			if (_clicksView != View)
 			{
-				ClickOnIllustrationCarrousel(args.Position);
-			};
+				gallery.ItemClick += (object sender, Android.Widget.AdapterView.ItemClickEventArgs args) =>
+				{
+					ClickOnIllustrationCarrousel(args.Position);
+				};
+			}
 		}
 
 		void FillLabels(Balade balade)
@@ -1994,7 +2010,7 @@ namespace telverio
 			}
 
 			// add share balade button (share text with another application)
-			if (_container.FindViewById(Resource.Id.shareButton) != null)
+			if (_container.FindViewById(Resource.Id.shareButton) != null && _clicksView != View)
 			{
 				_container.FindViewById<ImageButton>(Resource.Id.shareButton).Click += (a, b) =>
 				{
@@ -2092,10 +2108,13 @@ namespace telverio
 			img.LayoutParameters.Width = 75;
 			img.LayoutParameters.Height = 75;
 
-			img.Click += (a, c) =>
+			if (_clicksView != View)
 			{
-				ClickOnSponsorLogo(sponsor);
-			};
+				img.Click += (a, c) =>
+				{
+					ClickOnSponsorLogo(sponsor);
+				};
+			}
 		}
 
 		void ClickOnIllustrationCarrousel(int index)
@@ -2218,10 +2237,13 @@ namespace telverio
 					pNoteView.SetNote(note);
 				}
 
-				pNoteView.Click += (object sender, EventArgs e) =>
+				if (_clicksView != View)
 				{
-					OpenNotePopup();
-				};
+					pNoteView.Click += (object sender, EventArgs e) =>
+					{
+						OpenNotePopup();
+					};
+				}
 			}
 		}
 		void SetEnfant(Balade b)

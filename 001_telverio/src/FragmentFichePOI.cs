@@ -34,6 +34,11 @@ namespace telverio
 		private GoogleMap _map3D;
 
 		ViewGroup _container;
+		/// <summary>
+		/// The page view whose buttons have their click handlers: OnResume sets it once they are
+		/// attached, so a later resume of the same view attaches none again.
+		/// </summary>
+		View _clicksView;
 		public FragmentFichePOI ()
 		{
 		}
@@ -84,19 +89,7 @@ namespace telverio
 			// Each resume starts on the detail view, with the map containers hidden.
 			GotoFiche ();
 
-			if (_container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap2D) != null) {
-				_container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap2D).Click += delegate {
-					GotoMap2D ();
-				};
-			}
-
-			if (_container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap3D) != null) {
-				_container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap3D).Click += delegate {
-					GotoMap3D ();
-				};
-			}
-
-			if (_container.FindViewById(Resource.Id.buttonShare) != null) {
+			if (_clicksView != View && _container.FindViewById(Resource.Id.buttonShare) != null) {
 				_container.FindViewById<ImageButton> (Resource.Id.buttonShare).Click += delegate {
 					
 					//Google Analytics
@@ -119,6 +112,7 @@ namespace telverio
 					Activity.StartActivity (Intent.CreateChooser (sharingIntent, Customisation.Config("SharePOI")));
 				};
 			}
+			_clicksView = View;
 		}
 
 		private void SetUpFavouriteButton(){
@@ -132,9 +126,11 @@ namespace telverio
 				// image and the remove handler.
 				if (_currentPOI.IsOneOfMyFavourite) {
 					UITools.SetImage ( button, GetString(Resource.String.FavPOIOff));
+					button.Click -= RemoveFromFavourite;
 					button.Click += RemoveFromFavourite;
 				} else {
 					UITools.SetImage ( button, GetString(Resource.String.FavPOIOn));
+					button.Click -= AddToFavourite;
 					button.Click += AddToFavourite;
 				}
 			} 
@@ -203,14 +199,14 @@ namespace telverio
 
 		private void SetUpMapButton(){
 			widgetImageButtonCustomisable b = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap2D);
-			if (b != null) {
+			if (b != null && _clicksView != View) {
 				b.Click += (sender, e) => {
 					widgetImageButtonCustomisable bu = sender as widgetImageButtonCustomisable;
 					On2DMapClicked (bu.Checked);
 				};
 			}
 			widgetImageButtonCustomisable b2 = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap3D);
-			if (b2 != null) {
+			if (b2 != null && _clicksView != View) {
 				b2.Click += (sender, e) => {
 					widgetImageButtonCustomisable bu = sender as widgetImageButtonCustomisable;
 					On3DMapClicked (bu.Checked);
@@ -551,28 +547,30 @@ namespace telverio
 			}
 
 			g.Adapter = adapter;
-			g.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs args) {
+			if (_clicksView != View) {
+				g.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs args) {
 
-				// This checks the tapped position against the illustration list before indexing,
-				// in case the adapter reports more items than the list holds.
-				if (illustrations.Count > args.Position) {
-					Illustration illu = illustrations [args.Position];
+					// This checks the tapped position against the illustration list before indexing,
+					// in case the adapter reports more items than the list holds.
+					if (illustrations.Count > args.Position) {
+						Illustration illu = illustrations [args.Position];
 
-					FragmentIllustration.OnIllustrationSelectedListener listener;
-					try
-					{
-						// The hosting activity must implement the listener. If the cast fails, it
-						// is rethrown with the activity name added.
-						listener = (FragmentIllustration.OnIllustrationSelectedListener) Activity;
+						FragmentIllustration.OnIllustrationSelectedListener listener;
+						try
+						{
+							// The hosting activity must implement the listener. If the cast fails, it
+							// is rethrown with the activity name added.
+							listener = (FragmentIllustration.OnIllustrationSelectedListener) Activity;
+						}
+						catch (System.SystemException e)
+						{
+							throw new System.SystemException(Activity.ToString()
+								+ " must implement OnIllustrationSelectedListener " + e.ToString());
+						}
+						listener.OpenIllustrationFragment (illu);
 					}
-					catch (System.SystemException e)
-					{
-						throw new System.SystemException(Activity.ToString()
-							+ " must implement OnIllustrationSelectedListener " + e.ToString());
-					}
-					listener.OpenIllustrationFragment (illu);
-				}
-			};
+				};
+			}
 			// This sets 30 pixels between gallery items.
 			g.SetSpacing (30);
 
@@ -668,9 +666,11 @@ namespace telverio
 				if (note >= 0) {
 					l.SetNote (note);
 				}
-				l.Click += (sender, e) => {
-					OpenNotePopup();
-				};
+				if (_clicksView != View) {
+					l.Click += (sender, e) => {
+						OpenNotePopup();
+					};
+				}
 			}
 		}
 			
@@ -697,7 +697,7 @@ namespace telverio
 			if (textV != null && p.informations_pratiques_internet!=null && p.informations_pratiques_internet.Length > 0) {
 				textV.Click += (sender, e) => {
 					Intent intent = new Intent (Intent.ActionView);
-					intent.SetData (Android.Net.Uri.Parse ("http://" + p.informations_pratiques_internet.Replace ("http://", string.Empty)));
+					intent.SetData (Android.Net.Uri.Parse (p.informations_pratiques_internet.StartsWith ("https://") ? p.informations_pratiques_internet : "http://" + p.informations_pratiques_internet.Replace ("http://", string.Empty)));
 					Activity.StartActivity (intent);
 				};
 			}
@@ -720,7 +720,7 @@ namespace telverio
 		private void SetInfosPratiquesTelephone(POI p){
 			TextView textV = _container.FindViewById<TextView>(Resource.Id.FichePOITelephone);
 			SetLabelNullable (textV, p.informations_pratiques_telephone, _container.FindViewById(Resource.Id.FichePOITelephoneSep));
-			if (textV != null && p.informations_pratiques_telephone!=null && p.informations_pratiques_telephone.Length > 0) {
+			if (textV != null && p.informations_pratiques_telephone!=null && p.informations_pratiques_telephone.Length > 0 && _clicksView != View) {
 				textV.Click += (sender, e) => {
 					Intent intent = new Intent (Intent.ActionDial);
 					// Dashes are removed before dialling, so "01-23-45" becomes "tel:012345".
@@ -741,11 +741,11 @@ namespace telverio
 			View ln = _container.FindViewById(Resource.Id.FichePOIWebSep);
 			SetLabelNullable (textV, p.informations_pratiques_internet, ln);
 			// The browser action is attached only when a site is present, so empty rows stay
-			// hidden and inert.
-			if (textV != null && p.informations_pratiques_internet!=null && p.informations_pratiques_internet.Length > 0) {
+			// hidden and inert. An https address keeps its scheme.
+			if (textV != null && p.informations_pratiques_internet!=null && p.informations_pratiques_internet.Length > 0 && _clicksView != View) {
 				textV.Click += (sender, e) => {
 					Intent intent = new Intent (Intent.ActionView);
-					intent.SetData (Android.Net.Uri.Parse ("http://" + p.informations_pratiques_internet.Replace ("http://", string.Empty)));
+					intent.SetData (Android.Net.Uri.Parse (p.informations_pratiques_internet.StartsWith ("https://") ? p.informations_pratiques_internet : "http://" + p.informations_pratiques_internet.Replace ("http://", string.Empty)));
 					Activity.StartActivity (intent);
 				};
 			}
@@ -761,7 +761,7 @@ namespace telverio
 			if (p.content != null) {
 				// "\r\n" is replaced before "\n", so a Windows line break gives one "<br>", not
 				// two. For example, "a\r\nb" becomes "a<br>b".
-				SetLabelNullable (textV, p.content.Replace ("\r\n", "<br>").Replace ("\n", "<br>"));
+				SetLabelNullable (textV, Html.FromHtml (p.content.Replace ("\r\n", "<br>").Replace ("\n", "<br>")).ToString ());
 			}
 		}
 

@@ -30,9 +30,9 @@ namespace telverio
 			base.OnCreateView(inflater, container, savedInstanceState);
 
 			View thisView = inflater.Inflate(Resource.Layout.FicheSponsor, container, false);
-            // Views are looked up through the parent container, not the inflated view, so the
-            // fiche views have to be attached to it before they are searched.
-            _container = container;
+            // The fragment's own view, not the parent container that other fragments' views may
+            // share: the lookups and the recycling in OnDestroy keep to it.
+            _container = (ViewGroup)thisView;
             UITools.ChangeFont(Activity, thisView, MainActivity.HelveticaFont);
 
 			return thisView;
@@ -41,8 +41,7 @@ namespace telverio
         public override void OnDestroy()
         {
             base.OnDestroy();
-            // Bitmaps are recycled across the whole container, which covers views beyond this
-            // fragment's own.
+            // Only the bitmaps of this fragment's own view are recycled.
             UITools.RecyclesBitmaps(_container);
         }
 
@@ -63,7 +62,7 @@ namespace telverio
 		}
 
 		/// <summary>
-		/// The fiche is filled once its view is in the container, where the lookups search.
+		/// The fiche is filled once its view is created, where the lookups search.
 		/// </summary>
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
 		{
@@ -125,11 +124,10 @@ namespace telverio
 			}
 		}
 
-		/// <summary>
-		/// Unlike SetTitle, a null sponsor is not checked here.
-		/// </summary>
 		private void SetDescription(Sponsor s)
 		{
+			if (s == null)
+				return;
 
             var test3 = _container.FindViewById<TextView>(Resource.Id.aficheSponsorDescription);
 

@@ -72,8 +72,6 @@ namespace telverio
 				twoState = utilitaryTypedArray.GetBoolean(Resource.Styleable.widgetImageButtonParam_twostate,false);
 			}
 			utilitaryTypedArray.Recycle();
-			// Only this constructor attaches the click handler. Buttons built with a defStyle do
-			// not flip when clicked unless Toggle is called.
 			Click+= (object sender, EventArgs e) =>
 				{
 					if (twoState)
@@ -88,14 +86,12 @@ namespace telverio
 			TypedArray utilitaryTypedArray = context.ObtainStyledAttributes(attrs, Resource.Styleable.widgetImageButtonParam);
 			if (utilitaryTypedArray != null)
 			{
-				// This reads into a local variable, so url_off keeps its empty default, and the
-				// off state later looks up the folder path alone.
-				string url = utilitaryTypedArray.GetString(Resource.Styleable.widgetImageButtonParam_url_off);
-				if(url!=null)
+				url_off = utilitaryTypedArray.GetString(Resource.Styleable.widgetImageButtonParam_url_off);
+				if(url_off!=null)
 				{
 					try
 					{
-						Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url));
+						Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url_off));
 						Color color = new Color(0, 0, 0, 0);
 						this.SetBackgroundColor(color);
 						UITools.ImageViewSetURL(this, uri1.Path, false, false);
@@ -109,6 +105,13 @@ namespace telverio
 				twoState = utilitaryTypedArray.GetBoolean(Resource.Styleable.widgetImageButtonParam_twostate,false);
 				utilitaryTypedArray.Recycle();
 			}
+			Click+= (object sender, EventArgs e) =>
+				{
+					if (twoState)
+					{
+						Toggle();
+					}
+				};
 		}
 		/// <summary>
 		/// A button without twostate is always unchecked, so Toggle keeps it false.

@@ -64,6 +64,28 @@ namespace Telverio.Tests
 		}
 
 		[Fact]
+		public void TheFormCountsNoCommentWhenTheyCannotBeRead()
+		{
+			string file = Path.Combine(app.Server.DataDir, "comments.json"), saved = File.ReadAllText(file);
+			using (var device = app.StartOnMainScreen())
+			{
+				device.TapRow("gallery", "Hortillonnages");
+				File.WriteAllText(file, "[");
+				try
+				{
+					device.Send("tap widgetIconNote");
+					device.Send("wait 1");
+				}
+				finally
+				{
+					File.WriteAllText(file, saved);
+				}
+				Assert.Equal(new[] { "Sans intérêt (0 commentaire)", "Moyen (0 commentaire)", "Bien (0 commentaire)", "Très bien (0 commentaire)", "Excellent (0 commentaire)" }, Breakdown(device.Send("screen")));
+				Assert.Equal(0, device.Quit());
+			}
+		}
+
+		[Fact]
 		public void ACommentNeedsItsAuthorAndEmailThenIsPostedWithItsNote()
 		{
 			string text = "Balade faite en famille " + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -54,7 +54,8 @@ namespace Telverio.Tests
 				Assert.Contains("FichePOITitle TextView \"Cathédrale Notre-Dame d'Amiens\"", device.Send("screen"));
 				device.Send("tap image_map_button");
 				Assert.Contains("marker 0 [m0] \"Cathédrale Notre-Dame d'Amiens\" 49.89460,2.30220", device.Send("screen"));
-				device.Send("tap buttonMap3D");
+				// One tap switches once.
+				Assert.Equal(2, device.Send("tap buttonMap3D").Split("analytics: event UI/Map 3D/").Length);
 				map = device.Send("screen");
 				Assert.Contains("google map (hybrid) camera 49.89460,2.30220 zoom 18.0 tilt 65", map);
 				Assert.Contains("marker 0 [m0] \"Cathédrale Notre-Dame d'Amiens\"", map);
@@ -163,6 +164,12 @@ namespace Telverio.Tests
 				for (int i = 0; i < 15 && (screen = device.Send("screen")).Contains("[disabled]"); i++)
 					device.Send("wait 1");
 				Assert.Contains("fragment_page_fiche_offline_toggle ToggleButton \"Carte hors ligne\" [checked]\n", screen.Replace("\r", ""));
+				// Off and on again on the same page: the download is queued again, once.
+				device.Send("tap fragment_page_fiche_offline_toggle");
+				device.Send("tap fragment_page_fiche_offline_toggle");
+				Assert.Contains("fragment_page_fiche_offline_toggle ToggleButton \"Carte hors ligne\" [checked] [disabled]", device.Send("screen"));
+				for (int i = 0; i < 15 && device.Send("screen").Contains("[disabled]"); i++)
+					device.Send("wait 1");
 
 				device.Send("network off");
 				device.Send("tap fragment_page_fiche_mode_carte_imagebutton");

@@ -26,9 +26,9 @@ namespace customfragment
             base.OnCreateView(inflater, container, savedInstanceState);
 
             RelativeLayout view = (RelativeLayout)inflater.Inflate(Resource.Layout.Background, container, false);
-            // Keeps the parent container rather than this fragment's own view, so the recycling in
-            // OnDestroy covers the whole container.
-            _container = container;
+            // Keeps this fragment's own view, not the parent container that other fragments' views
+            // may share, so the recycling in OnDestroy covers only its own bitmaps.
+            _container = view;
             telverio.UITools.ChangeFont(Activity, view, telverio.MainActivity.HelveticaFont);
 
             return view;
@@ -43,8 +43,6 @@ namespace customfragment
         public override void OnDestroy()
         {
             base.OnDestroy();
-            // Runs after base.OnDestroy; the container may still hold views belonging to other
-            // fragments.
             telverio.UITools.RecyclesBitmaps(_container);
         }
     }
