@@ -37,10 +37,12 @@ namespace telverio
             var item = GetItem (position) as Comment;
 
             DateTime dt;
-            // The date line is set only when the date string parses.
+            // The date line is set only when the date string parses, and cleared otherwise.
             var gdte = DateTime.TryParse (item.date, out dt);
             if (gdte) {
                 view.FindViewById<TextView> (Resource.Id.eltLabelItemCommentDate).Text = string.Format ("Posté le {0:dd MMMM yyyy} par {1}", dt, item.author);
+            } else {
+                view.FindViewById<TextView> (Resource.Id.eltLabelItemCommentDate).Text = string.Empty;
             }
             view.FindViewById<TextView>(Resource.Id.eltLabelItemCommentMessage).Text =  item.content;
             // The average note is truncated toward zero, e.g. 3.7 shows as 3.
@@ -75,6 +77,9 @@ namespace telverio
             string json = await Task.Run<string> (() => { return VersionManager.Instance.LaunchRequest (request); });
             ListComment loaded = VersionManager.Instance.ReceiveJSONUpdate<ListComment>(json);
 
+            // No reply (LaunchRequest gives an empty string) or an unreadable one leaves the list empty.
+            if (loaded == null)
+                return;
             list = loaded.liste_comment;
             NotifyDataSetChanged ();
         }

@@ -50,10 +50,14 @@ namespace telverio
 
             widgetIconDifficulty niv = view.FindViewById (Resource.Id.item_betweencarou_niveau) as widgetIconDifficulty;
             int lvl;
-            // The difficulty is set only when the level is a plain integer string.
+            // The difficulty is shown only when the level is a plain integer string. Invisible
+            // otherwise, as the rating below.
             var ok = Int32.TryParse (item.caracteristiques_parcours_niveau_unique, out lvl);
             if (ok) {
                 niv.SetLevel (lvl);
+                niv.Visibility = ViewStates.Visible;
+            } else {
+                niv.Visibility = ViewStates.Invisible;
             }
 
             widgetIconNote rate = view.FindViewById (Resource.Id.item_betweencarou_note) as widgetIconNote;

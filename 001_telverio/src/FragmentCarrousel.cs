@@ -49,8 +49,8 @@ namespace telverio
         }
 
         /// <summary>
-        /// Cached statically; SetPack does not clear them, so changing packs keeps the old walks
-        /// and places until BaseUpdate runs.
+        /// Cached statically; SetPack and BaseUpdate clear them, so they are read again for the
+        /// current pack.
         /// </summary>
         private static List<Balade> _balades = null;
         private static List<POI> _pois = null;
@@ -135,6 +135,9 @@ namespace telverio
         public void SetPack(Pack _pack)
         {
             CurrentPack = _pack;
+            _balades = null;
+            _pois = null;
+            _sponsor = null;
             // The Gallery is disposed right away; the view itself stays on screen, and only the
             // managed wrapper is released.
             using (var carrousel = CreateCarrousel())
@@ -199,6 +202,7 @@ namespace telverio
 
         #endregion
 
+        Gallery _clicksGallery;
         private Gallery CreateCarrousel()
         {
             if (Activity == null) return null;
@@ -222,12 +226,15 @@ namespace telverio
             }
 
             gallery.Adapter = carrouselAdapter;
-            // A new handler is added on every rebuild, so one tap runs the click code once for
-            // each time the carousel was built.
-            gallery.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs args)
+            // The handler is added once per gallery, so a rebuild does not add another.
+            if (_clicksGallery != gallery)
             {
-                OnCarrouselItemClick(args.Position);
-            };
+                _clicksGallery = gallery;
+                gallery.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs args)
+                {
+                    OnCarrouselItemClick(args.Position);
+                };
+            }
             
             // Matched by reference, so only the same instance that was stored gets selected.
             if (lastSelected != null)

@@ -8,6 +8,7 @@ using Com.Galrelio.Android.Library;
 using Com.Galrelio.Android.Library.Model;
 using Com.Galrelio.Android.Library.UI;
 using System;
+using System.Linq;
 
 namespace telverio
 {
@@ -56,8 +57,8 @@ namespace telverio
 
 		public void SetPacksFromAppsExcept(Application app)
 		{
-			// Same query as SetPacksFromApp: the packs of this application are loaded.
-			itemPacks = DatabaseManager.Instance.GetPacksOfApplication(app).ToArray();
+			// Every pack less the packs of this application.
+			itemPacks = DatabaseManager.Instance.packsFromAllApplications.Except(DatabaseManager.Instance.GetPacksOfApplication(app)).ToArray();
 			CreateGrid();
 		}
 
@@ -88,12 +89,12 @@ namespace telverio
 
             MainActivity.mainActivity.ChangeBarMode(MainActivity.BAR_MODE.NORMAL);
 
-			// Each call builds a new adapter and adds another ItemClick handler to the same grid,
-			// so repeated resumes add handlers and a click can run once per handler.
+			// Each call builds a new adapter; the grid keeps the one ItemClick handler it got first.
 			CreateGrid();
 
 		}
 
+		GridView _clicksGrid;
 		private GridView CreateGrid()
 		{
 			if (Activity == null)
@@ -108,7 +109,11 @@ namespace telverio
 			grid.Adapter = pa;
 			grid.CacheColorHint = Android.Graphics.Color.Transparent;
 
-			grid.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs args) { OnGridItemClick(args.Position); };
+			if (_clicksGrid != grid)
+			{
+				_clicksGrid = grid;
+				grid.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs args) { OnGridItemClick(args.Position); };
+			}
 
 			return grid;
 

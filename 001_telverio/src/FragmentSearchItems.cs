@@ -213,8 +213,6 @@ namespace telverio
                 CreateList();
             }
 
-            // Handlers are added again on every resume, so a button pressed after several resumes
-            // runs its action once per resume.
             SetUpMapButton();
 
             // The screen always reopens on the list view, even when a map was shown before.
@@ -267,8 +265,8 @@ namespace telverio
             }
             
 
-            // ItemClick is added on every call, so after several searches one click runs the
-            // handler several times.
+            // Removed first, so the list keeps one handler however often it is rebuilt.
+            itemsList.ItemClick -= OnListItemClick;
             itemsList.ItemClick += OnListItemClick;
             itemsList.CacheColorHint = Color.Transparent;
 
@@ -435,8 +433,8 @@ namespace telverio
         GoogleMap _currentMap;
 
         /// <summary>
-        /// Frames all walks if there are any, else all points; when both lists are empty the camera
-        /// is left where it is.
+        /// Frames all walks if there are any, else all points; when both lists are empty, or none
+        /// of the framed items is placed, the camera is left where it is.
         /// </summary>
         private void SetUpMap2DCamera(GoogleMap _map)
         {
@@ -511,33 +509,37 @@ namespace telverio
         }
         /// <summary>
         /// Skips zero coordinates as above. LatLngBounds.Builder.Build throws if nothing was
-        /// included, so every item having a zero coordinate ends in an exception.
+        /// included, so when every item has a zero coordinate this returns null instead.
         /// </summary>
         private LatLngBounds GetAverageBaladeLatLngBounds()
         {
             LatLngBounds.Builder builder = new LatLngBounds.Builder();
+            bool included = false;
             foreach (Balade balade in searchItemsBalades)
             {
                 if (balade.latitude != 0 && balade.longitude != 0)
                 {
                     builder.Include(new LatLng(balade.latitude, balade.longitude));
+                    included = true;
                 }
             }
-            LatLngBounds bounds = builder.Build();
+            LatLngBounds bounds = included ? builder.Build() : null;
             return bounds;
         }
 
         private LatLngBounds GetAveragePOILatLngBounds()
         {
             LatLngBounds.Builder builder = new LatLngBounds.Builder();
+            bool included = false;
             foreach (POI poi in searchIitemsPOIs)
             {
                 if (poi.latitude != 0 && poi.longitude != 0)
                 {
                     builder.Include(new LatLng(poi.latitude, poi.longitude));
+                    included = true;
                 }
             }
-            LatLngBounds bounds = builder.Build();
+            LatLngBounds bounds = included ? builder.Build() : null;
             return bounds;
         }
 
@@ -638,28 +640,36 @@ namespace telverio
             _map.SetOnInfoWindowClickListener(_markerClickListener);
         }
 
+        /// <summary>
+        /// Runs on every resume; the handlers are attached once per view of this fragment.
+        /// </summary>
+        View _mapButtonsView;
         private void SetUpMapButton()
         {
-            var button2D = this.Activity.FindViewById<widgetImageButtonCustomisable>(Resource.Id.button2Dmap);
-            if (button2D != null)
+            if (_mapButtonsView != View)
             {
-                button2D.Click += ((object sender, EventArgs e) =>
+                _mapButtonsView = View;
+                var button2D = this.Activity.FindViewById<widgetImageButtonCustomisable>(Resource.Id.button2Dmap);
+                if (button2D != null)
                 {
-                    widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
+                    button2D.Click += ((object sender, EventArgs e) =>
+                    {
+                        widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
 
-                    On2DMapClicked(toggle.Checked);
-                });
-            }
+                        On2DMapClicked(toggle.Checked);
+                    });
+                }
 
-            var button3D = this.Activity.FindViewById<widgetImageButtonCustomisable>(Resource.Id.button3Dmap);
-            if (button3D != null)
-            {
-                button3D.Click += ((object sender, EventArgs e) =>
+                var button3D = this.Activity.FindViewById<widgetImageButtonCustomisable>(Resource.Id.button3Dmap);
+                if (button3D != null)
                 {
-                    widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
+                    button3D.Click += ((object sender, EventArgs e) =>
+                    {
+                        widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
 
-                    On3DMapClicked(toggle.Checked);
-                });
+                        On3DMapClicked(toggle.Checked);
+                    });
+                }
             }
 
         }

@@ -70,13 +70,14 @@ namespace telverio
             int iterator = 0;
             foreach (Illustration illust in illustrations)
             {
-                // Null illustrations are skipped but the array keeps the list's length. For
-                // example, [a, null, b] gives urls [a, b, null] and a Count of 3.
+                // Null illustrations are skipped and the array is cut to the ones kept. For
+                // example, [a, null, b] gives urls [a, b] and a Count of 2.
                 if (illust == null)
                     continue;
                 urls[iterator] = illust.url;
                 iterator++;
             }
+            Array.Resize(ref urls, iterator);
         }
 	}
 }

@@ -300,13 +300,14 @@ namespace telverio
 
 			telverio.widgetImageButtonCustomisable wFilter = FindViewById<telverio.widgetImageButtonCustomisable>(telverio.Resource.Id.image_filter);
 			// This handler leaves the button checked in both branches and switches the filter mode
-			// each time. The filter flag follows the button's state before the click.
+			// each time. The filter flag follows the button, so it is on after the click.
 			wFilter.Click += (sender, e) => { 
 				filter = wFilter.Checked;
 				if(filter) {
 					SwitchFilterSearchMode();
 				} else  {
 					wFilter.Checked = true;
+					filter = true;
 					SwitchFilterSearchMode();
 				}
 			};
@@ -488,8 +489,7 @@ namespace telverio
 			string pageId = Customisation.SASFichePageId();
 			bannerView = new SASBannerView(this);
 			bannerView.LayoutParameters = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.WrapContent, RelativeLayout.LayoutParams.WrapContent);
-			// The banner starts invisible while it loads. Nothing shown here makes it visible
-			// again.
+			// The banner starts invisible while it loads. AdLoadingCompleted makes it visible.
 			bannerView.Visibility = ViewStates.Invisible;
 			bannerContainer.AddView(bannerView);
 			SASRotatingImageLoader loaderView = new SASRotatingImageLoader(this);
@@ -539,11 +539,12 @@ namespace telverio
 
 		/// <summary>
 		/// These are shared by the banner and interstitial loads, since both pass this activity as
-		/// the handler.
+		/// the handler. A completed load shows the banner, if one was loaded.
 		/// </summary>
 		public void AdLoadingCompleted(SASAdElement element)
 		{
 			Console.WriteLine ("Banner loading completed");
+			RunOnUiThread (() => { if (bannerView != null) bannerView.Visibility = ViewStates.Visible; });
 		}
 
 		public void AdLoadingFailed(Java.Lang.Exception exception)
@@ -592,8 +593,8 @@ namespace telverio
 		{
 			TextView dpmt = mainActivity.FindViewById<TextView> (telverio.Resource.Id.depunit);
 			// The department must match the typed text exactly, ignoring case, while the free-text
-			// query allows partial matches.
-			if(dpmt != null && dpmt.Text.Length > 0 && !item.georeferencement_departement2.ToUpper().Equals (dpmt.Text.ToUpper())) {
+			// query allows partial matches. A walk without department does not match.
+			if(dpmt != null && dpmt.Text.Length > 0 && (item.georeferencement_departement2 == null || !item.georeferencement_departement2.ToUpper().Equals (dpmt.Text.ToUpper()))) {
 				return false;
 			}
 
@@ -603,7 +604,7 @@ namespace telverio
 		public static bool AdvencedCompareBaladeCP(Balade item) 
 		{	
 			TextView cp = mainActivity.FindViewById<TextView> (telverio.Resource.Id.edit_text_cp);
-			if(cp != null && cp.Text.Length > 0 && !item.georeferencement_code_postal.ToUpper ().Equals (cp.Text.ToUpper ())) {
+			if(cp != null && cp.Text.Length > 0 && (item.georeferencement_code_postal == null || !item.georeferencement_code_postal.ToUpper ().Equals (cp.Text.ToUpper ()))) {
 				return false;
 			}
 
@@ -657,8 +658,8 @@ namespace telverio
 
 			foreach (CheckBox cb in list_cb) {
 				// The level check is a substring test on the label, so a level name that is part
-				// of another label matches both boxes.
-				if (cb.Text.ToUpper().Contains (item.caracteristiques_parcours_niveau.ToUpper()) && cb.Checked) {
+				// of another label matches both boxes. A walk without level matches none.
+				if (item.caracteristiques_parcours_niveau != null && cb.Text.ToUpper().Contains (item.caracteristiques_parcours_niveau.ToUpper()) && cb.Checked) {
 					return true;
 				}
 			}
@@ -680,7 +681,8 @@ namespace telverio
 			}
 
 			foreach (CheckBox cb in list_cb) {
-				if (cb.Text.ToUpper ().Contains (item.diffusion_classification.name.ToUpper ()) && cb.Checked) {
+				// A POI without classification matches no type box.
+				if (item.diffusion_classification != null && cb.Text.ToUpper ().Contains (item.diffusion_classification.name.ToUpper ()) && cb.Checked) {
 					return true;
 				}
 			}

@@ -81,15 +81,18 @@ namespace telverio
 
         void SetLogoSponsor(ImageView img, POI p)
         {
-            // With no view, no sponsor or no sponsor miniature, the logo view is left as it is.
+            // With no view, the logo is left as it is. With no sponsor or no sponsor miniature it
+            // is hidden, so a reused page shows no earlier logo.
             if (img == null)
                 return;
+            img.Visibility = ViewStates.Invisible;
             if (p.Sponsor == null)
                 return;
 
             if (p.Sponsor.illustration_image_miniature == null)
                 return;
 
+            img.Visibility = ViewStates.Visible;
             img.SetUrlDrawable (p.Sponsor.illustration_image_miniature.uri, MainActivity.default_icon);
             // The logo gets the same fixed 500×500 stretched box as the walk carousel logo.
             img.SetScaleType(ImageView.ScaleType.FitXy);

@@ -124,10 +124,14 @@ namespace telverio
             if (p.sponsor_id != null)
             {
                 Sponsor s = DatabaseManager.Instance.GetSponsorOfPack(p);
-                // A missing sponsor or image view leaves visibility as it was, so a reused row can
-                // keep a previous pack's logo.
-                if (s == null) return;
+                // A missing image view leaves the row as it is; a missing sponsor hides the logo,
+                // so a reused row keeps no previous pack's logo.
                 if (img == null) return;
+                if (s == null)
+                {
+                    img.Visibility = ViewStates.Invisible;
+                    return;
+                }
                 img.Visibility = ViewStates.Visible;
 
                 // Assumes GetIllustration returns an object for the sponsor's thumbnail key; its

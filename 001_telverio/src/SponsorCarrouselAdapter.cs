@@ -62,9 +62,13 @@ namespace telverio
         private void SetThumbnail(ImageView img, Sponsor s)
         {
             if (s == null) return;
-            // A sponsor without an interstitial image leaves the view as it was, which on a reused
-            // view is the previous picture.
-            if (s.illustration_interstitiel == null) return;
+            // A sponsor without an interstitial image gets an empty URL, so the default icon shows
+            // rather than a reused view's previous picture.
+            if (s.illustration_interstitiel == null)
+            {
+                img.SetUrlDrawable(string.Empty, MainActivity.default_icon);
+                return;
+            }
             img.SetUrlDrawable(s.illustration_interstitiel.uri, MainActivity.default_icon);
             // FitXy stretches the image to the 500x500 box without keeping its aspect ratio.
             img.SetScaleType(ImageView.ScaleType.FitXy);
