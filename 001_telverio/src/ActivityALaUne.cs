@@ -301,6 +301,7 @@ namespace telverio
 		public void AdLoadingCompleted(Com.Galrelio.Android.Library.Model.SASAdElement element)
 		{
 			System.Console.WriteLine("Banner loading completed");
+			RunOnUiThread(() => { if (bannerView != null) bannerView.Visibility = ViewStates.Visible; });
 		}
 
 		public void AdLoadingFailed(Java.Lang.Exception exception)

@@ -100,13 +100,16 @@ namespace telverio
 
         void SetLogoSponsor(ImageView img, Balade b)
         {
-            // With no sponsor or no sponsor miniature, the logo view is left as it is.
+            // With no sponsor or no sponsor miniature, the logo is hidden, so a reused page shows
+            // no earlier logo.
+            img.Visibility = ViewStates.Invisible;
             if (b.Sponsor == null)
                 return;
 
             if (b.Sponsor.illustration_image_miniature == null)
                 return;
 
+            img.Visibility = ViewStates.Visible;
             img.SetUrlDrawable (b.Sponsor.illustration_image_miniature.uri, MainActivity.default_icon);
             // FitXy stretches the logo into a fixed 500×500 pixel box, ignoring its aspect ratio.
             img.SetScaleType(ImageView.ScaleType.FitXy);

@@ -1219,7 +1219,7 @@ namespace telverio
 			return list;
 		}
 
-		private List<Pack> GetAllPacksExceptFromApplication(Application app)
+		public List<Pack> GetAllPacksExceptFromApplication(Application app)
 		{
 			List<Pack> list = new List<Pack>();
 

@@ -286,6 +286,7 @@ namespace telverio
 		public void AdLoadingCompleted(SASAdElement element)
 		{
 			Console.WriteLine("Banner loading completed");
+			if (bannerView != null) bannerView.Post(() => bannerView.Visibility = ViewStates.Visible);
 		}
 
 		public void AdLoadingFailed(Java.Lang.Exception exception)

@@ -8,7 +8,6 @@ using Com.Galrelio.Android.Library;
 using Com.Galrelio.Android.Library.Model;
 using Com.Galrelio.Android.Library.UI;
 using System;
-using System.Linq;
 
 namespace telverio
 {
@@ -57,8 +56,8 @@ namespace telverio
 
 		public void SetPacksFromAppsExcept(Application app)
 		{
-			// Every pack less the packs of this application.
-			itemPacks = DatabaseManager.Instance.packsFromAllApplications.Except(DatabaseManager.Instance.GetPacksOfApplication(app)).ToArray();
+			// The packs of every other application.
+			itemPacks = DatabaseManager.Instance.GetAllPacksExceptFromApplication(app).ToArray();
 			CreateGrid();
 		}
 
@@ -194,6 +193,7 @@ namespace telverio
         public void AdLoadingCompleted(SASAdElement element)
         {
             Console.WriteLine("Banner loading completed");
+            if (bannerView != null) bannerView.Post(() => bannerView.Visibility = ViewStates.Visible);
         }
 
         public void AdLoadingFailed(Java.Lang.Exception exception)
