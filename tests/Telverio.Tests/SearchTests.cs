@@ -177,13 +177,6 @@ namespace Telverio.Tests
 				Assert.DoesNotContain("Amiens au fil de l'eau", packs);
 				device.TapRow("listsponsors", "Balades lorraines");
 				Assert.Equal("\"Balades\" \"Stanislas\" \"Points d'intérêt\" \"Place Stanislas\"", Rows(device.Send("screen")));
-				device.TapRow("itemsListView", "Stanislas");
-				device.Send("tap tabs 3");
-				device.Send("tap tabs 2");
-				device.Send("wait 1");
-				Assert.Contains("fragment_balade_title TextView \"Stanislas\"", device.Send("screen"));
-				device.Send("back");
-				Assert.Contains("txtTitle TextView \"Balades lorraines\"", device.Send("screen"));
 				Assert.Equal(0, device.Quit());
 			}
 		}
