@@ -89,9 +89,9 @@ namespace telverio
 			UIManager.Instance.SetCurrentUIEnvironnement (this);
 			MainActivity.mainActivity.infoListener = null;
 			// The page shown before the pause is attached again below: its entry is taken off
-			// first, so a resume does not add a second copy of it. A timed walk's page is not
-			// taken off, as that would destroy it and stop its timer.
-			if (!FragmentFicheBalade.isBaladeStarted)
+			// first, so a resume does not add a second copy of it. While a timer runs, a walk page
+			// is not taken off, as destroying it would stop the timer.
+			if (!FragmentFicheBalade.isBaladeStarted || _currenMode != MODE.BALADE)
 				FragmentManager.PopBackStackImmediate ();
 			switch (currenMode) {
 			case MODE.PACK:

@@ -160,6 +160,18 @@ namespace Telverio.Tests
 				device.Send("tap fragment_mappage_balade_start_imageButton");
 				device.Send("dialog Démarrer");
 				Assert.Contains("fragment_resume_chrono TextView \"00:00:00\"", device.Send("screen"));
+
+				// While it runs, tab round trips add no copy of a pack's page in Recherche.
+				device.Send("dialog positive");
+				device.Send("tap tabs 1");
+				device.TapRow("listsponsors", "Balades lorraines");
+				for (int i = 0; i < 2; i++)
+				{
+					device.Send("tap tabs 0");
+					device.Send("tap tabs 1");
+				}
+				device.Send("back");
+				Assert.Contains("listsponsors GridView", device.Send("screen"));
 				Assert.Equal(0, device.Quit());
 			}
 		}
