@@ -14,10 +14,10 @@ namespace Java.Interop {
 
 		static Type Lookup (string[] mappings, string javaType)
 		{
-			string h = TypeManager.LookupTypeMapping (mappings, javaType);
+			string managedType = TypeManager.LookupTypeMapping (mappings, javaType);
 			// An unmapped Java type yields null without calling Type.GetType.
-			if (h == null) return null;
-			return Type.GetType (h);
+			if (managedType == null) return null;
+			return Type.GetType (managedType);
 		}
 	}
 }
