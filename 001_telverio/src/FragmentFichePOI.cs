@@ -198,18 +198,18 @@ namespace telverio
 		}
 
 		private void SetUpMapButton(){
-			widgetImageButtonCustomisable b = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap2D);
-			if (b != null && _clicksView != View) {
-				b.Click += (sender, e) => {
-					widgetImageButtonCustomisable bu = sender as widgetImageButtonCustomisable;
-					On2DMapClicked (bu.Checked);
+			widgetImageButtonCustomisable button2D = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap2D);
+			if (button2D != null && _clicksView != View) {
+				button2D.Click += (sender, e) => {
+					widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
+					On2DMapClicked (toggle.Checked);
 				};
 			}
-			widgetImageButtonCustomisable b2 = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap3D);
-			if (b2 != null && _clicksView != View) {
-				b2.Click += (sender, e) => {
-					widgetImageButtonCustomisable bu = sender as widgetImageButtonCustomisable;
-					On3DMapClicked (bu.Checked);
+			widgetImageButtonCustomisable button3D = _container.FindViewById<widgetImageButtonCustomisable> (Resource.Id.buttonMap3D);
+			if (button3D != null && _clicksView != View) {
+				button3D.Click += (sender, e) => {
+					widgetImageButtonCustomisable toggle = sender as widgetImageButtonCustomisable;
+					On3DMapClicked (toggle.Checked);
 				};
 			}
 		}
@@ -571,8 +571,7 @@ namespace telverio
 					}
 				};
 			}
-			// This sets 30 pixels between gallery items.
-			g.SetSpacing (30);
+			g.SetSpacing (LayoutConstants.SPACE_BETWEEN_ELEMENTS_IN_GALLERY);
 
 		}
 
@@ -760,7 +759,7 @@ namespace telverio
 			TextView textV = _container.FindViewById<TextView>(Resource.Id.FichePOIWikitext);
 			if (p.content != null) {
 				// "\r\n" is replaced before "\n", so a Windows line break gives one "<br>", not
-				// two. For example, "a\r\nb" becomes "a<br>b".
+				// two. For example, "a\r\nb" becomes "a<br>b", which FromHtml turns into one line break.
 				SetLabelNullable (textV, Html.FromHtml (p.content.Replace ("\r\n", "<br>").Replace ("\n", "<br>")).ToString ());
 			}
 		}

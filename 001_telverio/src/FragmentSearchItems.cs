@@ -51,7 +51,7 @@ namespace telverio
         /// from these.
         /// </summary>
         List<Balade> searchItemsBalades;
-        List<POI> searchIitemsPOIs;
+        List<POI> searchItemsPOIs;
 
         //map2d
         GoogleMap _map2D;
@@ -99,11 +99,11 @@ namespace telverio
 
             if (itemsPOIs != null)
             {
-                this.searchIitemsPOIs = new List<POI>(itemsPOIs);
+                this.searchItemsPOIs = new List<POI>(itemsPOIs);
             }
             else
             {
-                this.searchIitemsPOIs = new List<POI>();
+                this.searchItemsPOIs = new List<POI>();
             }
 
             // An empty query goes through the same filter and sort path as a typed one, so both
@@ -156,7 +156,7 @@ namespace telverio
 
             OnQueryTextSubmit(string.Empty);
             CreateList();
-            MainActivity.mainActivity.ConstructTypePOIFormItem(searchIitemsPOIs);
+            MainActivity.mainActivity.ConstructTypePOIFormItem(searchItemsPOIs);
         }
 
         public void SetItems(int[] balades, int[] pois)
@@ -173,7 +173,7 @@ namespace telverio
 
             MainActivity.mainActivity.ConstructTypeActivityFormItem(searchItemsBalades);
             MainActivity.mainActivity.ConstructTypeLevelFormItem(searchItemsBalades);
-            MainActivity.mainActivity.ConstructTypePOIFormItem(searchIitemsPOIs);
+            MainActivity.mainActivity.ConstructTypePOIFormItem(searchItemsPOIs);
         }
 
 
@@ -240,7 +240,7 @@ namespace telverio
                     itemsList.Adapter = baladAdapter;
                     break;
             case ITEM_TYPE.POI:
-                    POIArrayCustomAdapter poiAdapter = new POIArrayCustomAdapter(this.Activity, searchIitemsPOIs.ToArray());
+                    POIArrayCustomAdapter poiAdapter = new POIArrayCustomAdapter(this.Activity, searchItemsPOIs.ToArray());
                     itemsList = this.Activity.FindViewById<ListView>(Resource.Id.itemsListView);
                     if (itemsList == null)
                         return null;
@@ -248,7 +248,7 @@ namespace telverio
                     break;
             case ITEM_TYPE.BALADE_POI:
                     BaladArrayCustomAdapter baladPOIAdapter = new BaladArrayCustomAdapter(this.Activity, searchItemsBalades.ToArray());
-                POIArrayCustomAdapter poiPOIAdapter = new POIArrayCustomAdapter(this.Activity, searchIitemsPOIs.ToArray());
+                POIArrayCustomAdapter poiPOIAdapter = new POIArrayCustomAdapter(this.Activity, searchItemsPOIs.ToArray());
 
 
                 // The sectioned adapter puts one header row before each section, which the click
@@ -289,7 +289,7 @@ namespace telverio
 				}
 				break;
 			case ITEM_TYPE.POI:
-				POI poi = searchIitemsPOIs[position];
+				POI poi = searchItemsPOIs[position];
 				// Points with no content cannot be opened from the list.
 				if (poi.content != null && poi.content.Length > 0)
 				{
@@ -306,7 +306,7 @@ namespace telverio
 				}
 				else
 				{
-					POI poiBalade = searchIitemsPOIs[position - (searchItemsBalades.Count + 2)];
+					POI poiBalade = searchItemsPOIs[position - (searchItemsBalades.Count + 2)];
 					UIManager.Instance.OnPOISelected(poiBalade);
 				}
 				break;
@@ -444,7 +444,7 @@ namespace telverio
             {
                 bounds = GetAverageBaladeLatLngBounds();
             }
-            else if (searchIitemsPOIs != null && searchIitemsPOIs.Count > 0)
+            else if (searchItemsPOIs != null && searchItemsPOIs.Count > 0)
             {
                 bounds = GetAveragePOILatLngBounds();
             }
@@ -504,8 +504,7 @@ namespace telverio
                 latAverage = latSum / count;
                 longAverage = longSum / count;
             }
-            LatLng latLngCenter = new LatLng(latAverage, longAverage);
-            return latLngCenter;
+            return new LatLng(latAverage, longAverage);
         }
         /// <summary>
         /// Skips zero coordinates as above. LatLngBounds.Builder.Build throws if nothing was
@@ -523,15 +522,14 @@ namespace telverio
                     included = true;
                 }
             }
-            LatLngBounds bounds = included ? builder.Build() : null;
-            return bounds;
+            return included ? builder.Build() : null;
         }
 
         private LatLngBounds GetAveragePOILatLngBounds()
         {
             LatLngBounds.Builder builder = new LatLngBounds.Builder();
             bool included = false;
-            foreach (POI poi in searchIitemsPOIs)
+            foreach (POI poi in searchItemsPOIs)
             {
                 if (poi.latitude != 0 && poi.longitude != 0)
                 {
@@ -539,8 +537,7 @@ namespace telverio
                     included = true;
                 }
             }
-            LatLngBounds bounds = included ? builder.Build() : null;
-            return bounds;
+            return included ? builder.Build() : null;
         }
 
         MapTools.MarkerClickListener _markerClickListener;
@@ -863,7 +860,7 @@ namespace telverio
 
                     // The later OrderBy replaces the distance order, so only the sort-mode key
                     // decides the final order.
-                    this.searchIitemsPOIs = poiFiltered.OrderBy(p => p.dynamicSort()).ToList();
+                    this.searchItemsPOIs = poiFiltered.OrderBy(p => p.dynamicSort()).ToList();
                 }
             }
 

@@ -110,8 +110,7 @@ namespace telverio
 
 		public override View OnCreateView(View parent, string name, Context context, IAttributeSet attrs)
 		{
-			var assets = Assets;
-			HelveticaFont = Typeface.CreateFromAsset(assets, "Helvetica.ttf");
+			HelveticaFont = Typeface.CreateFromAsset(Assets, "Helvetica.ttf");
 			return base.OnCreateView(parent, name, context, attrs);
 		}
 
@@ -322,7 +321,7 @@ namespace telverio
 			this.FindViewById(Resource.Id.adv_bar_visibility).Click += (sender, e) =>
 			{
 				SwitchFilterSearchMode();
-				SearchView searchView = ((Activity)this).FindViewById<SearchView> (Resource.Id.search_bar_edittext);
+				SearchView searchView = FindViewById<SearchView> (Resource.Id.search_bar_edittext);
 				if(_searchListener != null) {
 					((SearchView.IOnQueryTextListener)_searchListener).OnQueryTextSubmit(searchView.Query);
 				}
@@ -334,7 +333,7 @@ namespace telverio
 			{
 				SwitchFilterSearchMode();
 				wFilter.Checked = false;
-				SearchView searchView = ((Activity)this).FindViewById<SearchView> (Resource.Id.search_bar_edittext);
+				SearchView searchView = FindViewById<SearchView> (Resource.Id.search_bar_edittext);
 				if(_searchListener != null) {
 					((SearchView.IOnQueryTextListener)_searchListener).OnQueryTextSubmit(searchView.Query);
 				}
@@ -552,12 +551,12 @@ namespace telverio
 			Console.WriteLine ("Banner loading faild. Exception : " + exception);
 		}
 
-		private View PrepareTabView(string text, Drawable resId)
+		private View PrepareTabView(string text, Drawable icon)
 		{
 			View view = LayoutInflater.Inflate(Resource.Layout.anTab, null);
 			ImageView iv = (ImageView)view.FindViewById(Resource.Id.imagetab);
 			TextView tv = (TextView)view.FindViewById(Resource.Id.texttab);
-			iv.SetImageDrawable(resId);
+			iv.SetImageDrawable(icon);
 			tv.Text = (text);
 			return view;
 		}
@@ -589,7 +588,7 @@ namespace telverio
 			DIFFICULTE
 		}
 
-		public static bool AdvencedCompareBaladeDpmt(Balade item) 
+		public static bool AdvancedCompareBaladeDpmt(Balade item) 
 		{
 			TextView dpmt = mainActivity.FindViewById<TextView> (telverio.Resource.Id.depunit);
 			// The department must match the typed text exactly, ignoring case, while the free-text
@@ -601,7 +600,7 @@ namespace telverio
 			return true;
 		}
 
-		public static bool AdvencedCompareBaladeCP(Balade item) 
+		public static bool AdvancedCompareBaladeCP(Balade item) 
 		{	
 			TextView cp = mainActivity.FindViewById<TextView> (telverio.Resource.Id.edit_text_cp);
 			if(cp != null && cp.Text.Length > 0 && (item.georeferencement_code_postal == null || !item.georeferencement_code_postal.ToUpper ().Equals (cp.Text.ToUpper ()))) {
@@ -611,7 +610,7 @@ namespace telverio
 			return true;
 		}
 
-		public static bool AdvencedCompareBaladeType(Balade item) 
+		public static bool AdvancedCompareBaladeType(Balade item) 
 		{
 
 			GridLayout gridLayout = mainActivity.FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_activite);
@@ -642,7 +641,7 @@ namespace telverio
 			return false;
 		}
 
-		public static bool AdvencedCompareBaladeLevel(Balade item) 
+		public static bool AdvancedCompareBaladeLevel(Balade item) 
 		{
 
 			GridLayout gridLayout = mainActivity.FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_level);
@@ -667,7 +666,7 @@ namespace telverio
 			return false;
 		}
 
-		public static bool AdvencedComparePOIType(POI item) 
+		public static bool AdvancedComparePOIType(POI item) 
 		{
 			GridLayout gridLayout = mainActivity.FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_poi_type);
 			CheckBox cb_tout = (CheckBox)gridLayout.GetChildAt (0);
@@ -690,7 +689,7 @@ namespace telverio
 			return false;
 		}
 
-		public static bool AdvencedCompareBaladeTime(Balade item) 
+		public static bool AdvancedCompareBaladeTime(Balade item) 
 		{
 			CheckBox cb0 = mainActivity.FindViewById<CheckBox> (telverio.Resource.Id.adv_duration_tout);
 			CheckBox cb1 = mainActivity.FindViewById<CheckBox> (telverio.Resource.Id.adv_duration_1);
@@ -750,7 +749,7 @@ namespace telverio
 			return true;
 		}
 
-		public static bool AdvencedCompareBalade(Balade item) 
+		public static bool AdvancedCompareBalade(Balade item) 
 		{
 			if (item == null) {
 				return false;
@@ -758,15 +757,15 @@ namespace telverio
 
 			// Every advanced criterion has to pass. The cheap text comparisons come first, so the
 			// grid scans are skipped once one of them fails.
-			return AdvencedCompareBaladeCP (item) && AdvencedCompareBaladeDpmt (item) && AdvencedCompareBaladeTime (item) && AdvencedCompareBaladeType (item) && AdvencedCompareBaladeLevel(item);
+			return AdvancedCompareBaladeCP (item) && AdvancedCompareBaladeDpmt (item) && AdvancedCompareBaladeTime (item) && AdvancedCompareBaladeType (item) && AdvancedCompareBaladeLevel(item);
 		}
 
-		public static bool AdvencedComparePOI(POI item) 
+		public static bool AdvancedComparePOI(POI item) 
 		{
 			if (item == null) {
 				return false;
 			}
-			return AdvencedComparePOIType (item);
+			return AdvancedComparePOIType (item);
 		}
 
 		public static void OnEndFiltering() {
@@ -781,7 +780,7 @@ namespace telverio
 			// The advanced filter applies only while the filter button is on. Otherwise every item
 			// passes this stage and only the text query is tested.
 			if (mainActivity.filter) {
-				filterValue = AdvencedCompareBalade (item);
+				filterValue = AdvancedCompareBalade (item);
 			} 
 
 			// An empty or null query returns the filter result alone, so a null item reaches the
@@ -803,7 +802,7 @@ namespace telverio
 		public static bool ComparePOI(POI item, string query) {		
 			bool filterValue = true;
 			if (mainActivity.filter) {
-				filterValue = AdvencedComparePOI (item);
+				filterValue = AdvancedComparePOI (item);
 			} 
 
 			if (query == null || query.Length == 0) {
@@ -978,17 +977,17 @@ namespace telverio
 		}
 
 		static bool sortIsRunning = false;
-		static PopupWindow bpw = null;
+		static PopupWindow sortPopup = null;
 		/// <summary>
 		/// This works as a toggle: a call while the popup is open dismisses it, clears the sort
 		/// button and returns null.
 		/// </summary>
 		public static PopupWindow ShowSortPopup(View menuItemView) {
-			if (bpw != null) {
-				bpw.Dismiss();
-				bpw = null;
+			if (sortPopup != null) {
+				sortPopup.Dismiss();
+				sortPopup = null;
 				mainActivity.FindViewById<widgetImageButtonCustomisable> (telverio.Resource.Id.image_sort).Checked = false;
-				return bpw;
+				return sortPopup;
 			}
 			
 			SearchView searchView = mainActivity.FindViewById<SearchView> (telverio.Resource.Id.search_bar_edittext);
@@ -997,10 +996,8 @@ namespace telverio
 			View popupView = layoutInflater.Inflate (telverio.Resource.Layout.sort_clickable, null);
 			/* Get the dimensions of the top-level window */
 			View root_view = mainActivity.FindViewById (Android.Resource.Id.Content);
-			var m_screenWidth = root_view.Width;
-			var m_screenHeight = root_view.Height;
 
-			bpw = new PopupWindow (popupView, m_screenWidth, m_screenHeight);
+			sortPopup = new PopupWindow (popupView, root_view.Width, root_view.Height);
 
 			if (sortMode == MainActivity.SORT_MODE.DIFFICULTE) {
 				popupView.FindViewById<RadioButton> (telverio.Resource.Id.dif_button).Checked = true;
@@ -1054,14 +1051,14 @@ namespace telverio
 
 			// Tapping the popup background closes it, the same as the toggle path above.
 			popupView.Click += (sender, e) => {
-				bpw.Dismiss();
-				bpw = null;
+				sortPopup.Dismiss();
+				sortPopup = null;
 				mainActivity.FindViewById<widgetImageButtonCustomisable> (telverio.Resource.Id.image_sort).Checked = false;
 			};
 
-			bpw.ShowAtLocation (root_view, GravityFlags.Center, 0, 0);
+			sortPopup.ShowAtLocation (root_view, GravityFlags.Center, 0, 0);
 
-			return bpw;
+			return sortPopup;
 
 		}
 
@@ -1128,47 +1125,47 @@ namespace telverio
 					}
 				}
 			}
-			// Level names are sorted by ordinal string order. Activities and POI types keep the
+			// Level names are sorted in the current culture's string order. Activities and POI types keep the
 			// order in which they first appear.
 			l.Sort ();
 
-			GridLayout advBarActGridView = FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_level);
-			TextView advBarActivity = FindViewById<TextView> (telverio.Resource.Id.typelv);
+			GridLayout levelGrid = FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_level);
+			TextView levelLabel = FindViewById<TextView> (telverio.Resource.Id.typelv);
 
-			if (advBarActGridView != null) {
-				advBarActGridView.RemoveViews (0, advBarActGridView.ChildCount);
+			if (levelGrid != null) {
+				levelGrid.RemoveViews (0, levelGrid.ChildCount);
 				CheckBox tout = new CheckBox (this);
 				tout.Text = "Tous";
 				tout.Checked = true;
-				advBarActGridView.AddView (tout);
+				levelGrid.AddView (tout);
 
 				if(l.Count > 0) {
 					foreach (string s in l) {
 						CheckBox cb = new CheckBox (this);
 						cb.Text = s;
 						cb.Checked = false;
-						advBarActGridView.AddView (cb);
+						levelGrid.AddView (cb);
 					}
-					advBarActGridView.Visibility = ViewStates.Visible;
-					if (advBarActivity != null) {
-						advBarActivity.Visibility = ViewStates.Visible;
+					levelGrid.Visibility = ViewStates.Visible;
+					if (levelLabel != null) {
+						levelLabel.Visibility = ViewStates.Visible;
 					}
 				} else {
-					advBarActGridView.Visibility = ViewStates.Gone;
-					if (advBarActivity != null) {
-						advBarActivity.Visibility = ViewStates.Gone;
+					levelGrid.Visibility = ViewStates.Gone;
+					if (levelLabel != null) {
+						levelLabel.Visibility = ViewStates.Gone;
 					}
 				}
 
 				/* Checked boxes handling */
-				CheckBox cb_tout = (CheckBox)advBarActGridView.GetChildAt (0);
+				CheckBox cb_tout = (CheckBox)levelGrid.GetChildAt (0);
 				// The level boxes get their Click handlers here, after creation, while the
-				// activity and POI boxes are wired as they are created.
+				// activity boxes are wired as they are created; the POI type boxes get no Click handler.
 				if (cb_tout != null) {
 					cb_tout.Checked = true;
-					for (int i = 1; i < advBarActGridView.ChildCount; i++) {
-						((CheckBox)advBarActGridView.GetChildAt (i)).Checked = false;
-						((CheckBox)advBarActGridView.GetChildAt (i)).Click+= (sender, e) => {UpdateFilter(sender);};
+					for (int i = 1; i < levelGrid.ChildCount; i++) {
+						((CheckBox)levelGrid.GetChildAt (i)).Checked = false;
+						((CheckBox)levelGrid.GetChildAt (i)).Click+= (sender, e) => {UpdateFilter(sender);};
 					}
 					cb_tout.Click+= (sender, e) => {UpdateFilter(sender);};
 				}
@@ -1179,10 +1176,10 @@ namespace telverio
 			List<string> l = new List<string> ();
 
 			if (lp != null) {
-				foreach (POI b in lp) {
+				foreach (POI poi in lp) {
 					// POIs without a classification add no type box.
-					if (b.diffusion_classification != null) {
-						string diff_class = b.diffusion_classification.name;
+					if (poi.diffusion_classification != null) {
+						string diff_class = poi.diffusion_classification.name;
 						if (!l.Contains (diff_class)) {
 							l.Add (diff_class);
 						}
@@ -1190,31 +1187,31 @@ namespace telverio
 				}
 			}
 
-			GridLayout advBarActGridView = FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_poi_type);
-			TextView advBarActivity = FindViewById<TextView> (telverio.Resource.Id.typepoi);
+			GridLayout poiTypeGrid = FindViewById<GridLayout> (telverio.Resource.Id.grid_adv_bar_poi_type);
+			TextView poiTypeLabel = FindViewById<TextView> (telverio.Resource.Id.typepoi);
 
-			if (advBarActGridView != null) {
-				advBarActGridView.RemoveViews (0, advBarActGridView.ChildCount);
+			if (poiTypeGrid != null) {
+				poiTypeGrid.RemoveViews (0, poiTypeGrid.ChildCount);
 				CheckBox tout = new CheckBox (this);
 				tout.Text = "Tous";
 				tout.Checked = true;
-				advBarActGridView.AddView (tout);
+				poiTypeGrid.AddView (tout);
 
 				if(l.Count > 0) {
 					foreach (string s in l) {
 						CheckBox cb = new CheckBox (this);
 						cb.Text = s;
 						cb.Checked = false;
-						advBarActGridView.AddView (cb);
+						poiTypeGrid.AddView (cb);
 					}
-					advBarActGridView.Visibility = ViewStates.Visible;
-					if (advBarActivity != null) {
-						advBarActivity.Visibility = ViewStates.Visible;
+					poiTypeGrid.Visibility = ViewStates.Visible;
+					if (poiTypeLabel != null) {
+						poiTypeLabel.Visibility = ViewStates.Visible;
 					}
 				} else {
-					advBarActGridView.Visibility = ViewStates.Gone;
-					if (advBarActivity != null) {
-						advBarActivity.Visibility = ViewStates.Gone;
+					poiTypeGrid.Visibility = ViewStates.Gone;
+					if (poiTypeLabel != null) {
+						poiTypeLabel.Visibility = ViewStates.Gone;
 					}
 				}
 			}
