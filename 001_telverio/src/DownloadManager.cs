@@ -86,15 +86,15 @@ namespace telverio
                         string url = pendingDownloads[refDownload - 1 - i];
                         GenericAsyncTask getTask = new GenericAsyncTask((string p) =>
                         {
-                            string url2 = (string)p;
+                            string url2 = p;
                             Console.WriteLine("Start Dowload for " + i + "/" + nbDownloads + " of " + refDownload + " elements");
                             return DownloadUrl(url2);
                         },
-                        (object bd) =>
+                        (object result) =>
                         {
                             // DownloadUrl returns the URL even when the download fails, so a
                             // failed URL is still removed and not tried again.
-                            string url2 = bd as string;
+                            string url2 = result as string;
                             urlToRemove.Add(url2);
                             Console.WriteLine("Dowload Finish for " + url2);
 
@@ -251,11 +251,11 @@ namespace telverio
                                     // Keeps the aspect ratio, and the int cast truncates. A
                                     // 3000x2000 picture on a 1080 px wide screen becomes 1080x720.
                                     int newHeight = (int)(newWidth * h / w);
-                                    using (var out1 = Bitmap.CreateScaledBitmap(bitmapImg, newWidth, newHeight, false))
-                                    using (FileStream out1Stream = new FileStream(Path.Combine(path, Path.GetFileNameWithoutExtension(filename) + "_big" + Path.GetExtension(filename)), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                                    using (var scaled = Bitmap.CreateScaledBitmap(bitmapImg, newWidth, newHeight, false))
+                                    using (FileStream scaledStream = new FileStream(Path.Combine(path, Path.GetFileNameWithoutExtension(filename) + "_big" + Path.GetExtension(filename)), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
                                     {
-                                        out1.Compress(Bitmap.CompressFormat.Jpeg, 85, out1Stream);
-                                        out1.Recycle();
+                                        scaled.Compress(Bitmap.CompressFormat.Jpeg, 85, scaledStream);
+                                        scaled.Recycle();
                                     }
                                 }
                                 else
@@ -279,11 +279,11 @@ namespace telverio
                                     Android.Util.Log.Debug(Application.LOGCAT, "w: " + w + " h: " + h + " " + url);
                                     int newWidth = 128;
                                     int newHeight = (int)(newWidth * h / w);
-                                    using (var out1 = Bitmap.CreateScaledBitmap(bitmapImg, newWidth, newHeight, false))
-                                    using (FileStream out1Stream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                                    using (var scaled = Bitmap.CreateScaledBitmap(bitmapImg, newWidth, newHeight, false))
+                                    using (FileStream scaledStream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
                                     {
-                                        out1.Compress(Bitmap.CompressFormat.Jpeg, 85, out1Stream);
-                                        out1.Recycle();
+                                        scaled.Compress(Bitmap.CompressFormat.Jpeg, 85, scaledStream);
+                                        scaled.Recycle();
                                     }
                                 }
                                 else

@@ -6,7 +6,7 @@ namespace telverio
 {
     class ImageTools
     {
-        public delegate void onImageCompleteDownload(string localFilPath);
+        public delegate void onImageCompleteDownload(string localFilePath);
 
         public static void DownloadImage(string url, onImageCompleteDownload callback)
         {

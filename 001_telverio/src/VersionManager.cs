@@ -38,15 +38,15 @@ namespace telverio
 					return;
 				}
 
-				bool def = Int32.TryParse(split[0], out release);
-				if (def == false)
+				bool parsed = Int32.TryParse(split[0], out release);
+				if (parsed == false)
 				{
 					error = "Invalid string : number is expected as release.";
 					return;
 				}
 
-				def = Int32.TryParse(split[1], out subrelease);
-				if (def == false)
+				parsed = Int32.TryParse(split[1], out subrelease);
+				if (parsed == false)
 				{
 					error = "Invalid string : number is expected as release.";
 					return;
@@ -103,26 +103,26 @@ namespace telverio
 		}
 		static string LAST_INSTALLED_VERSION_FILE_NAME{
 			get{
-				string _lastVersionConfigFileName = "version.cfg";
+				string fileName = "version.cfg";
 				string _packageName = Main.mainActivity.PackageName;
 				if (Java.Util.Locale.Default.DisplayLanguage != "français" && _packageName == "dalmetro.sebalader")
 				{ // do not use resource.getconfiguration.language {
-					_lastVersionConfigFileName = "version_en.cfg";
+					fileName = "version_en.cfg";
 				}
 
-				return _lastVersionConfigFileName;
+				return fileName;
 			}
 		}
 		static string LASTDATE_UPDATE_FILE_NAME{
 			get{
-				string _lastUpdatDateConfigFileName = "updatedate.cfg";
+				string fileName = "updatedate.cfg";
 				string _packageName = Main.mainActivity.PackageName;
 				if (Java.Util.Locale.Default.DisplayLanguage != "français" && _packageName == "dalmetro.sebalader")
 				{ // do not use resource.getconfiguration.language {
-					_lastUpdatDateConfigFileName = "updatedate_en.cfg";
+					fileName = "updatedate_en.cfg";
 				}
 
-				return _lastUpdatDateConfigFileName;
+				return fileName;
 			}
 		}
 		const string SERVER = "203.0.113.50";
@@ -832,11 +832,10 @@ namespace telverio
 			DatabaseManager.Instance.UpdateApplicationHasOtherPack(app, _apphasOtherPacks);
 
 			List<Sponsor_has_Application> _sponsorHasApplication = new List<Sponsor_has_Application>();
-			foreach(Espace_Sponsor _sponsor in app.sponsors)
+			foreach(Espace_Sponsor _espaceSponsor in app.sponsors)
 			{
-				Sponsor_has_Application _applicationHasSponsor = new Sponsor_has_Application(app,_sponsor.sponsor);
-				_sponsorHasApplication.Add(_applicationHasSponsor);
-				DatabaseManager.Instance.UpdateEspaceSponsorOnDatabase(_sponsor);
+				_sponsorHasApplication.Add(new Sponsor_has_Application(app,_espaceSponsor.sponsor));
+				DatabaseManager.Instance.UpdateEspaceSponsorOnDatabase(_espaceSponsor);
 			}
 			DatabaseManager.Instance.UpdateApplicationHasSponsorOnDatabase(app,_sponsorHasApplication);
 		}
@@ -1186,8 +1185,7 @@ namespace telverio
 		}
 		protected virtual string SerializeObjToJSon<T>(T obj)
 		{
-			string xml = ExportJsonOfObject<T>(obj);
-			return xml;
+			return ExportJsonOfObject<T>(obj);
 		}
 
 		static IEnumerable<string> Split(string str, int chunkSize)
@@ -1225,9 +1223,9 @@ namespace telverio
 
 			var xml = new XmlDocument();
 			xml.Load(xmlReader);
-			string wtf = XmlToJSon.XmlToJSON(xml);
+			string json = XmlToJSon.XmlToJSON(xml);
 			xmlReader.Close();
-			return wtf;
+			return json;
 		}
 
 		private void ReceiveAllApplications(string json)
@@ -1354,12 +1352,12 @@ namespace telverio
 		public bool IsVersionOutOfDate()
 		{
 			Version _lastInstalledVersion = new Version(Main.OldConfig("version"));
-			Version _currentVersion = new Version(Main.Config("version"));
+			Version _bundledVersion = new Version(Main.Config("version"));
 
-			bool _newVersionFound = _currentVersion.CompareTo(_lastInstalledVersion) > 0;
+			bool _newVersionFound = _bundledVersion.CompareTo(_lastInstalledVersion) > 0;
 			if (_newVersionFound)
 			{
-				UpdateVersionConfigFile(_currentVersion.ToString());
+				UpdateVersionConfigFile(_bundledVersion.ToString());
 			}
 
 			return _newVersionFound;
@@ -1377,18 +1375,18 @@ namespace telverio
 				using (StreamReader sr = new StreamReader(_lastVersionConfigFileName))
 				{
 					string readcontent = sr.ReadToEnd();
-					string[] subproducts = readcontent.Split('=');
-					if (subproducts.Length > 2 || subproducts.Length < 2)
+					string[] keyAndValue = readcontent.Split('=');
+					if (keyAndValue.Length > 2 || keyAndValue.Length < 2)
 					{
 						_currentVersionString = Main.Config("version");
 					}
-					else if (subproducts[0]!="lastInstalledVersion")
+					else if (keyAndValue[0]!="lastInstalledVersion")
 					{
 						_currentVersionString = Main.Config("version");
 					}
 					else
 					{
-						_currentVersionString = subproducts[1];
+						_currentVersionString = keyAndValue[1];
 					}
 					sr.Close();
 				}
@@ -1423,18 +1421,18 @@ namespace telverio
 				using (StreamReader sr = new StreamReader(_lastUpdateConfigFileName))
 				{
 					string readcontent = sr.ReadToEnd();
-					string[] subproducts = readcontent.Split('=');
-					if (subproducts.Length > 2 || subproducts.Length < 2)
+					string[] keyAndValue = readcontent.Split('=');
+					if (keyAndValue.Length > 2 || keyAndValue.Length < 2)
 					{
 						_lastUpdateDate = Main.Config("updateDate");
 					}
-					else if (subproducts[0]!="lastUpdateDate")
+					else if (keyAndValue[0]!="lastUpdateDate")
 					{
 						_lastUpdateDate = Main.Config("updateDate");
 					}
 					else
 					{
-						_lastUpdateDate = subproducts[1];
+						_lastUpdateDate = keyAndValue[1];
 					}
 					sr.Close();
 				}
@@ -1538,9 +1536,7 @@ namespace telverio
 		}
 		public string LaunchRequest(string _request)
 		{
-			string _requestWithLangue = GetLanguageId();
-
-			string requestString = _request + _requestWithLangue;
+			string requestString = _request + GetLanguageId();
 			System.Console.WriteLine("Request : " + requestString);
 
 			WebRequest request = WebRequest.Create(requestString);

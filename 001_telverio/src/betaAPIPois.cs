@@ -340,19 +340,19 @@ namespace telverio
         /// </summary>
         [XmlIgnoreAttribute]
         public List<int> balades;
-        private List<int> _balades = null;
+        private List<int> _baladeID = null;
         /// <summary>
         /// Reloads on every read while needRefresh is set, and each reload reshuffles when shuffle
         /// is on.
         /// </summary>
         public List<int> baladeID {
             get {
-                if ((_balades == null) || needRefresh)
+                if ((_baladeID == null) || needRefresh)
                 {
                     needRefresh = false;
                     GetBalades();
                 }
-                return _balades;
+                return _baladeID;
             }
         }
         public bool shuffle = false;
@@ -378,12 +378,12 @@ namespace telverio
         /// </summary>
         public void GetBalades()
         {
-            _balades = DatabaseManager.Instance.GetBaladesIDOfPack (this);
+            _baladeID = DatabaseManager.Instance.GetBaladesIDOfPack (this);
             if (shuffle == true)
             {
-                _balades.Shuffle ();
+                _baladeID.Shuffle ();
             }
-            _baladesObj = DatabaseManager.Instance.GetBaladesOfPack (this, _balades);
+            _baladesObj = DatabaseManager.Instance.GetBaladesOfPack (this, _baladeID);
         }
 
         [XmlIgnoreAttribute]
@@ -768,7 +768,7 @@ namespace telverio
 
         public System.Collections.Generic.List<string> balades = new System.Collections.Generic.List<string>();
 
-        private List<Balade> _balades = null;
+        private List<Balade> _baladesObj = null;
         [Ignore]
         public string sortdate {
             get {
@@ -786,12 +786,12 @@ namespace telverio
             // Loads the walks linked to this POI once. Setting needRefresh forces one fresh load
             // on the next read.
             get {
-                if ((_balades == null) || needRefresh)
+                if ((_baladesObj == null) || needRefresh)
                 {
                     needRefresh = false;
-                    _balades = DatabaseManager.Instance.GetBaladesOfPOI (this);
+                    _baladesObj = DatabaseManager.Instance.GetBaladesOfPOI (this);
                 }
-                return _balades;
+                return _baladesObj;
             }
         }
 
@@ -1090,8 +1090,7 @@ namespace telverio
                     _illustrationsObjects = new List<Illustration>();
                     foreach (string illu in illustrations)
                     {
-                        Illustration illus = new Illustration(illu);
-                        _illustrationsObjects.Add(illus);
+                        _illustrationsObjects.Add(new Illustration(illu));
                     }
                 }
                 return _illustrationsObjects;
