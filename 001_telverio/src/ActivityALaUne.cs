@@ -21,7 +21,7 @@ namespace telverio
 	/// </summary>
 	[Activity(ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Keyboard | Android.Content.PM.ConfigChanges.KeyboardHidden)]
 	class ActivityALaUne : AutoRefreshActivity, OnItemSelectedListener,
-	IInfosListener, FragmentIllustration.OnIllustrationSelectedListener, FagmentComment.OnCommentSelectedListener, FragmentCommentList.OnCommentListSelectedListener,
+	IInfosListener, FragmentIllustration.OnIllustrationSelectedListener, FragmentComment.OnCommentSelectedListener, FragmentCommentList.OnCommentListSelectedListener,
 	Com.Galrelio.Android.Library.UI.SASAdView.IAdResponseHandler
 	{
 		/// <summary>
@@ -51,7 +51,7 @@ namespace telverio
 		}
 
 		FragmentFicheBalade _fragmentFicheBalade;
-		Balade _selectedBalad;
+		Balade _selectedBalade;
         POI _selectedPoi;
 		Sponsor _selectedSponsor;
 		bool _started;
@@ -90,7 +90,7 @@ namespace telverio
 				MainActivity.showAd = false;
 			}
 
-			AttachSearchListItemFragment(null);
+			AttachCarrouselFragment(null);
 
 			UITools.ChangeFont(this, FindViewById(Android.Resource.Id.Content), MainActivity.HelveticaFont);
 		}
@@ -103,7 +103,7 @@ namespace telverio
 		{
 			if(FragmentManager.BackStackEntryCount <= 2)
 			{
-				AttachSearchListItemFragment(null);
+				AttachCarrouselFragment(null);
 			}
 			else
 			{
@@ -160,7 +160,7 @@ namespace telverio
 
             // A walk started from this screen forces CHRONO mode. CHRONO reopens the walk page just
             // like BALADE.
-            if (FragmentFicheBalade.isBaladeStarted == true && _selectedBalad != null)
+            if (FragmentFicheBalade.isBaladeStarted == true && _selectedBalade != null)
             {
                 _currenMode = MODE.CHRONO;
             }
@@ -177,24 +177,24 @@ namespace telverio
 			switch (_currenMode)
 			{
 				case MODE.PACK:
-					AttachSearchListItemFragment(null);
+					AttachCarrouselFragment(null);
 					break;
 				case MODE.POI:
 					AttachFichePoiFragment(_selectedPoi);
 					break;
 				case MODE.BALADE:
-					AttachFicheBaladeFragment(_selectedBalad);
+					AttachFicheBaladeFragment(_selectedBalade);
 					break;
                 case MODE.CHRONO:
-                    AttachFicheBaladeFragment(_selectedBalad);
+                    AttachFicheBaladeFragment(_selectedBalade);
                     break;
                 case MODE.SPONSOR:
 					AttachFicheSponsorFragment(_selectedSponsor);
 					break;
 				case MODE.POIS:
-					// POIS is only set by OpenListOfPOIs, so _selectedBalad here is the walk whose
+					// POIS is only set by OpenListOfPOIs, so _selectedBalade here is the walk whose
 					// POIs were listed.
-					OpenListOfPOIs(_selectedBalad.pois);
+					OpenListOfPOIs(_selectedBalade.pois);
 					break;
                         
             }
@@ -314,7 +314,7 @@ namespace telverio
 		/// <summary>
 		/// Attach a FragmentCarrousel
 		/// </summary>
-		private void AttachSearchListItemFragment(Bundle savedInstanceState)
+		private void AttachCarrouselFragment(Bundle savedInstanceState)
 		{
 			SetContentView(Resource.Layout.ALaUne);
 			AttachBannerAd();
@@ -335,8 +335,8 @@ namespace telverio
 				FragmentCarrousel fragment = new FragmentCarrousel();
 				// Scroll target priority is walk, then POI, then sponsor. Only the first non-null
 				// selection is used.
-				if (_selectedBalad != null)
-					fragment.ScrollToLastSelected(_selectedBalad);
+				if (_selectedBalade != null)
+					fragment.ScrollToLastSelected(_selectedBalade);
 				else if (_selectedPoi != null)
 					fragment.ScrollToLastSelected(_selectedPoi);
 				else if (_selectedSponsor != null)
@@ -366,12 +366,12 @@ namespace telverio
 		{
 			var googleAnalytics = GoogleAnalytics.GetInstance(MainActivity.mainActivity);
 			Tracker t = googleAnalytics.NewTracker(Customisation.Config("GA_KEY"));
-			// The event label comes from _selectedBalad, not the parameter b. Every caller passes
+			// The event label comes from _selectedBalade, not the parameter b. Every caller passes
 			// that same field, and it must be non-null here.
 			t.Send(new EventBuilder()
 					.SetCategory("UI")
 					.SetAction("Show Balade")
-					.SetLabel(_selectedBalad.shortTitle + " " + _selectedBalad.secondTitle)
+					.SetLabel(_selectedBalade.shortTitle + " " + _selectedBalade.secondTitle)
 					.Build());
 
 			// Add the fragment to the content frame
@@ -409,12 +409,12 @@ namespace telverio
 
 			// A second event links the POI to the walk it was opened from, when a walk has been
 			// selected.
-			if (_selectedBalad != null)
+			if (_selectedBalade != null)
 			{
 				t.Send(new EventBuilder()
 						.SetCategory("UI")
 						.SetAction("From Balade")
-						.SetLabel(_selectedBalad.shortTitle + " " + _selectedBalad.secondTitle)
+						.SetLabel(_selectedBalade.shortTitle + " " + _selectedBalade.secondTitle)
 						.Build());
 			}
 			// Add the fragment to the content frame
@@ -518,7 +518,7 @@ namespace telverio
 		/// </summary>
 		public void OnBaladeSelected(Balade selected)
 		{
-			_selectedBalad = selected;
+			_selectedBalade = selected;
 			ShowSpinner("Chargement");
 			// Sleeps 500 ms off the UI thread so the spinner can draw. The fragment transaction
 			// then runs back on the UI thread, as Android requires.
@@ -527,7 +527,7 @@ namespace telverio
 				System.Threading.Thread.Sleep(500);
 				RunOnUiThread(() =>
 				{
-					AttachFicheBaladeFragment(_selectedBalad);
+					AttachFicheBaladeFragment(_selectedBalade);
 				});
 			});
 		}
@@ -692,7 +692,7 @@ namespace telverio
 				{
 					// Add the fragment to the content frame
 					FragmentTransaction ft = this.FragmentManager.BeginTransaction();
-					FagmentComment fragment = new FagmentComment();
+					FragmentComment fragment = new FragmentComment();
 
 					Bundle settings = new Bundle();
 					fragment.Arguments = settings;

@@ -18,10 +18,10 @@ namespace telverio
 	/// the activity. Portrait is also forced again in OnCreate.
 	/// </summary>
 	[Activity (Label = "ActivityMesBalades", ScreenOrientation = ScreenOrientation.Portrait , ConfigurationChanges =(Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize))]			
-	public class ActivityMesBalades : AutoRefreshActivity,OnItemSelectedListener,FragmentIllustration.OnIllustrationSelectedListener,FagmentComment.OnCommentSelectedListener,FragmentCommentList.OnCommentListSelectedListener
+	public class ActivityMesBalades : AutoRefreshActivity,OnItemSelectedListener,FragmentIllustration.OnIllustrationSelectedListener,FragmentComment.OnCommentSelectedListener,FragmentCommentList.OnCommentListSelectedListener
 	{
 		/// <summary>
-		/// Shared by both activities. OnResume reads the current mode to decide which page to
+		/// OnResume reads the current mode to decide which page to
 		/// rebuild. MODE.PACK and MODE.SPONSOR have no case in this activity's OnResume.
 		/// </summary>
 		public enum MODE{PACK,BALADE,POI,LIST,SPONSOR,POIS,BALADES};
@@ -155,9 +155,9 @@ namespace telverio
 			SetContentView (Resource.Layout.activity_mes_balades);
 			if (FindViewById (Resource.Id.fragContainerMesBalades) != null) {
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				FragmentFichePOI baladeFragment = new FragmentFichePOI { Arguments = new Bundle () };
-				baladeFragment.SetPOI (p);
-				transaction.Replace (Resource.Id.fragContainerMesBalades, baladeFragment);
+				FragmentFichePOI poiFragment = new FragmentFichePOI { Arguments = new Bundle () };
+				poiFragment.SetPOI (p);
+				transaction.Replace (Resource.Id.fragContainerMesBalades, poiFragment);
 				transaction.AddToBackStack (null);
 				transaction.SetTransition (FragmentTransit.FragmentOpen);
 				// The second SetTransition overrides the first, so only the mask value takes
@@ -322,7 +322,7 @@ namespace telverio
 		{
 			Toast.MakeText (this, "Sponsor Selectionne - not available", ToastLength.Short).Show ();
 		}
-		public void OnPackSelected (Pack s)
+		public void OnPackSelected (Pack p)
 		{
 			Toast.MakeText (this, "Pack Selectionne - not available", ToastLength.Short).Show ();
 		}
@@ -336,7 +336,7 @@ namespace telverio
 		}
 		#endregion
 
-		#region FagmentIllustration.OnIllustrationSelectedListener implementation
+		#region FragmentIllustration.OnIllustrationSelectedListener implementation
 
 		/// <summary>
 		/// Pictures open only from a walk or place detail page. Calls made in any other mode are
@@ -357,9 +357,9 @@ namespace telverio
 				System.Threading.Thread.Sleep (500);
 				RunOnUiThread (new Action (() => {
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					FragmentIllustration baladeFragment = new FragmentIllustration { Arguments = new Bundle () };
-					baladeFragment.SetIllustration (ill);
-					transaction.Replace (Resource.Id.fragContainerMesBalades, baladeFragment);
+					FragmentIllustration illustrationFragment = new FragmentIllustration { Arguments = new Bundle () };
+					illustrationFragment.SetIllustration (ill);
+					transaction.Replace (Resource.Id.fragContainerMesBalades, illustrationFragment);
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
@@ -400,7 +400,7 @@ namespace telverio
 				System.Threading.Thread.Sleep (500);
 				RunOnUiThread (new Action (() => {
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					FagmentComment f = new FagmentComment { Arguments = new Bundle () };
+					FragmentComment f = new FragmentComment { Arguments = new Bundle () };
 					f.setObject (obj);
 					transaction.Replace (Resource.Id.fragContainerMesBalades, f);
 					transaction.AddToBackStack (null);

@@ -14,7 +14,7 @@ namespace telverio
 	/// Label here.
 	/// </summary>
 	[Activity (ScreenOrientation = ScreenOrientation.Portrait,ConfigurationChanges =(Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize))]			
-	class ActivityOtherPacks : AutoRefreshActivity, OnItemSelectedListener,FragmentIllustration.OnIllustrationSelectedListener,FagmentComment.OnCommentSelectedListener,FragmentCommentList.OnCommentListSelectedListener
+	class ActivityOtherPacks : AutoRefreshActivity, OnItemSelectedListener,FragmentIllustration.OnIllustrationSelectedListener,FragmentComment.OnCommentSelectedListener,FragmentCommentList.OnCommentListSelectedListener
 	{
 		Balade _selectedBalade;
 		POI _selectedPOI;
@@ -121,8 +121,9 @@ namespace telverio
 			GC.Collect (GC.MaxGeneration);
 		}
 		/// <summary>
-		/// This is only reached with a Bundle argument. A non-null bundle returns early but still
-		/// sets the mode to PACK. The fragment it adds is given no items.
+		/// Not called: every caller passes a Pack, which picks the Pack overload. A non-null bundle
+		/// returns before the mode is set; with no fragContainer1 the mode becomes PACK with nothing
+		/// attached. The fragment it adds is given no items.
 		/// </summary>
 		void AttachSearchListItemFragment (Bundle savedInstanceState){
 			ShowSpinner ("Chargement");
@@ -158,7 +159,7 @@ namespace telverio
 				if (savedInstanceState != null) {
 					return;
 				}
-				FragmentListPack searchFragment = new FragmentListPack (); 
+				FragmentListPack packListFragment = new FragmentListPack (); 
 				Pack[] packs = Main.OtherApplicationsPacks.ToArray ();
 				if( packs.Length == 0) return;
 				// This test is only reached when there is at least one pack, so packs[0] exists.
@@ -167,15 +168,15 @@ namespace telverio
 					AttachSearchListItemFragment (packs [0]);
 					return;
 				} else {
-					searchFragment.SetPacks(packs);
+					packListFragment.SetPacks(packs);
 				}
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				transaction.Replace (Resource.Id.fragContainer1, searchFragment);
+				transaction.Replace (Resource.Id.fragContainer1, packListFragment);
 				transaction.SetTransition(FragmentTransit.FragmentOpen);
 				transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
 				transaction.Commit ();
 			}
-			// LIST is set even when the bundle is non-null and nothing was attached.
+			// LIST is set even when the layout has no fragContainer1 and nothing was attached.
 			_currenMode = MODE.LIST;
 		}
  
@@ -283,9 +284,9 @@ namespace telverio
 							.Build ());
 					}
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					FragmentFichePOI baladeFragment = new FragmentFichePOI { Arguments = new Bundle () };
-					baladeFragment.SetPOI (p);
-					transaction.Replace (Resource.Id.fragContainer1, baladeFragment);
+					FragmentFichePOI poiFragment = new FragmentFichePOI { Arguments = new Bundle () };
+					poiFragment.SetPOI (p);
+					transaction.Replace (Resource.Id.fragContainer1, poiFragment);
 					transaction.AddToBackStack (null);
 					transaction.SetTransition (FragmentTransit.FragmentOpen);
 					transaction.SetTransition (FragmentTransit.FragmentTransitionMask);
@@ -408,9 +409,9 @@ namespace telverio
 		void AttachIllustrationFragment (Illustration ill)
 		{
 			FragmentTransaction transaction = FragmentManager.BeginTransaction();
-			FragmentIllustration baladeFragment = new FragmentIllustration { Arguments = new Bundle() };
-			baladeFragment.SetIllustration(ill);
-			transaction.Replace(Resource.Id.fragContainer1, baladeFragment);
+			FragmentIllustration illustrationFragment = new FragmentIllustration { Arguments = new Bundle() };
+			illustrationFragment.SetIllustration(ill);
+			transaction.Replace(Resource.Id.fragContainer1, illustrationFragment);
 			transaction.AddToBackStack( null );
 			transaction.SetTransition(FragmentTransit.FragmentOpen);
 			transaction.SetTransition(FragmentTransit.FragmentTransitionMask);
@@ -450,7 +451,7 @@ namespace telverio
 		void AttachCommentFragment (BDDObject obj)
 		{
 			FragmentTransaction transaction = FragmentManager.BeginTransaction();
-			FagmentComment f = new FagmentComment { Arguments = new Bundle() };
+			FragmentComment f = new FragmentComment { Arguments = new Bundle() };
 			f.setObject(obj);
 			transaction.Replace(Resource.Id.fragContainer1, f);
 			transaction.AddToBackStack( null );

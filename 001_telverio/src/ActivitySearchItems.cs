@@ -26,7 +26,7 @@ namespace telverio
 	public class ActivitySearchItems : AutoRefreshActivity,
 		OnItemSelectedListener,
 		FragmentIllustration.OnIllustrationSelectedListener,
-		FagmentComment.OnCommentSelectedListener,
+		FragmentComment.OnCommentSelectedListener,
 	FragmentCommentList.OnCommentListSelectedListener
 	{
 
@@ -61,8 +61,9 @@ namespace telverio
 		}
 
 		/// <summary>
-		/// Starts as PACK, the enum default, so OnResume on first start tries to reattach a null
-		/// pack and falls through without attaching anything.
+		/// Starts as PACK, the enum default. OnCreate sets LIST, or PACK with its pack, before the
+		/// first resume; only when there is no pack does that resume find PACK with a null pack and
+		/// attach nothing.
 		/// </summary>
 		private MODE _currenMode;
 		public MODE currenMode{
@@ -193,7 +194,7 @@ namespace telverio
 			GC.Collect (GC.MaxGeneration);
 		}
 
-		#region ResearchListener
+		#region OnItemSelectedListener implementation
 
 		/// <summary>
 		/// Null selections are ignored so the previous selection and mode stay as they were.
@@ -270,10 +271,10 @@ namespace telverio
 					return;
 				}
 
-				FragmentSearchItem label = new FragmentSearchItem ();
+				FragmentSearchItem fragment = new FragmentSearchItem ();
 
 				var ft = FragmentManager.BeginTransaction ();
-				ft.Replace (Resource.Id.contentDetail, label);
+				ft.Replace (Resource.Id.contentDetail, fragment);
 				ft.AddToBackStack (null);
 				ft.SetTransition (FragmentTransit.FragmentOpen);
 				ft.SetTransition (FragmentTransit.FragmentFade);
@@ -292,11 +293,11 @@ namespace telverio
 
 			if (FindViewById (Resource.Id.contentDetail) != null) {
 
-				FragmentSearchItem label = new FragmentSearchItem ();
-				label.SetPOIItems (pois.ToArray());
+				FragmentSearchItem fragment = new FragmentSearchItem ();
+				fragment.SetPOIItems (pois.ToArray());
 
 				var ft = FragmentManager.BeginTransaction ();
-				ft.Replace (Resource.Id.contentDetail, label);
+				ft.Replace (Resource.Id.contentDetail, fragment);
 				ft.AddToBackStack (null);
 				ft.SetTransition (FragmentTransit.FragmentOpen);
 				ft.SetTransition (FragmentTransit.FragmentFade);
@@ -312,11 +313,11 @@ namespace telverio
 
 				if (FindViewById (Resource.Id.contentDetail) != null) {
 
-				FragmentSearchItem label = new FragmentSearchItem ();
-				label.SetBaladeItems (balades.ToArray());
+				FragmentSearchItem fragment = new FragmentSearchItem ();
+				fragment.SetBaladeItems (balades.ToArray());
 
 				var ft = FragmentManager.BeginTransaction ();
-				ft.Replace (Resource.Id.contentDetail, label);
+				ft.Replace (Resource.Id.contentDetail, fragment);
 				ft.AddToBackStack (null);
 				ft.SetTransition (FragmentTransit.FragmentOpen);
 				ft.SetTransition (FragmentTransit.FragmentFade);
@@ -341,7 +342,7 @@ namespace telverio
 					return;
 				}
 
-				FragmentListPack label = new FragmentListPack ();
+				FragmentListPack fragment = new FragmentListPack ();
 
 				Pack[] items = Main.MainApplicationPacks.ToArray();
 
@@ -349,7 +350,7 @@ namespace telverio
 					UIManager.Instance.CreateAlert ("Aucun pack de balades trouvé !", new UIButton ("OK", OnValidateNoPackFound));
 					return;
 				}else if (items.Length > 1){
-					label.SetPacks (items);
+					fragment.SetPacks (items);
 				} else {
 					_selectedPack = items [0];
 					AttachSearchListItemFragment (items [0]);
@@ -360,7 +361,7 @@ namespace telverio
 				// This transaction is not added to the back stack, so the pack list is the bottom
 				// screen that back returns to.
 				var ft = FragmentManager.BeginTransaction ();
-				ft.Replace (Resource.Id.contentDetail, label);
+				ft.Replace (Resource.Id.contentDetail, fragment);
 				ft.SetTransition (FragmentTransit.FragmentOpen);
 				ft.SetTransition (FragmentTransit.FragmentFade);
 				ft.Commit ();
@@ -381,13 +382,13 @@ namespace telverio
 
 				if (FindViewById (Resource.Id.contentDetail) != null) {
 
-				FragmentSearchItem label = new FragmentSearchItem ();
+				FragmentSearchItem fragment = new FragmentSearchItem ();
 				// Both the walk ids and the POI ids of the pack are handed over, so a pack list
 				// mixes walks and POIs.
-				label.SetItems (p.baladeID.ToArray (), p.poisObj.ConvertAll (poi => poi.id).ToArray ());
+				fragment.SetItems (p.baladeID.ToArray (), p.poisObj.ConvertAll (poi => poi.id).ToArray ());
 
 				var ft = FragmentManager.BeginTransaction ();
-				ft.Replace (Resource.Id.contentDetail, label);
+				ft.Replace (Resource.Id.contentDetail, fragment);
 				ft.AddToBackStack (null);
 				ft.SetTransition (FragmentTransit.FragmentOpen);
 				ft.SetTransition (FragmentTransit.FragmentFade);
@@ -404,13 +405,13 @@ namespace telverio
 			}
 
 			var ft = FragmentManager.BeginTransaction ();
-			FragmentFicheSponsor label = new FragmentFicheSponsor ();
+			FragmentFicheSponsor fragment = new FragmentFicheSponsor ();
 
 			Bundle b = new Bundle ();
-			label.Arguments = b;
-			label.SetSponsor (s);
+			fragment.Arguments = b;
+			fragment.SetSponsor (s);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);
@@ -430,15 +431,15 @@ namespace telverio
 			tracker.Send (new HitBuilders.EventBuilder ().SetCategory ("UI").SetAction ("Show Balade").SetLabel (_selectedBalade.shortTitle + " " + _selectedBalade.secondTitle).Build());
 
 			var ft = FragmentManager.BeginTransaction ();
-			FragmentFicheBalade label = new FragmentFicheBalade ();
+			FragmentFicheBalade fragment = new FragmentFicheBalade ();
 
 			Bundle bundle = new Bundle ();
-			label.Arguments = bundle;
+			fragment.Arguments = bundle;
 			// The selected pack goes along so the walk sheet knows the pack it came from; it may
 			// be null.
-			label.SetBalade (b, _selectedPack);
+			fragment.SetBalade (b, _selectedPack);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);
@@ -466,13 +467,13 @@ namespace telverio
 			}
 
 			var ft = FragmentManager.BeginTransaction ();
-			FragmentFichePOI label = new FragmentFichePOI ();
+			FragmentFichePOI fragment = new FragmentFichePOI ();
 
 			Bundle b = new Bundle ();
-			label.Arguments = b;
-			label.SetPOI (p);
+			fragment.Arguments = b;
+			fragment.SetPOI (p);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);
@@ -497,13 +498,13 @@ namespace telverio
 		{
 			var ft = FragmentManager.BeginTransaction ();
 
-			FragmentIllustration label = new FragmentIllustration ();
+			FragmentIllustration fragment = new FragmentIllustration ();
 
 			Bundle b = new Bundle ();
-			label.Arguments = b;
-			label.SetIllustration (ill);
+			fragment.Arguments = b;
+			fragment.SetIllustration (ill);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);
@@ -537,13 +538,13 @@ namespace telverio
 		{
 			var ft = FragmentManager.BeginTransaction ();
 
-			FagmentComment label = new FagmentComment ();
+			FragmentComment fragment = new FragmentComment ();
 
 			Bundle b = new Bundle ();
-			label.Arguments = b;
-			label.setObject(obj);
+			fragment.Arguments = b;
+			fragment.setObject(obj);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);
@@ -554,13 +555,13 @@ namespace telverio
 		{
 			var ft = FragmentManager.BeginTransaction ();
 
-			FragmentCommentList label = new FragmentCommentList ();
+			FragmentCommentList fragment = new FragmentCommentList ();
 
 			Bundle b = new Bundle ();
-			label.Arguments = b;
-			label.setObject(obj);
+			fragment.Arguments = b;
+			fragment.setObject(obj);
 
-			ft.Replace (Resource.Id.contentDetail, label);
+			ft.Replace (Resource.Id.contentDetail, fragment);
 			ft.AddToBackStack (null);
 			ft.SetTransition (FragmentTransit.FragmentOpen);
 			ft.SetTransition (FragmentTransit.FragmentFade);

@@ -17,7 +17,7 @@ namespace telverio
 		/// Created on resume and cancelled and cleared on pause, so only one refresh loop runs
 		/// while visible.
 		/// </summary>
-		protected CancellationTokenSource rereshToken;
+		protected CancellationTokenSource refreshToken;
 		public static String REFRESH_TAG = "####";
 		public static String REFRESH_TAG_BIG = "####BBBIIIGGG";
 		public static String SEARCH_TAG_BIG = "BBBIIIGGG";
@@ -73,8 +73,8 @@ namespace telverio
 		protected override void OnResume(){
 			base.OnResume ();
 
-			if (rereshToken == null)
-				rereshToken = new CancellationTokenSource ();
+			if (refreshToken == null)
+				refreshToken = new CancellationTokenSource ();
 
 			// Every 5 seconds, after a first 5 second delay, image views in the content tree are
 			// walked again.
@@ -83,7 +83,7 @@ namespace telverio
 			},
 				TimeSpan.FromSeconds (5),
 				TimeSpan.FromSeconds (5),
-				rereshToken.Token);
+				refreshToken.Token);
 
 			GC.Collect (GC.MaxGeneration);
 		}
@@ -92,8 +92,8 @@ namespace telverio
 		protected override void OnPause(){
 			base.OnPause ();
 			// Cancelling stops the periodic loop; OnResume then makes a new source.
-			rereshToken.Cancel ();
-			rereshToken = null;
+			refreshToken.Cancel ();
+			refreshToken = null;
 		}
 
 		// Méthode de refresh commune : Actualize les bannieres et les éléments à jour dans les vues pour associer les taches des imageViews avec les ImageButtons correspondant.

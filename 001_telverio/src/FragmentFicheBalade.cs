@@ -1260,12 +1260,12 @@ namespace telverio
 		void OpenNotePopup()
 		{
 			Console.WriteLine("Open note !");
-			FagmentComment.OnCommentSelectedListener listener = null;
+			FragmentComment.OnCommentSelectedListener listener = null;
 			try
 			{
 				// The hosting Activity must implement this listener. A failed cast is rethrown
 				// with the activity's name.
-				listener = (FagmentComment.OnCommentSelectedListener)Activity;
+				listener = (FragmentComment.OnCommentSelectedListener)Activity;
 			}
 			catch (SystemException e)
 			{

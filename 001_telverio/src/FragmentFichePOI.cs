@@ -674,12 +674,12 @@ namespace telverio
 		}
 			
 		private void OpenNotePopup(){
-			FagmentComment.OnCommentSelectedListener listener;
+			FragmentComment.OnCommentSelectedListener listener;
 			try
 			{
 				// The hosting activity must implement the comment listener. If the cast fails, it
 				// is rethrown with the activity name added.
-				listener = (FagmentComment.OnCommentSelectedListener) Activity;
+				listener = (FragmentComment.OnCommentSelectedListener) Activity;
 			}
 			catch (System.SystemException e)
 			{

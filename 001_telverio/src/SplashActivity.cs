@@ -15,7 +15,7 @@ namespace telverio
     [Activity (MainLauncher = true, Theme = "@style/Theme.Splash", NoHistory = true)]
     public class SplashActivity : Android.App.Activity
     {
-        protected CancellationTokenSource rereshToken;
+        protected CancellationTokenSource launchToken;
 
         public SplashActivity ()
         {
@@ -31,14 +31,14 @@ namespace telverio
             int resourceId = Resources.GetIdentifier (resource_name, "drawable", PackageName);
             this.Window.SetBackgroundDrawableResource (resourceId);
 
-            if (rereshToken == null) {
-                rereshToken = new CancellationTokenSource ();
+            if (launchToken == null) {
+                launchToken = new CancellationTokenSource ();
             }
 
             PeriodicRunner.DoPeriodicWorkAsync (
                 () => {
                     LaunchMain ();
-                }, TimeSpan.FromSeconds (5), TimeSpan.FromSeconds (5), rereshToken.Token
+                }, TimeSpan.FromSeconds (5), TimeSpan.FromSeconds (5), launchToken.Token
             );
         }
 
@@ -48,7 +48,7 @@ namespace telverio
         protected override void OnDestroy ()
         {
             base.OnDestroy ();
-            rereshToken.Cancel ();
+            launchToken.Cancel ();
         }
 
         protected void LaunchMain()
@@ -56,7 +56,7 @@ namespace telverio
 
             // Cancelling the token passed to the periodic runner keeps MainActivity from being
             // started again.
-            rereshToken.Cancel ();
+            launchToken.Cancel ();
 
             StartActivity (typeof(MainActivity));
         }

@@ -17,7 +17,7 @@ namespace telverio
     /// Page for rating and commenting on a walk or place; it also shows the breakdown of existing
     /// ratings.
     /// </summary>
-    public class FagmentComment : SBFragment, ISearchListener, SearchView.IOnQueryTextListener
+    public class FragmentComment : SBFragment, ISearchListener, SearchView.IOnQueryTextListener
     {
         private ViewGroup _container;
         private BDDObject _currentObject;
@@ -34,7 +34,7 @@ namespace telverio
         /// The default rating texts are empty until OnResume fills them, so UpdateListNote indexes
         /// desc only after a resume.
         /// </summary>
-        public FagmentComment()
+        public FragmentComment()
             : base()
         {
             
@@ -286,11 +286,11 @@ namespace telverio
         /// </summary>
         private void OpenCommentList()
         {
-            FragmentCommentList.OnCommentListSelectedListener oils;
+            FragmentCommentList.OnCommentListSelectedListener listener;
 
             try
             {
-                oils = (FragmentCommentList.OnCommentListSelectedListener)Activity;
+                listener = (FragmentCommentList.OnCommentListSelectedListener)Activity;
             }
             catch (SystemException e)
             {
@@ -299,7 +299,7 @@ namespace telverio
                 throw new SystemException(Activity.ToString() + " must implement OnIllustrationSelectedListener " + e.ToString());
             }
 
-            oils.OpenCommentListFragment(_currentObject);
+            listener.OpenCommentListFragment(_currentObject);
         }
 
         /// <summary>
@@ -333,10 +333,10 @@ namespace telverio
         {
             // Runs the network request off the UI thread; parsing and UpdateListNote resume on the
             // caller's context.
-            String all_id = VersionManager.Instance.ConstructRequest("getComment", id, false);
+            String request = VersionManager.Instance.ConstructRequest("getComment", id, false);
             string str = await Task<string>.Run(() =>
                 {
-                    return VersionManager.Instance.LaunchRequest(all_id);
+                    return VersionManager.Instance.LaunchRequest(request);
                 });
 
             ListComment lc = VersionManager.Instance.ReceiveJSONUpdate<ListComment>(str);
