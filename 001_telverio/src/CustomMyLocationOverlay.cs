@@ -58,7 +58,7 @@ namespace telverio
              if (!shadow && MLocation != null)
              {
                  // translate the GeoPoint to screen pixels
-                 Projection pj = osmv.Projection as Projection;
+                 Projection pj = osmv.Projection;
                  pj.ToPixels(MLocation, screenCoords);
 
                  // Move image anchor point to the person hotspot

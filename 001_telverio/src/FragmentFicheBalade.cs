@@ -68,8 +68,6 @@ namespace telverio
 		/// </summary>
 		View _clicksView;
 
-		protected CancellationTokenSource rereshToken;
-
 		// SAS
 		private SASBannerView bannerView;
 		private MySASInterstitialView interstitialView;
@@ -263,8 +261,8 @@ namespace telverio
 		{
 			LinearLayout linearLayoutAdBanner = _container.FindViewById<LinearLayout>(Resource.Id.linearLayoutAdBanner);
 			int siteId = Customisation.SASSiteId();
-			int pageId = Customisation.SASBannerId();
-			var keywordsArrayPath = Customisation.SASFichePageId();
+			int formatId = Customisation.SASBannerId();
+			var pageId = Customisation.SASFichePageId();
 			// The banner of an earlier resume is taken off, so the page shows one banner.
 			if (bannerView != null)
 				linearLayoutAdBanner.RemoveView(bannerView);
@@ -280,7 +278,7 @@ namespace telverio
 			// Set the loader on the banner
 			bannerView.LoaderView = loader;
 			// we ask the banner to load an add
-			bannerView.LoadAd(siteId, keywordsArrayPath, pageId, true, "", this);
+			bannerView.LoadAd(siteId, pageId, formatId, true, "", this);
 		}
 
 		public void AdLoadingCompleted(SASAdElement element)
@@ -298,14 +296,14 @@ namespace telverio
 		{
 			//check the same method for banner to have comments on code extract
 			int siteId = Customisation.SASSiteId();
-			int pageId = Customisation.SASInterstitialId();
-			var keywordsArrayPath = Customisation.SASFichePageId();
+			int formatId = Customisation.SASInterstitialId();
+			var pageId = Customisation.SASFichePageId();
 			interstitialView = new MySASInterstitialView(Activity);
 			View loader = new SASRotatingImageLoader(this.Activity);
 			//We address loader to interstitialView
 			loader.SetBackgroundColor(new Android.Graphics.Color(255, 255, 255, 1)); //white background
 			interstitialView.LoaderView = loader;
-			interstitialView.LoadAd(siteId, keywordsArrayPath, pageId, true, "", this);
+			interstitialView.LoadAd(siteId, pageId, formatId, true, "", this);
 		}
 
 		void LoadVideoAd()
@@ -315,15 +313,15 @@ namespace telverio
 			// We give the minimum time for banner ad loading (default value is 10000 ms, fou Videos we imposa 5000ms)
 			SASAdView.DefaultAdLoadingTimeout = 5000;
 			int siteId = Customisation.SASSiteId();
-			int pageId = Customisation.SASVideoLayerId();
-			var keywordsArrayPath = Customisation.SASFichePageId();
+			int formatId = Customisation.SASVideoLayerId();
+			var pageId = Customisation.SASFichePageId();
 			videoView = new MySASInterstitialView(Activity);
 			View loader = new SASRotatingImageLoader(this.Activity);
 			//To addres the loader to the view for video
 			loader.SetBackgroundColor(new Android.Graphics.Color(255, 255, 255, 1)); //white background
 			videoView.LoaderView = loader;
 
-			videoView.LoadAd(siteId, keywordsArrayPath, pageId, true, "", this);
+			videoView.LoadAd(siteId, pageId, formatId, true, "", this);
 		}
 
 		void InitMap2DFragment()
@@ -391,26 +389,26 @@ namespace telverio
 				// The offline archive name is derived from the walk id. For id 42 it is "42.zip"
 				// in the TILES folder. UpdateOfflineButton, switchOffline and TestOffline build
 				// the same name and must stay in step with this.
-				var modeFile = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
-				var modeName = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(modeFile));
+				var archiveUrl = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
+				var archivePath = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(archiveUrl));
 				// The archived tiles are used only when the archive exists and there is no
 				// network. With a connection, the Mapnik source is used even if the archive is
 				// present.
-				if (File.Exists(modeName) && !Reachability.HasNetwork(Activity))
+				if (File.Exists(archivePath) && !Reachability.HasNetwork(Activity))
 				{
 					// Zoom 0 to 16 with 256-pixel tiles. The tile source name is the walk id,
 					// matching the archive name.
-					var modeSrc = new XYTileSource("" + _currentBalade.id, Osmdroid.ResourceProxyString.Mapnik, 0, 16, 256, ".png",
+					var tileSource = new XYTileSource("" + _currentBalade.id, Osmdroid.ResourceProxyString.Mapnik, 0, 16, 256, ".png",
 						new string[] { "http://127.0.0.1" });
-					var modeArchiveFiles = new IArchiveFile[] { ArchiveFileFactory.GetArchiveFile(new Java.IO.File(modeName)) };
+					var archiveFiles = new IArchiveFile[] { ArchiveFileFactory.GetArchiveFile(new Java.IO.File(archivePath)) };
 
 					var renderer = new SimpleRegisterReceiver(Activity);
 
-					var filearchiveProvider = new MapTileFileArchiveProvider(renderer, modeSrc, modeArchiveFiles);
+					var filearchiveProvider = new MapTileFileArchiveProvider(renderer, tileSource, archiveFiles);
 					var downloaderProvider = new MapTileDownloader(TileSourceFactory.Mapnik);
 
 					mapProvider = new MapTileProviderArray(
-							modeSrc,
+							tileSource,
 							renderer,
 							new MapTileModuleProviderBase[] { downloaderProvider, filearchiveProvider });
 
@@ -419,7 +417,7 @@ namespace telverio
 					var overlay = new TilesOverlay(mapProvider, Activity);
 
 					mapProvider.SetUseDataConnection(true);
-					_OSMMapView.SetTileSource(modeSrc);
+					_OSMMapView.SetTileSource(tileSource);
 
 				}
 				else
@@ -563,7 +561,7 @@ namespace telverio
 						GoToMyPosition(_map2D);
 					};
 					_currentMap = _map2D;
-					// _currentMap is set before drawing, because IsBaladeGpxReady draws on
+					// _currentMap is set before drawing, because AddGpxPolylineToCurrentMap draws on
 					// _currentMap, not on the map passed in.
 					DrawGPXFileOnMap(_map2D);
 					SetUpMap2DCamera(_map2D);
@@ -924,9 +922,7 @@ namespace telverio
 			{
 				secStr = "0" + span.Seconds;
 			}
-			string txt = hourStr + ":" + minStr + ":" + secStr;
-
-			return txt;
+			return hourStr + ":" + minStr + ":" + secStr;
 		}
 
 		/// <summary>
@@ -939,18 +935,17 @@ namespace telverio
 			{
 				dayStr = "0" + date.Day;
 			}
-			string monthhStr = "" + date.Month;
+			string monthStr = "" + date.Month;
 			if (date.Month < 10)
 			{
-				monthhStr = "0" + date.Month;
+				monthStr = "0" + date.Month;
 			}
 			string yearStr = "" + date.Year;
 			if (date.Year < 10)
 			{
 				yearStr = "0" + date.Year;
 			}
-			string text = dayStr + "/" + monthhStr + "/" + yearStr;
-			return text;
+			return dayStr + "/" + monthStr + "/" + yearStr;
 		}
 
 		void DrawGPXFileOnMap(GoogleMap _map)
@@ -963,11 +958,11 @@ namespace telverio
 				polyMap = null;
 				// The parameter is only used for the null check. The drawing itself goes to
 				// _currentMap.
-				IsBaladeGpxReady();
+				AddGpxPolylineToCurrentMap();
 			}
 		}
 
-		void IsBaladeGpxReady()
+		void AddGpxPolylineToCurrentMap()
 		{
 			// create a GPX overlay (if any)  
 			if (_currentBalade.coordGpx != null)
@@ -1138,7 +1133,7 @@ namespace telverio
 				if (_osmMap != null)
 				{
 					// create an overlayItem to display only a marker
-					var myLocationOverlayItem = new OverlayItem("" + i, p.title, ((p.content != null) && (p.content.Length > 0)) ? "Ouvrir la fiche" : string.Empty, new GeoPoint(p.lat, p.lon));
+					var poiOverlayItem = new OverlayItem("" + i, p.title, ((p.content != null) && (p.content.Length > 0)) ? "Ouvrir la fiche" : string.Empty, new GeoPoint(p.lat, p.lon));
 					// we can create a real icon !!
 					Drawable marker = null;
 					// if the balade icon is avaible, we use it :
@@ -1155,7 +1150,7 @@ namespace telverio
 					// create the pois overlay
 					var poisOverlay = new MyItemizedOverlayWithFocus(
 									new List<OverlayItem> {
-										myLocationOverlayItem
+										poiOverlayItem
 									}, marker, marker, Android.Graphics.Color.White.ToArgb(), this, resourceProxy);
 					poisOverlay.SetFocusedItem(0);
 					_osmMap.OverlayManager.Add(i, poisOverlay);
@@ -1169,7 +1164,7 @@ namespace telverio
 			if (_map != null)
 			{
 				// The hosting Activity must implement OnItemSelectedListener, or this cast throws.
-				_markerClickListener.SetPoiSelecterListener((OnItemSelectedListener)Activity);
+				_markerClickListener.SetItemSelectedListener((OnItemSelectedListener)Activity);
 				_map.SetOnInfoWindowClickListener(_markerClickListener);
 			}
 		}
@@ -1177,10 +1172,9 @@ namespace telverio
 		void SetUpMap3DCamera(GoogleMap _map)
 		{
 			String title = GetString(Resource.String.currentBaladeTitle);
-			LatLng gpxStartPoint = new LatLng(_currentBalade.latitude, _currentBalade.longitude);
 			LatLng startPoint = new LatLng(_currentBalade.latitude, _currentBalade.longitude);
 			MarkerOptions marker = new MarkerOptions();
-			marker.SetPosition(gpxStartPoint);
+			marker.SetPosition(startPoint);
 			marker.SetTitle(title);
 			marker.InvokeIcon(BitmapDescriptorFactory.FromPath(Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.ICON), Resources.GetString(Resource.String.ressourceStartIconName))));
 
@@ -1189,7 +1183,7 @@ namespace telverio
 				
 			// A fixed oblique view of the start point: zoom 18, bearing 155, tilt 65.
 			CameraPosition.Builder builder = CameraPosition.InvokeBuilder();
-			builder.Target(gpxStartPoint);
+			builder.Target(startPoint);
 			builder.Zoom(18);
 			builder.Bearing(155);
 			builder.Tilt(65);
@@ -1501,11 +1495,11 @@ namespace telverio
 				// must download it again.
 				if (offline_mode)
 				{
-					var modeFile = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
-					var modeName = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(modeFile));
-					if (File.Exists(modeName))
+					var archiveUrl = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
+					var archivePath = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(archiveUrl));
+					if (File.Exists(archivePath))
 					{
-						File.Delete(modeName);
+						File.Delete(archivePath);
 					}
 					offline_mode = false;
 					toggleButton.Checked = false;
@@ -1524,16 +1518,16 @@ namespace telverio
 			{
 				if (toggleButton.Checked)
 				{
-					var modeFile = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
-					var modeName = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(modeFile));
+					var archiveUrl = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
+					var archivePath = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(archiveUrl));
 
 					// When the archive is missing, a download is queued and the toggle stays
 					// disabled. TestOffline polls every 5 s until the file exists.
-					if (!File.Exists(modeName))
+					if (!File.Exists(archivePath))
 					{
 						offline_mode = false;
 						// download offline map :
-						if (!DownloadManager.AddGPXUrlToDownload(modeFile))
+						if (!DownloadManager.AddGPXUrlToDownload(archiveUrl))
 						{
 							toggleButton.Checked = false;
 							toggleButton.Enabled = true;
@@ -1549,11 +1543,11 @@ namespace telverio
 							if (refreshToken == null)
 								refreshToken = new CancellationTokenSource();
 
-							Action refreshHomeBalade = delegate ()
+							Action checkOfflineArchive = delegate ()
 							{
 								TestOffline();
 							};
-							PeriodicRunner.DoPeriodicWorkAsync(refreshHomeBalade,TimeSpan.FromSeconds(5),TimeSpan.FromSeconds(5), refreshToken.Token);
+							PeriodicRunner.DoPeriodicWorkAsync(checkOfflineArchive,TimeSpan.FromSeconds(5),TimeSpan.FromSeconds(5), refreshToken.Token);
 						}
 					}
 					else
@@ -1565,9 +1559,9 @@ namespace telverio
 				}
 				else
 				{
-					var modeFile = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
-					var modeName = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(modeFile));
-					if (File.Exists(modeName))
+					var archiveUrl = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
+					var archivePath = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(archiveUrl));
+					if (File.Exists(archivePath))
 					{
 						toggleButton.Checked = true;
 						toggleButton.Enabled = true;
@@ -1579,10 +1573,10 @@ namespace telverio
 
 		void TestOffline()
 		{
-			var modeFile = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
-			var modeName = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(modeFile));
+			var archiveUrl = "http://maptiles.example/try/ztiles/" + _currentBalade.id + ".zip";
+			var archivePath = Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.TILES), System.IO.Path.GetFileName(archiveUrl));
 
-			if (File.Exists(modeName))
+			if (File.Exists(archivePath))
 			{
 				// The poll stops once the archive exists. Setting up the button again enables the
 				// toggle and sets offline_mode.
@@ -1614,11 +1608,11 @@ namespace telverio
 					On3DMapClicked(radio.Checked);
 				};
 			}
-			var startRheckButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_mappage_balade_start_imageButton);
+			var startButton = _container.FindViewById<widgetImageButtonCustomisable>(Resource.Id.fragment_mappage_balade_start_imageButton);
 
-			if (startRheckButton != null && _clicksView != View)
+			if (startButton != null && _clicksView != View)
 			{
-				startRheckButton.Click += (object sender, EventArgs e) =>
+				startButton.Click += (object sender, EventArgs e) =>
 				{
 					var radio = sender as widgetImageButtonCustomisable;
 					radio.Checked = true;
@@ -1860,8 +1854,8 @@ namespace telverio
 			// view.
 			if (_map2D != null)
 			{
-				VisibleRegion vr3D = _map2D.Projection.VisibleRegion;
-				region = vr3D.LatLngBounds;
+				VisibleRegion vr2D = _map2D.Projection.VisibleRegion;
+				region = vr2D.LatLngBounds;
 			}
 
 			ScrollView scroll = _container.FindViewById<ScrollView>(Resource.Id.fragment_balade_page_content);
@@ -1940,7 +1934,7 @@ namespace telverio
 				return;
 			}
 
-			gallery.SetSpacing(30);
+			gallery.SetSpacing(LayoutConstants.SPACE_BETWEEN_ELEMENTS_IN_GALLERY);
 			ImageAdapter adapter = new ImageAdapter(Activity);
 			adapter.big = true;
 			adapter.SetIllustrations(ill);

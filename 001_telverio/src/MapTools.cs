@@ -18,7 +18,7 @@ namespace telverio
 			public Dictionary<string, Balade> markersBalade = new Dictionary<string, Balade>();
 			private OnItemSelectedListener listener;
 
-			public void SetPoiSelecterListener(OnItemSelectedListener listener)
+			public void SetItemSelectedListener(OnItemSelectedListener listener)
 			{
 				this.listener = listener;
 			}
