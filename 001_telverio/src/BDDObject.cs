@@ -18,7 +18,7 @@ namespace telverio
 		/// sort key "distance").
 		/// </summary>
 		[Ignore]
-		public double distance2 {
+		public double distance {
 			get {
 				float[] results = new float[1];
 				Android.Locations.Location.DistanceBetween(MainActivity.mainActivity.latitude(), MainActivity.mainActivity.longitude(), latitude, longitude, results);

@@ -242,7 +242,7 @@ namespace telverio
 		}
 
 		/*
-         * Reset used when language has changed to save from any old version saved text 
+         * Reset used by Main.EndOfUpdate when an update brought changes
          */
 		public void Reset()
 		{
@@ -430,14 +430,10 @@ namespace telverio
 
 			_packsFromAllApplications = db.Table<Pack>().ToList<Pack>();
 
-			int i = 0;
 			foreach (Pack pack in _packsFromAllApplications)
 			{
 				pack.needRefresh = true;
 				pack.needRefreshObj = true;
-				String pp = _packsFromAllApplications[i].image_principale_url;
-
-				i++;
 			}
 		}
 
@@ -454,12 +450,10 @@ namespace telverio
 			
 			TableQuery<Balade> table1 = db.Table<Balade>();
 			_baladesFromAllApplications = new List<Balade>();
-			int i = 0;
 
 			foreach (Balade item in table1)
 			{
 				_baladesFromAllApplications.Add(item);
-				i++;
 			}
 		}
 
@@ -468,12 +462,10 @@ namespace telverio
 			
 			TableQuery<Balade> table1 = db.Table<Balade>();
 			_baladesFromAllApplicationsID = new List<int>();
-			int i = 0;
 
 			foreach (Balade item in table1)
 			{
 				_baladesFromAllApplicationsID.Add(item.id);
-				i++;
 			}
 		}
 
@@ -517,8 +509,7 @@ namespace telverio
 			{
 				// Single throws when the balade id is absent from the balade cache or appears
 				// twice. GetBaladesOfPack differs here: it skips missing balades.
-				var i = baladesFromAllApplications.Single(b => b.id == i_id);
-				res.Add(i);
+				res.Add(baladesFromAllApplications.Single(b => b.id == i_id));
 			}
 			return res;
 		}
@@ -597,8 +588,7 @@ namespace telverio
 				return ill;
 			}
 
-			ill = InsertIllustrationOnDatabase(url, false);
-			return ill;
+			return InsertIllustrationOnDatabase(url, false);
 		}
 
 		public List<Balade_has_Illustration> baladesIllustrations
@@ -740,8 +730,7 @@ namespace telverio
 			}
 			// Unlike Find, Get throws when no row has that key, so a carrousel url without an
 			// Illustration row raises an exception.
-			var ill = db.Get<Illustration>(b.illustration_carrousel_url);
-			return ill;
+			return db.Get<Illustration>(b.illustration_carrousel_url);
 		}
 
 		public Illustration GetCarrouselIllustrationOfPOI(POI p)
@@ -750,8 +739,7 @@ namespace telverio
 			{
 				return null;
 			}
-			var ill = db.Get<Illustration>(p.illustration_image_carrousel_url);
-			return ill;
+			return db.Get<Illustration>(p.illustration_image_carrousel_url);
 		}
 		#endregion
 
@@ -814,22 +802,21 @@ namespace telverio
 		}
 		public List<int> GetPoisOfBalade(Balade b)
 		{
-			var localBaladesPois = from poi in baladesPois where poi.id_balade == b.id select poi.id_poi;
+			var localBaladesPois = from b_h_p in baladesPois where b_h_p.id_balade == b.id select b_h_p.id_poi;
 
 			return localBaladesPois.ToList<int>();
 		}
 
 		public List<Balade> GetBaladesOfPOI(POI p)
 		{
-			var balades_id = from poi in baladesPois where poi.id_poi == p.id select poi.id_balade;
+			var balades_id = from b_h_p in baladesPois where b_h_p.id_poi == p.id select b_h_p.id_balade;
 			List<Balade> res = new List<Balade>();
 
 			foreach (int i_id in balades_id)
 			{
 				// Single throws when a linked balade id is missing from the balade cache or
 				// appears more than once.
-				var i = baladesFromAllApplications.Single(b => b.id == i_id);
-				res.Add(i);
+				res.Add(baladesFromAllApplications.Single(b => b.id == i_id));
 			}
 			return res;
 		}
@@ -838,8 +825,7 @@ namespace telverio
 
 		public Sponsor GetSponsor(int id_sponsor)
 		{
-			Sponsor sponsor = db.Find<Sponsor>(id_sponsor);
-			return sponsor;
+			return db.Find<Sponsor>(id_sponsor);
 		}
 
 		#region APPLICATION
@@ -1150,14 +1136,12 @@ namespace telverio
 
 		public Pack GetPackById(int id)
 		{
-			Pack selectedPack = packsFromAllApplications.Find(s => s.id == id);
-			return selectedPack;
+			return packsFromAllApplications.Find(s => s.id == id);
 		}
 
 		public Balade GetBaladeById(int id)
 		{
-			Balade selectedBalade = baladesFromAllApplications.Find(s => s.id == id);
-			return selectedBalade;
+			return baladesFromAllApplications.Find(s => s.id == id);
 		}
 
 		public List<Balade> GetBaladesByIds(List<int> ids)
@@ -1329,7 +1313,7 @@ namespace telverio
 			List<POI> results = new List<POI>();
 			foreach (MyBalades myB in query)
 			{
-				results.Add(poisFromAllApplications.Find(b => b.id == myB.id_balade));
+				results.Add(poisFromAllApplications.Find(p => p.id == myB.id_balade));
 			}
 			return results;
 		}
@@ -1341,7 +1325,7 @@ namespace telverio
 			foreach (MyBalades m in query)
 			{
 				// Only favourite ids that match a cached POI are kept.
-				if (poisFromAllApplications.Find(b => b.id == m.id_balade) != null)
+				if (poisFromAllApplications.Find(p => p.id == m.id_balade) != null)
 				{
 					results.Add(m.id_balade);
 				}
@@ -1771,10 +1755,10 @@ namespace telverio
 		public void UpdatePackHasPOIOnDatabase(Pack p, List<int> pois)
 		{
 			dbUpdate.Execute("DELETE FROM Pack_has_POI WHERE id_pack == ? ", p.id);
-			foreach (int b in pois)
+			foreach (int poiId in pois)
 			{
-				Pack_has_POI p_h_b = new Pack_has_POI(p, b);
-				UpdatePackHasPOIOnDatabase(p_h_b);
+				Pack_has_POI p_h_p = new Pack_has_POI(p, poiId);
+				UpdatePackHasPOIOnDatabase(p_h_p);
 			}
 		}
 
@@ -1914,12 +1898,12 @@ namespace telverio
 			}
 		}
 
-		private void UpdateBaladeHasActiviteOnDatabase(Balade_has_Activite p_h_i)
+		private void UpdateBaladeHasActiviteOnDatabase(Balade_has_Activite b_h_a)
 		{
-			var query = dbUpdate.Query<Balade_has_Activite>("select * from Balade_has_Activite where id_balade == ? AND activite == ?", p_h_i.id_balade, p_h_i.activite);
+			var query = dbUpdate.Query<Balade_has_Activite>("select * from Balade_has_Activite where id_balade == ? AND activite == ?", b_h_a.id_balade, b_h_a.activite);
 			if (query.Count == 0)
 			{
-				dbUpdate.InsertOrReplace(p_h_i);
+				dbUpdate.InsertOrReplace(b_h_a);
 			}
 		}
 
@@ -1936,12 +1920,12 @@ namespace telverio
 			}
 		}
 
-		private void UpdateBaladeHasEspaceSponsorOnDatabase(Balade_Has_Espace_Sponsor p_h_i)
+		private void UpdateBaladeHasEspaceSponsorOnDatabase(Balade_Has_Espace_Sponsor b_h_s)
 		{
-			var query = dbUpdate.Query<Balade_Has_Espace_Sponsor>("select * from Balade_Has_Espace_Sponsor where id_balade == ? AND id_espace_sponsor == ?", p_h_i.id_balade, p_h_i.id_espace_sponsor);
+			var query = dbUpdate.Query<Balade_Has_Espace_Sponsor>("select * from Balade_Has_Espace_Sponsor where id_balade == ? AND id_espace_sponsor == ?", b_h_s.id_balade, b_h_s.id_espace_sponsor);
 			if (query.Count == 0)
 			{
-				dbUpdate.InsertOrReplace(p_h_i);
+				dbUpdate.InsertOrReplace(b_h_s);
 			}
 		}
 
@@ -1976,11 +1960,11 @@ namespace telverio
 				{
 					continue;
 				}
-				UpdatePOIHasIllustrationDatabase(item);
+				UpdatePOIHasIllustrationOnDatabase(item);
 			}
 		}
 
-		private void UpdatePOIHasIllustrationDatabase(POI_has_Illustration p_h_i)
+		private void UpdatePOIHasIllustrationOnDatabase(POI_has_Illustration p_h_i)
 		{
 			var query = dbUpdate.Query<POI_has_Illustration>("select * from POI_has_Illustration where id_poi == ? AND url_illustration == ?", p_h_i.id_poi, p_h_i.url_illustration);
 			if (query.Count == 0)
@@ -2003,12 +1987,12 @@ namespace telverio
 			}
 		}
 
-		private void UpdatePOIHasEspaceSponsorOnDatabase(POI_Has_Espace_Sponsor p_h_i)
+		private void UpdatePOIHasEspaceSponsorOnDatabase(POI_Has_Espace_Sponsor p_h_s)
 		{
-			var query = dbUpdate.Query<POI_Has_Espace_Sponsor>("select * from POI_Has_Espace_Sponsor where id_poi == ? AND id_espace_sponsor == ?", p_h_i.id_poi, p_h_i.id_espace_sponsor);
+			var query = dbUpdate.Query<POI_Has_Espace_Sponsor>("select * from POI_Has_Espace_Sponsor where id_poi == ? AND id_espace_sponsor == ?", p_h_s.id_poi, p_h_s.id_espace_sponsor);
 			if (query.Count == 0)
 			{
-				dbUpdate.InsertOrReplace(p_h_i);
+				dbUpdate.InsertOrReplace(p_h_s);
 			}
 		}
 
@@ -2093,44 +2077,44 @@ namespace telverio
 			dbUpdate.InsertAll(valuesToAdd);
 		}
 
-		public void UpdateBaladeHasPOI(Balade balade, List<Balade_Has_POI> bhaItems)
+		public void UpdateBaladeHasPOI(Balade balade, List<Balade_Has_POI> bhpItems)
 		{
 			dbUpdate.Execute("DELETE FROM Balade_Has_POI WHERE id_balade == ? ", balade.id);
 			List<Balade_Has_POI> valuesToAdd = new List<Balade_Has_POI>();
 			string query = "SELECT * FROM Balade_Has_POI WHERE id_balade == ? AND id_poi == ?";
 
 
-			foreach (Balade_Has_POI bha in bhaItems)
+			foreach (Balade_Has_POI bhp in bhpItems)
 			{
-				var result = dbUpdate.Query<Balade_Has_POI>(query, bha.id_balade, bha.id_poi);
+				var result = dbUpdate.Query<Balade_Has_POI>(query, bhp.id_balade, bhp.id_poi);
 
 
 
-				if (balade.id == bha.id_balade && result.Count == 0)
+				if (balade.id == bhp.id_balade && result.Count == 0)
 				{
-					valuesToAdd.Add(bha);
+					valuesToAdd.Add(bhp);
 				}
 			}
 
 			dbUpdate.InsertAll(valuesToAdd);
 		}
 
-		public void UpdateBaladeHasPOI(POI poi, List<Balade_Has_POI> bhaItems)
+		public void UpdateBaladeHasPOI(POI poi, List<Balade_Has_POI> bhpItems)
 		{
 			dbUpdate.Execute("DELETE FROM Balade_Has_POI WHERE id_poi == ? ", poi.id);
 			List<Balade_Has_POI> valuesToAdd = new List<Balade_Has_POI>();
 			string query = "SELECT * FROM Balade_Has_POI WHERE id_balade == ? AND id_poi == ?";
 
 
-			foreach (Balade_Has_POI bha in bhaItems)
+			foreach (Balade_Has_POI bhp in bhpItems)
 			{
-				var result = dbUpdate.Query<Balade_Has_POI>(query, bha.id_balade, bha.id_poi);
+				var result = dbUpdate.Query<Balade_Has_POI>(query, bhp.id_balade, bhp.id_poi);
 
 
 
-				if (poi.id == bha.id_poi && result.Count == 0)
+				if (poi.id == bhp.id_poi && result.Count == 0)
 				{
-					valuesToAdd.Add(bha);
+					valuesToAdd.Add(bhp);
 				}
 			}
 
@@ -2151,8 +2135,7 @@ namespace telverio
 				// No owner filter applies here: every id becomes a link to this pack.
 				if (result.Count == 0)
 				{
-					Pack_has_POI bha = new Pack_has_POI(pack, poiId);
-					valuesToAdd.Add(bha);
+					valuesToAdd.Add(new Pack_has_POI(pack, poiId));
 				}
 			}
 
@@ -2172,8 +2155,7 @@ namespace telverio
 
 				if (result != null && result.Count == 0)
 				{
-					Pack_has_Balade bha = new Pack_has_Balade(pack, baladeId);
-					valuesToAdd.Add(bha);
+					valuesToAdd.Add(new Pack_has_Balade(pack, baladeId));
 				}
 			}
 

@@ -855,7 +855,7 @@ namespace telverio
                 {
                     var poiFiltered = from item in itemsPOIs
                                       where item != null && MainActivity.ComparePOI(item, query)
-                                      orderby item.distance2
+                                      orderby item.distance
                                           select item;
 
                     // The later OrderBy replaces the distance order, so only the sort-mode key
@@ -888,7 +888,7 @@ namespace telverio
             case MainActivity.SORT_MODE.NAME:
                     return p.title;
             case MainActivity.SORT_MODE.DISTANCE:
-                    return p.distance2;
+                    return p.distance;
             // Points have no difficulty or duration, so these modes sort them by title.
             case MainActivity.SORT_MODE.DIFFICULTE:
                     return p.title;
@@ -905,7 +905,7 @@ namespace telverio
                 case MainActivity.SORT_MODE.NAME:
                     return p.shortTitle;
                 case MainActivity.SORT_MODE.DISTANCE:
-                    return p.distance2;
+                    return p.distance;
                 case MainActivity.SORT_MODE.DIFFICULTE:
                     return p.caracteristiques_parcours_niveau_unique;
                 case MainActivity.SORT_MODE.DUREE:

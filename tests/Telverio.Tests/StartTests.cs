@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using telverio;
 using Xunit;
 
 namespace Telverio.Tests
@@ -42,7 +43,7 @@ namespace Telverio.Tests
 			}
 
 			// A second start uses the installed database and shows the carrousel without an update.
-			string database = Path.Combine(data, "data", "solsalin.sebalader", "files", "tours.db");
+			string database = Path.Combine(data, "data", "solsalin.sebalader", "files", Main.DATABASE_PATH);
 			DateTime installed = File.GetLastWriteTimeUtc(database);
 			using (var device = new DeviceSession(app.Server.ProxyUrl, data))
 			{
