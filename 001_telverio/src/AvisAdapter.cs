@@ -38,8 +38,8 @@ namespace telverio
 
             DateTime dt;
             // The date line is set only when the date string parses, and cleared otherwise.
-            var gdte = DateTime.TryParse (item.date, out dt);
-            if (gdte) {
+            var dateParsed = DateTime.TryParse (item.date, out dt);
+            if (dateParsed) {
                 view.FindViewById<TextView> (Resource.Id.eltLabelItemCommentDate).Text = string.Format ("Posté le {0:dd MMMM yyyy} par {1}", dt, item.author);
             } else {
                 view.FindViewById<TextView> (Resource.Id.eltLabelItemCommentDate).Text = string.Empty;

@@ -40,9 +40,9 @@ namespace telverio
             // This layout's footer is only used by POIArrayCustomAdapter, for the title.
             footerTextView.Visibility = ViewStates.Gone;
 
-			TextView longTextView = view.FindViewById (Resource.Id.item_betweencarou_time) as TextView;
+			TextView timeTextView = view.FindViewById (Resource.Id.item_betweencarou_time) as TextView;
             // Duration "2:30" displays as "2h30". A null or empty duration leaves the label blank.
-            longTextView.Text = string.IsNullOrEmpty(item.caracteristiques_parcours_duree) ? string.Empty : item.caracteristiques_parcours_duree.Replace(":", "h");
+            timeTextView.Text = string.IsNullOrEmpty(item.caracteristiques_parcours_duree) ? string.Empty : item.caracteristiques_parcours_duree.Replace(":", "h");
 
 			ImageView img = view.FindViewById (Resource.Id.item_betweencarou_iconmin) as ImageView;
 
@@ -71,7 +71,8 @@ namespace telverio
             }
 
             UITools.ChangeFont (null, view, MainActivity.HelveticaFont);
-            List<Balade.Coord> test = item.coordGpx; test = null;
+            // Reading the track loads it, or queues its download.
+            _ = item.coordGpx;
 			return view;
 		}
 

@@ -70,7 +70,8 @@ namespace telverio
             SetLogoSponsor (logoSponsor, item);
 
             UITools.ChangeFont (null, view, MainActivity.HelveticaFont);
-            List<Balade.Coord> test = item.coordGpx; test = null;
+            // Reading the track loads it, or queues its download.
+            _ = item.coordGpx;
 			return view;
 		}
 

@@ -129,8 +129,8 @@ namespace telverio
                     System.Xml.Linq.XAttribute keyAttr = configItem.Attribute("key");
                     if (keyAttr != null)
                     {
-                        string key = keyAttr.Value.ToString();
-                        string value = configItem.Value.ToString();
+                        string key = keyAttr.Value;
+                        string value = configItem.Value;
                         config.Add(key, value);
                     }
                 }
@@ -138,7 +138,7 @@ namespace telverio
                 {
                     // Name.ToString() includes the namespace, as "{ns}Name", so a namespaced
                     // element is not found by its plain name.
-                    config.Add(configItem.Name.ToString(), configItem.Value.ToString());
+                    config.Add(configItem.Name.ToString(), configItem.Value);
                 }
             }
         }
@@ -211,24 +211,22 @@ namespace telverio
 
         public static System.Drawing.Color TapBarColor()
         {
-            string taBar = TapBarColorHexa();
+            string hex = TapBarColorHexa();
             // The hex text becomes an int and FromArgb takes alpha from the top byte. "#FF112233"
             // gives opaque 0x112233, and a six-digit value such as "#000000" has no alpha digits,
             // so it is made opaque. Non-hex text throws FormatException, and more than eight
             // digits throws OverflowException.
-            int myColor = int.Parse(taBar.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
-            if (taBar.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
-            System.Drawing.Color tabBarColor = System.Drawing.Color.FromArgb(myColor);
-            return tabBarColor;
+            int myColor = int.Parse(hex.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
+            if (hex.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
+            return System.Drawing.Color.FromArgb(myColor);
         }
 
         public static System.Drawing.Color TapBarColorOver()
         {
-            string taBar = TapBarColorOverHexa();
-            int myColor = int.Parse(taBar.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
-            if (taBar.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
-            System.Drawing.Color tabBarColor = System.Drawing.Color.FromArgb(myColor);
-            return tabBarColor;
+            string hex = TapBarColorOverHexa();
+            int myColor = int.Parse(hex.Replace("#", string.Empty), System.Globalization.NumberStyles.HexNumber);
+            if (hex.Replace("#", string.Empty).Length <= 6) myColor |= unchecked((int)0xFF000000);
+            return System.Drawing.Color.FromArgb(myColor);
         }
 
         /// <summary>
@@ -473,13 +471,13 @@ namespace telverio
         /// digits, spaces and hyphens. "Église Saint-Jean 2" gives "eglisesaintjean". Null input
         /// throws at ToLower.
         /// </summary>
-        public static string CleanString(string oriname)
+        public static string CleanString(string name)
         {
-            var notTheReq = new System.Text.RegularExpressions.Regex("[^a-zA-Z]");
-            string underDiacriticsString = Customisation.RemoveDiacritics(oriname);
-            underDiacriticsString = underDiacriticsString.ToLower();
-            underDiacriticsString = notTheReq.Replace(underDiacriticsString, string.Empty);
-            return underDiacriticsString;
+            var nonLetters = new System.Text.RegularExpressions.Regex("[^a-zA-Z]");
+            string cleaned = Customisation.RemoveDiacritics(name);
+            cleaned = cleaned.ToLower();
+            cleaned = nonLetters.Replace(cleaned, string.Empty);
+            return cleaned;
         }
 
         public static string RemoveDiacritics(string text)

@@ -214,9 +214,9 @@ namespace telverio
             carrouselAdapter.max_element = 100;
 
             BaladCarrouselAdapter baladesAdapter = new BaladCarrouselAdapter(Activity, balades.ToArray());
-            POICarrouselAdapter poiAdpater = new POICarrouselAdapter(Activity, pois.ToArray());
+            POICarrouselAdapter poiAdapter = new POICarrouselAdapter(Activity, pois.ToArray());
             carrouselAdapter.addSection(Customisation.Config("Section_Balade"), baladesAdapter);
-            carrouselAdapter.addSection(Customisation.Config("Section_POI"), poiAdpater);
+            carrouselAdapter.addSection(Customisation.Config("Section_POI"), poiAdapter);
             // One sponsor at most; its section always comes last, after the places.
             if (sponsor != null)
             {
@@ -241,8 +241,7 @@ namespace telverio
             {
                 for (int i = 0; i < carrouselAdapter.Count; ++i)
                 {
-                    Java.Lang.Object j = carrouselAdapter.GetItem(i);
-                    BDDObject o = j as BDDObject;
+                    BDDObject o = carrouselAdapter.GetItem(i) as BDDObject;
                     if (o == lastSelected)
                     {
                         gallery.SetSelection(i);

@@ -2100,8 +2100,8 @@ namespace telverio
 
 			img.SetUrlDrawable(sponsor.illustration_image_miniature_url, MainActivity.default_icon);
 			img.SetScaleType(ImageView.ScaleType.FitXy);
-			img.LayoutParameters.Width = 75;
-			img.LayoutParameters.Height = 75;
+			img.LayoutParameters.Width = LayoutConstants.IMAGE_SPONSOR_THUMBNAIL_IN_FICHE_WIDTH;
+			img.LayoutParameters.Height = LayoutConstants.IMAGE_SPONSOR_THUMBNAIL_IN_FICHE_HEIGHT;
 
 			if (_clicksView != View)
 			{

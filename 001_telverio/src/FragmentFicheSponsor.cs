@@ -51,9 +51,6 @@ namespace telverio
 
 		}
 
-		/**
-		 * Mise a jour de la fiche
-		 * */
 		public override void  OnCreate(Android.OS.Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
@@ -93,8 +90,8 @@ namespace telverio
 
 			ivThumb.SetScaleType(ImageView.ScaleType.FitXy);
 			// Size is in raw pixels, not density-independent units.
-			ivThumb.LayoutParameters.Width = 75;
-			ivThumb.LayoutParameters.Height = 75;
+			ivThumb.LayoutParameters.Width = LayoutConstants.IMAGE_SPONSOR_THUMBNAIL_IN_FICHE_WIDTH;
+			ivThumb.LayoutParameters.Height = LayoutConstants.IMAGE_SPONSOR_THUMBNAIL_IN_FICHE_HEIGHT;
 		}
 
 		private void SetTitle(Sponsor s)
@@ -129,11 +126,11 @@ namespace telverio
 			if (s == null)
 				return;
 
-            var test3 = _container.FindViewById<TextView>(Resource.Id.aficheSponsorDescription);
+            var description = _container.FindViewById<TextView>(Resource.Id.aficheSponsorDescription);
 
-			if (test3 != null)
+			if (description != null)
 			{
-				test3.Text = s.description;
+				description.Text = s.description;
 				
 			}
 		}

@@ -56,8 +56,8 @@ namespace telverio
             Android.Util.DisplayMetrics displayMetrics = MainActivity.mainActivity.Resources.DisplayMetrics;
             int width = displayMetrics.WidthPixels;
             // Each image is a square 80% of the screen width, e.g. 1080 px wide gives 864×864.
-            float width7 = (float)width * 0.8f;
-            imageView.LayoutParameters = new Gallery.LayoutParams((int)width7, (int)width7);
+            float side = width * 0.8f;
+            imageView.LayoutParameters = new Gallery.LayoutParams((int)side, (int)side);
             imageView.SetScaleType(ImageView.ScaleType.Matrix);
             UITools.ChangeFont(null, imageView, MainActivity.HelveticaFont);
 
@@ -67,17 +67,17 @@ namespace telverio
         public void SetIllustrations(System.Collections.Generic.List<Illustration> illustrations)
         {
             urls = new string[illustrations.Count];
-            int iterator = 0;
+            int count = 0;
             foreach (Illustration illust in illustrations)
             {
                 // Null illustrations are skipped and the array is cut to the ones kept. For
                 // example, [a, null, b] gives urls [a, b] and a Count of 2.
                 if (illust == null)
                     continue;
-                urls[iterator] = illust.url;
-                iterator++;
+                urls[count] = illust.url;
+                count++;
             }
-            Array.Resize(ref urls, iterator);
+            Array.Resize(ref urls, count);
         }
 	}
 }

@@ -66,7 +66,7 @@ namespace telverio
         /// Images thumbnail Logo Carrousels
         /// </summary>
         public const int IMAGE_THUMBNAIL_LOGO_IN_CARROUSEL_WIDTH = 100;
-        public const int IMAGE_THUMBNAIL_LOGO_IN_CARROUSEL_LOGO_HEIGHT = 100;
+        public const int IMAGE_THUMBNAIL_LOGO_IN_CARROUSEL_HEIGHT = 100;
 
         /// <summary>
         /// Sponsor Thumbnail in Fiche

@@ -39,7 +39,6 @@ namespace telverio
                 view = context.LayoutInflater.Inflate (Resource.Layout.item_note_rating, null);
 
             float note = (float)GetItem (position);
-            float pourcent = note / list.Count;
 
             view.FindViewById<TextView> (Resource.Id.labelDescriptionNote).Text = desc [position];
             // Renders as "(0 note)", "(1 note)" or "(3 notes)".
@@ -56,9 +55,7 @@ namespace telverio
 
             // The note is truncated before matching, so 4.9 counts toward row 4. Null comments are
             // ignored.
-            IEnumerable<Comment> cpt = list.Where (item => item != null && (int)item.note_moy == position);
-
-            return cpt.ToList ().Count;
+            return list.Where (item => item != null && (int)item.note_moy == position).ToList ().Count;
         }
 
         public override long GetItemId (int position)

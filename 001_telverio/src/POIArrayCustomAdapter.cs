@@ -30,18 +30,17 @@ namespace telverio
 			if (view == null) // no view to re-use, create new
                 view = context.LayoutInflater.Inflate(Resource.Layout.item_betweencarousel_balade, null);
 
-            TextView shortTextView = view.FindViewById(Resource.Id.item_betweencarou_footer) as TextView;
-            shortTextView.Text = item.title;
+            TextView footerTextView = view.FindViewById(Resource.Id.item_betweencarou_footer) as TextView;
+            footerTextView.Text = item.title;
 
-            TextView longTextView = view.FindViewById(Resource.Id.item_betweencarou_text) as TextView;
+            TextView shortTextView = view.FindViewById(Resource.Id.item_betweencarou_text) as TextView;
             // The text and time fields are the walk fields, so they are hidden for a POI.
-            longTextView.Visibility = ViewStates.Gone;
+            shortTextView.Visibility = ViewStates.Gone;
 
-            TextView footerTextView = view.FindViewById(Resource.Id.item_betweencarou_time) as TextView;
-            footerTextView.Visibility = ViewStates.Gone;
+            TextView timeTextView = view.FindViewById(Resource.Id.item_betweencarou_time) as TextView;
+            timeTextView.Visibility = ViewStates.Gone;
 
             widgetIconNote rate = view.FindViewById(Resource.Id.item_betweencarou_note) as widgetIconNote;
-            int note = 0;
             if (rate != null)
             {
                 // The rating is always hidden for a POI. Invisible keeps the row aligned with walk

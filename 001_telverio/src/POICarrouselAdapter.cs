@@ -75,8 +75,8 @@ namespace telverio
             }
             // The image is stretched into a fixed 500×500 pixel box, ignoring its aspect ratio.
             img.SetScaleType(ImageView.ScaleType.FitXy);
-            img.LayoutParameters.Width = 500;
-            img.LayoutParameters.Height = 500;
+            img.LayoutParameters.Width = LayoutConstants.IMAGE_THUMBNAIL_IN_CARROUSEL_WIDTH;
+            img.LayoutParameters.Height = LayoutConstants.IMAGE_THUMBNAIL_IN_CARROUSEL_HEIGHT;
         }
 
         void SetLogoSponsor(ImageView img, POI p)

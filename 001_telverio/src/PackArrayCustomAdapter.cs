@@ -53,8 +53,8 @@ namespace telverio
             var tv = view.FindViewById<TextView>(Resource.Id.txtTitle);
             SetTitle(tv, item, view);
 
-            var img2 = view.FindViewById<ImageView>(Resource.Id.imgThumbnailSponsor);
-            SetThumbnailSponsorLogo(img2, item);
+            var sponsorLogo = view.FindViewById<ImageView>(Resource.Id.imgThumbnailSponsor);
+            SetThumbnailSponsorLogo(sponsorLogo, item);
 
             // Runs after the views are filled so the font reaches every text view in the row,
             // whether inflated or reused.
@@ -111,15 +111,15 @@ namespace telverio
             }
 
             // Fixed 200x200 pixels with 8 pixels of padding on each side, applied on every bind.
-            img.LayoutParameters.Width = 200;
-            img.LayoutParameters.Height = 200;
+            img.LayoutParameters.Width = LayoutConstants.IMAGE_PACK_THUMBNAIL_IN_GRID_WIDTH;
+            img.LayoutParameters.Height = LayoutConstants.IMAGE_PACK_THUMBNAIL_IN_GRID_HEIGHT;
             img.SetPadding(8, 8, 8, 8);
         }
 
         private void SetThumbnailSponsorLogo(ImageView img, Pack p)
         {
-            // Reading sponsor_id is enough to decide visibility; the sponsor itself is loaded from
-            // the database.
+            // Without a sponsor_id the logo is hidden; otherwise the sponsor is loaded from the
+            // database.
             if (p == null) return;
             if (p.sponsor_id != null)
             {
@@ -137,8 +137,8 @@ namespace telverio
                 // Assumes GetIllustration returns an object for the sponsor's thumbnail key; its
                 // uri is read without a check.
                 img.SetUrlDrawable(DatabaseManager.Instance.GetIllustration(s.illustration_image_miniature_url).uri, MainActivity.default_icon);
-                img.LayoutParameters.Width = 75;
-                img.LayoutParameters.Height = 75;
+                img.LayoutParameters.Width = LayoutConstants.IMAGE_PACK_THUMBNAIL_LOGO_WIDTH;
+                img.LayoutParameters.Height = LayoutConstants.IMAGE_PACK_THUMBNAIL_LOGO_HEIGHT;
                 img.SetPadding(8, 8, 8, 8);
             }
             else

@@ -22,10 +22,10 @@ namespace telverio
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState)
         {
-            var ignored = base.OnCreateView(inflater, container, savedInstanceState);
+            var view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            UITools.ChangeFont(this.Activity, ignored, MainActivity.HelveticaFont);
-            return ignored;
+            UITools.ChangeFont(this.Activity, view, MainActivity.HelveticaFont);
+            return view;
         }
 
 

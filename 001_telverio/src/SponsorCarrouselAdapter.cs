@@ -72,8 +72,8 @@ namespace telverio
             img.SetUrlDrawable(s.illustration_interstitiel.uri, MainActivity.default_icon);
             // FitXy stretches the image to the 500x500 box without keeping its aspect ratio.
             img.SetScaleType(ImageView.ScaleType.FitXy);
-            img.LayoutParameters.Width = 500;
-            img.LayoutParameters.Height = 500;
+            img.LayoutParameters.Width = LayoutConstants.IMAGE_THUMBNAIL_IN_CARROUSEL_WIDTH;
+            img.LayoutParameters.Height = LayoutConstants.IMAGE_THUMBNAIL_IN_CARROUSEL_HEIGHT;
         }
 
 

@@ -55,10 +55,8 @@ namespace telverio
 					try
 					{
 						Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url_off));
-						// A Color of all zeroes is fully transparent, which clears the red
-						// background.
-						Color color = new Color(0, 0, 0, 0);
-						this.SetBackgroundColor(color);
+						// A transparent background clears the red one.
+						this.SetBackgroundColor(Color.Transparent);
 						UITools.ImageViewSetURL(this, uri1.Path, false, false);
 					}
 					catch(System.Exception exception)
@@ -92,8 +90,7 @@ namespace telverio
 					try
 					{
 						Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url_off));
-						Color color = new Color(0, 0, 0, 0);
-						this.SetBackgroundColor(color);
+						this.SetBackgroundColor(Color.Transparent);
 						UITools.ImageViewSetURL(this, uri1.Path, false, false);
 					}
 					catch(System.Exception exception)
@@ -155,8 +152,7 @@ namespace telverio
 						try
 						{
 							Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url_on));
-							Color color = new Color(0, 0, 0, 0);
-							this.SetBackgroundColor(color);
+							this.SetBackgroundColor(Color.Transparent);
 							UITools.ImageViewSetURL(this, uri1.Path, false, false);
 						}
 						catch(System.Exception exception)
@@ -169,8 +165,7 @@ namespace telverio
 						try
 						{
 							Android.Net.Uri uri1 = Android.Net.Uri.Parse(System.IO.Path.Combine(ResourceManager.GetFolder(ResourceManager.DIRECTORY.BUTTON),url_off));
-							Color color = new Color(0, 0, 0, 0);
-							this.SetBackgroundColor(color);
+							this.SetBackgroundColor(Color.Transparent);
 							UITools.ImageViewSetURL(this, uri1.Path, false, false);
 						}
 						catch(System.Exception exception)
