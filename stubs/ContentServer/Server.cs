@@ -1,5 +1,5 @@
 // Stands in for the content web service that the app calls at http://content.example/try/api
-// (the JSON requests of GAPS.md §6) and for the files its data names: images and GPX tracks under
+// (the JSON requests that VersionManager sends) and for the files its data names: images and GPX tracks under
 // http://content.example/try/files/..., offline tile archives at http://maptiles.example/try/ztiles/<walk id>.zip.
 // The app reaches it through its HTTP proxy (http_proxy=http://127.0.0.1:PORT): requests arrive with full
 // URLs and are dispatched on path and query, whatever the host. Only loopback clients are answered.

@@ -107,7 +107,7 @@ namespace Telverio.Tests
 
 			Assert.Equal("lastInstalledVersion=1.0", File.ReadAllText(Path.Combine(Root, "version.cfg")));
 			Assert.Equal(new[] { 102 }, DatabaseManager.Instance.GetMyFavouriteBaladesID());
-			Assert.Equal(new List<int> { 102 }, (object)DatabaseManager.Instance.myFavouriteBaladesID);
+			Assert.Equal(new List<int> { 102 }, DatabaseManager.Instance.myFavouriteBaladesID);
 			Assert.True(DatabaseManager.Instance.GetBaladeById(102).IsOneOfMyFavourite);
 		}
 

@@ -36,7 +36,7 @@ namespace Telverio.Tests
 				string[] tabs = { "ActivitySearchItems", "ActivityOtherPacks", "ActivityMesBalades", "ActivityALaUne" };
 				for (int i = 0; i < tabs.Length; i++)
 				{
-					device.Send("tap tabs " + (i + 1) % 4);
+					device.Send("tap tabs " + (i + 1) % tabs.Length);
 					Assert.Contains("tab activity: " + tabs[i], device.Send("screen"));
 				}
 				Assert.Equal(0, device.Quit());

@@ -1,4 +1,4 @@
-// Stand-in for Android's android.view.ViewGroup, LayoutInflater and window manager.
+// Stand-in for Android's android.view.ViewGroup, the window manager and its Display.
 using System.Collections.Generic;
 using Android.Content;
 using Android.Util;

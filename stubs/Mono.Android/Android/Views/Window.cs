@@ -1,4 +1,4 @@
-// Stand-in for Android's window and the view enums and event types the app uses.
+// Stand-in for Android's window, its view overlay and the view enums the app uses.
 using System;
 using Android.Content;
 
