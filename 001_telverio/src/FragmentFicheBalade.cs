@@ -477,9 +477,6 @@ namespace telverio
 					_OSMMapView.PostInvalidate();
 				}
 
-				// We retrieve the FrameLayouter
-				View MapFrameLayout = _container.FindViewById<FrameLayout>(Resource.Id.frame_map2D);
-
 				// recentre la carte
 				LatLngBounds region = GetAveragePOILatLngBounds();
 				// Centering order: the GPX or POI bounds first, then, when neither exists, the
@@ -994,8 +991,6 @@ namespace telverio
 
 			// add the marker on the map
 			_map.AddMarker(marker);
-
-			var _map_container = _container.FindViewById<FrameLayout>(Resource.Id.frame_map2D);
 
 			// We center the balade on the map
 			LatLngBounds region = GetAveragePOILatLngBounds();
